@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class FBLikeStickerView : MonoBehaviour
+{
+    public Button button;
+
+    void Awake()
+    {
+        if (!IsShow())
+        {
+            Hide();
+        }
+        else
+        {
+            button.onClick.AddListener(() => AManager<SocialManager>.Instance.AskFBLike(() => { Hide(); }));
+        }
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// Shown only after a past Facebook sign-in, and only while the like reward has not been given.
+    /// </summary>
+    public bool IsShow()
+    {
+        if (!AManager<PersistenceManager>.Instance.GetIsFBLoggedInBefore() || AManager<PersistenceManager>.Instance.GetIsGaveDiamondsForFBLike())
+        {
+            return false;
+        }
+        return true;
+    }
+
+    public void Show()
+    {
+        gameObject.SetActive(true);
+        // Each call adds another listener. Awake adds one only when the sticker starts visible.
+        button.onClick.AddListener(() => AManager<SocialManager>.Instance.AskFBLike(() => { Hide(); }));
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+
+public class QuestSaveData {
+	public List<AQuest> finishedQuests;
+	public List<AQuest> inProgress;
+
+	/// <summary>
+	/// Finished quests are replaced in place or appended. When qsd has no finished list, inProgress
+	/// is left unchanged as well.
+	/// </summary>
+	public void Merge(QuestSaveData qsd) {
+		if(qsd == null) { return; }
+
+		if(qsd.finishedQuests == null) { return; }
+
+		if(finishedQuests == null) {
+			finishedQuests = qsd.finishedQuests;
+		} else {
+			foreach(AQuest pQuest in qsd.finishedQuests) {
+				if(finishedQuests.Contains(pQuest)) {
+					int qINdex = finishedQuests.IndexOf(pQuest);
+					finishedQuests[qINdex] = pQuest;
+					
+					Utils.LogWarning("Update quest data " + "Quests: " + pQuest);
+
+				} else {
+					finishedQuests.Add(pQuest);
+				}
+			}
+		}
+
+		inProgress = qsd.inProgress;
+	}
+}
