@@ -108,7 +108,7 @@ public class AnalyticsManager : AManager<AnalyticsManager> {
 
 	/// <summary>
 	/// The first entry of each resource type wins and duplicates are skipped. Every enum value from
-	/// ENERGY_WATER through SOULS is then filled with 0, so the event always carries the same keys.
+	/// ENERGY_WATER through SAGE_LEAVES is then filled with 0, so the event always carries the same keys.
 	/// </summary>
 	public void LogFriendDrop(List<Resource> drop) {
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -118,7 +118,7 @@ public class AnalyticsManager : AManager<AnalyticsManager> {
 			parameters.Add(resource.type.ToString(), resource.count);	
 		}
 
-		for(ResourceType rt = ResourceType.ENERGY_WATER; rt <= ResourceType.SOULS; rt++) {
+		for(ResourceType rt = ResourceType.ENERGY_WATER; rt <= ResourceType.SAGE_LEAVES; rt++) {
 			if(parameters.ContainsKey(rt.ToString())) continue;
 			parameters.Add(rt.ToString(), 0);		
 		}
@@ -178,9 +178,9 @@ public class AnalyticsManager : AManager<AnalyticsManager> {
 		foreach (Resource resource in drop)
 			parameters.Add(resource.type.ToString(), resource.count);
 
-		// Zero-fills COIN through RELICS4 except the excluded types. An excluded type still
+		// Zero-fills COIN through SPELL_RESURRECTION except the excluded types. An excluded type still
 		// appears if drop contains it.
-		for(ResourceType rt = ResourceType.COIN; rt <= ResourceType.RELICS4; rt++) {
+		for(ResourceType rt = ResourceType.COIN; rt <= ResourceType.SPELL_RESURRECTION; rt++) {
 			if(except.Contains(rt) || parameters.ContainsKey(rt.ToString())) continue;
 			parameters.Add(rt.ToString(), 0);
 		}

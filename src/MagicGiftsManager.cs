@@ -112,7 +112,7 @@ public class MagicGiftsManager : MonoBehaviour {
     public bool RemoveCompletedDatesForReceive() {
         bool changed = RemoveCompletedDates(notAvailableFriendsToReceived);
         if (changed) {
-            AManager<PersistenceManager>.Instance.SetAllMagicGiftSendInfos(notAvailableFriendsToReceived);
+            AManager<PersistenceManager>.Instance.SetAllMagicGiftReceiveInfos(notAvailableFriendsToReceived);
             currentIndGiftReceived = notAvailableFriendsToReceived.Count;
         }
 

@@ -326,7 +326,7 @@ public class ModalPanel : MonoBehaviour
         SetHadlerOrDeactive(container, customButton, handler, null);
     }
 
-    public void Show(GameObject contentPrefab, UnityEngine.Events.UnityAction yesHandler, string yesText, UnityEngine.Events.UnityAction noHandler, string noText, UnityEngine.Events.UnityAction cancelHandler, string cancelText, UnityEngine.Events.UnityAction closeHandler)
+    public void Show(GameObject contentPrefab, UnityEngine.Events.UnityAction yesHandler, string yesText = null, UnityEngine.Events.UnityAction noHandler = null, string noText = null, UnityEngine.Events.UnityAction cancelHandler = null, string cancelText = null, UnityEngine.Events.UnityAction closeHandler = null)
     {
         SetHadlerOrDeactive(ModalPanelElements.YesButtonContainer, ModalPanelElements.yesButton, yesHandler, yesText);
         SetHadlerOrDeactive(ModalPanelElements.NoButtonContainer, ModalPanelElements.noButton, noHandler, noText);

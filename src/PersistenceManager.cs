@@ -220,7 +220,7 @@ public class PersistenceManager : AManager<PersistenceManager> {
         // method except IsFileExists, so those depend on Init having run.
         DDOnLoad.Add(gameObject);
 		persistenceDataPath = Application.persistentDataPath;
-        aap = true;
+        isInited = true;
 	}
 
 

@@ -47,7 +47,7 @@ public class SalesView : UIView<SalesEntryData>
 	{
 		switch (data.type)
 		{
-			case SalesType.SALES:
+			case SalesType.BUNDLE:
 				AManager<UIManager>.Instance.ShowSales(data);
 				break;
 			case SalesType.MODIFICATOR:

@@ -353,6 +353,10 @@ public class StoryLineController : AManager<StoryLineController>
 		}
 		foreach (DistrictSaveData saveDistr in saveData)
 		{
+			if (saveDistr == null)
+			{
+				continue;
+			}
 			districts[saveDistr.dID].Locked = saveDistr.Locked;
 			districts[saveDistr.dID].unlockQP = saveDistr.unlockQP;
 		}
@@ -366,6 +370,10 @@ public class StoryLineController : AManager<StoryLineController>
 		}
 		foreach (DistrictPointsSaveData saveDataInfo in saveData)
 		{
+			if (saveDataInfo == null)
+			{
+				continue;
+			}
 			foreach (DistrictPoint savePoint in saveDataInfo.points)
 			{
 				// The indexer adds saved points that the config lacks and replaces those it has.

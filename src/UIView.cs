@@ -5,6 +5,11 @@ using UnityEngine;
 /// </summary>
 public abstract class UIView<T> : MonoBehaviour
 {
+    public virtual T Data
+    {
+        get { return default(T); }
+    }
+
     public abstract void SetData(T data);
 
     public virtual void AddData(T data)

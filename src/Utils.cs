@@ -135,7 +135,7 @@ public static class Utils
 
     static byte[] GetMD5Hash(byte[] inputBytes)
     {
-        using (SelreraMD5 md5Hash = SelreraMD5.Create())
+        using (MD5 md5Hash = MD5.Create())
             return md5Hash.ComputeHash(inputBytes);
     }
 

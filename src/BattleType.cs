@@ -1,0 +1,8 @@
+public enum BattleType
+{
+    NotSet,
+    NONE,
+    PvE,
+    PvP,
+    PvC
+}

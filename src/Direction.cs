@@ -1,0 +1,7 @@
+public enum Direction
+{
+    NORTH,
+    SOUTH,
+    EAST,
+    WEST
+}

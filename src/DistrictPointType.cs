@@ -1,0 +1,8 @@
+public enum DistrictPointType
+{
+    NONE,
+    QUEST_POINT,
+    PRODUCTION_POINT,
+    CAMP,
+    COUNT
+}

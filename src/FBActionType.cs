@@ -1,0 +1,8 @@
+public enum FBActionType
+{
+    TRAIN,
+    HIRE,
+    MEDAL_RECEIVE,
+    SEND,
+    MOVE
+}

@@ -1,0 +1,6 @@
+public enum FBLoginResult
+{
+    SUCCESS,
+    ERROR,
+    CANCEL
+}

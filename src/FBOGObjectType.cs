@@ -1,0 +1,4 @@
+public enum FBOGObjectType
+{
+    MAGIC_GIFT
+}

@@ -1,0 +1,5 @@
+public enum GameState
+{
+    LOADING,
+    LOADED
+}

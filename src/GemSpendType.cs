@@ -1,0 +1,8 @@
+public enum GemSpendType
+{
+    FIRST_PAY,
+    FOOD,
+    INST_LVLUP,
+    RESS,
+    SPEED_UP
+}

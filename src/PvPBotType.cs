@@ -1,0 +1,7 @@
+/// <summary>
+/// One bot of the PvPBotTypeData config.
+/// </summary>
+public class PvPBotType
+{
+    public PvPBotDificulty difficulty;
+}

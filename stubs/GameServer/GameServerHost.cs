@@ -1,0 +1,267 @@
+// Stand-in for the game's server: not the real server, a plain HttpListener on 127.0.0.1 that answers each
+// request ServerManager sends, in the envelope the client reads, from what earlier requests stored in memory.
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+public class GameServerHost : IDisposable
+{
+    class Profile
+    {
+        public int uid;
+        public string nick, team64 = "", data64 = "", soc_id = "FAKE", platform_id = "FAKE", device_id, authKey;
+        public int rating;
+        public DateTime regTime = DateTime.UtcNow;
+        public int lastOpponent;
+    }
+
+    readonly HttpListener listener = new HttpListener();
+    readonly string configDir;
+    readonly Dictionary<int, Profile> profiles = new Dictionary<int, Profile>();
+    readonly List<JsonObject> fights = new List<JsonObject>();
+    readonly List<JsonObject> feedbacks = new List<JsonObject>();
+    int nextUid = 1;
+
+    public string Url { get; }
+
+    public GameServerHost(int port, string configDir)
+    {
+        this.configDir = configDir;
+        Url = "http://127.0.0.1:" + port + "/";
+        listener.Prefixes.Add(Url);
+    }
+
+    public void Start()
+    {
+        listener.Start();
+        Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await listener.GetContextAsync(); }
+                catch (Exception) { return; }
+                try { Handle(context); }
+                catch (Exception e) { Console.Error.WriteLine("[server] " + e); context.Response.StatusCode = 500; context.Response.Close(); }
+            }
+        });
+    }
+
+    public void Dispose()
+    {
+        if (listener.IsListening) listener.Stop();
+        listener.Close();
+    }
+
+    void Handle(HttpListenerContext context)
+    {
+        var request = context.Request;
+        string path = request.Url.AbsolutePath.Trim('/');
+        if (path.StartsWith("files/"))
+        {
+            string name = Path.GetFileNameWithoutExtension(path.Substring(6));
+            string file = Path.Combine(configDir, name + ".xml");
+            if (!File.Exists(file)) { Write(context, 404, "not found"); return; }
+            Write(context, 200, ReadText(file));
+            return;
+        }
+
+        string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
+        JsonObject args = ReadArgs(request, body);
+        string api = (string)args["method"] ?? Path.GetFileNameWithoutExtension(path);
+        lock (profiles)
+        {
+            Console.WriteLine("[server] " + api);
+            Write(context, 200, Answer(api, args).ToJsonString());
+        }
+    }
+
+    // The arguments come as a query string, a form, a JSON body, or a form field that holds JSON.
+    static JsonObject ReadArgs(HttpListenerRequest request, string body)
+    {
+        var args = new JsonObject();
+        var pairs = new List<string>();
+        if (!string.IsNullOrEmpty(request.Url.Query)) pairs.AddRange(request.Url.Query.TrimStart('?').Split('&'));
+        string trimmed = body.TrimStart();
+        if (trimmed.StartsWith("{"))
+            Merge(args, trimmed);
+        else if (trimmed.Length > 0)
+            pairs.AddRange(body.Split('&'));
+        foreach (string pair in pairs)
+        {
+            int eq = pair.IndexOf('=');
+            if (eq < 0) continue;
+            string key = WebUtility.UrlDecode(pair.Substring(0, eq)), value = WebUtility.UrlDecode(pair.Substring(eq + 1));
+            if (value.TrimStart().StartsWith("{") && Merge(args, value)) continue;
+            args[key] = value;
+        }
+        return args;
+    }
+
+    static bool Merge(JsonObject args, string json)
+    {
+        try
+        {
+            foreach (var pair in JsonNode.Parse(json).AsObject()) args[pair.Key] = pair.Value?.DeepClone();
+            return true;
+        }
+        catch (Exception) { return false; }
+    }
+
+    static string Str(JsonObject args, string key) => args[key]?.ToString();
+    static int Int(JsonObject args, string key) => int.TryParse(Str(args, key), out int n) ? n : 0;
+
+    JsonObject Answer(string api, JsonObject args)
+    {
+        Profile me;
+        profiles.TryGetValue(Int(args, "uid"), out me);
+        switch (api)
+        {
+            case "u_add":
+                me = new Profile { uid = nextUid++, device_id = Str(args, "device_id") };
+                profiles[me.uid] = me;
+                return Envelope(new JsonObject { ["uid"] = me.uid });
+            case "api":
+            case "login":
+                if (me == null) return Error("key_false");
+                me.authKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+                var login = Envelope(new JsonObject { ["uid"] = me.uid });
+                login["login_info"] = new JsonObject
+                {
+                    ["auth_key"] = me.authKey,
+                    ["server_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"),
+                    ["est"] = "+00:00"
+                };
+                return login;
+            case "get_version":
+                return Envelope(new JsonObject { ["version"] = Environment.GetEnvironmentVariable("GAME_VERSION") ?? "" });
+            case "get_tw":
+                return Envelope(new JsonObject());
+            case "get_files":
+                var md5 = new JsonObject();
+                foreach (string file in Directory.GetFiles(configDir, "*.xml").OrderBy(f => f))
+                    md5[Path.GetFileNameWithoutExtension(file)] =
+                        Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(ReadText(file)))).ToLowerInvariant();
+                return Envelope(new JsonObject { ["base_url"] = Url + "files/", ["files_md5"] = md5.ToJsonString() });
+            case "get_pr":
+                if (me == null) return Error("no_user");
+                return Envelope(ProfileNode(me));
+            case "u_edit":
+                if (me == null) return Error("no_user");
+                me.nick = Str(args, "nick");
+                me.rating = Int(args, "rating");
+                me.team64 = Str(args, "team64") ?? "";
+                me.data64 = Str(args, "data64") ?? "";
+                me.soc_id = Str(args, "soc_id") ?? "FAKE";
+                me.platform_id = Str(args, "platform_id") ?? "FAKE";
+                if (Str(args, "updateRegTime") == "true") me.regTime = DateTime.UtcNow;
+                return Envelope(new JsonObject { ["uid"] = me.uid });
+            case "u_delete":
+                profiles.Remove(Int(args, "uid"));
+                return Envelope(new JsonObject());
+            case "get_u":
+                return profiles.TryGetValue(Int(args, "uid"), out Profile user) ? Envelope(ProfileNode(user)) : Error("no_user");
+            case "get_op":
+                // Another stored profile with a team, nearest in rating.
+                var opponent = profiles.Values
+                    .Where(p => p != me && p.team64.Length > 20)
+                    .OrderBy(p => Math.Abs(p.rating - Int(args, "rating")))
+                    .FirstOrDefault();
+                if (opponent == null) return Error("no_opponent");
+                if (me != null) me.lastOpponent = opponent.uid;
+                return Envelope(ProfileNode(opponent));
+            case "rat_edit":
+                if (me == null) return Error("no_user");
+                int newRating = Int(args, "rating");
+                if (me.lastOpponent != 0 && profiles.TryGetValue(me.lastOpponent, out Profile defender))
+                {
+                    fights.Add(new JsonObject
+                    {
+                        ["id"] = fights.Count + 1, ["id_us_def"] = defender.uid, ["id_us_at"] = me.uid,
+                        ["result"] = newRating > me.rating ? 1 : 0, ["rating"] = newRating - me.rating, ["replay"] = "",
+                        ["nick"] = me.nick, ["at_rating"] = newRating, ["team64"] = me.team64,
+                        ["date_time"] = DateTime.Now.ToString()
+                    });
+                    me.lastOpponent = 0;
+                }
+                me.rating = newRating;
+                return Envelope(new JsonObject { ["rating"] = me.rating });
+            case "get_def":
+                var defences = new JsonArray(fights.Where(f => (int)f["id_us_def"] == Int(args, "id_us_def"))
+                    .Reverse().Take(Math.Max(1, Int(args, "def_count"))).Select(f => (JsonNode)f.DeepClone()).ToArray());
+                if (defences.Count == 0) return Error("no_activity");
+                return new JsonObject { ["response"] = defences };
+            case "new_def":
+                int count = fights.Count(f => (int)f["id_us_def"] == Int(args, "id_us_def"));
+                return Envelope(new JsonObject { ["count"] = count });
+            case "get_wr":
+                return new JsonObject
+                {
+                    ["response"] = new JsonArray(profiles.Values.OrderByDescending(p => p.rating)
+                        .Take(Math.Max(1, Int(args, "wr_count"))).Select(p => (JsonNode)RatingNode(p)).ToArray())
+                };
+            case "get_fr":
+                var ids = (Str(args, "friends_socid") ?? "").Split(',');
+                return new JsonObject
+                {
+                    ["response"] = new JsonArray(profiles.Values.Where(p => ids.Contains(p.soc_id))
+                        .OrderByDescending(p => p.rating).Select(p => (JsonNode)RatingNode(p)).ToArray())
+                };
+            case "migration":
+                string type = Str(args, "type"), str = Str(args, "str");
+                var linked = profiles.Values.FirstOrDefault(p => str != null && str != "FAKE" &&
+                    (type == "device_id" ? p.device_id : type == "platform_id" ? p.platform_id : p.soc_id) == str);
+                return linked == null ? new JsonObject { ["uid"] = 0 }
+                    : new JsonObject { ["uid"] = linked.uid, ["nick"] = linked.nick, ["rating"] = linked.rating };
+            case "feedback":
+                feedbacks.Add(args);
+                return Envelope(new JsonObject { ["report"] = true });
+            case "get_fb_og_object":
+                return Envelope(new JsonObject { ["report"] = new JsonObject { ["id"] = "og" + (fights.Count + feedbacks.Count + profiles.Count) + DateTime.UtcNow.Ticks }.ToJsonString() });
+            case "get_last_pay_data":
+                // No payment ever completes here, so no earlier payment is reported.
+                return Envelope(new JsonObject { ["report"] = false });
+            case "pay":
+            case "get_xurl":
+            case "check_xpay":
+            case "update_xpay":
+                return Error("unpaid");
+            case "check_gifts":
+                return Envelope(new JsonObject { ["gifts"] = new JsonArray() });
+            case "get_gift":
+                return Error("no_gift");
+            case "ping":
+                return Envelope(new JsonObject());
+        }
+        return Error("unknown_method");
+    }
+
+    static JsonObject Envelope(JsonNode response) => new JsonObject { ["response"] = response };
+
+    static JsonObject Error(string error) => new JsonObject { ["response"] = new JsonObject { ["error"] = error } };
+
+    static JsonObject RatingNode(Profile p) =>
+        new JsonObject { ["uid"] = p.uid, ["nick"] = p.nick, ["rating"] = p.rating, ["soc_id"] = p.soc_id };
+
+    static JsonObject ProfileNode(Profile p)
+    {
+        var node = RatingNode(p);
+        node["team64"] = p.team64;
+        node["data64"] = p.data64;
+        node["platform_id"] = p.platform_id;
+        return node;
+    }
+
+    static string ReadText(string file) => File.ReadAllText(file, Encoding.UTF8);
+
+    static void Write(HttpListenerContext context, int status, string text)
+    {
+        byte[] bytes = Encoding.UTF8.GetBytes(text);
+        context.Response.StatusCode = status;
+        context.Response.ContentType = "text/plain; charset=utf-8";
+        context.Response.ContentLength64 = bytes.Length;
+        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        context.Response.Close();
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine's HideFlags: editor and save visibility of an object.
+using System;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideAndDontSave = 61
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the Unity engine's UI Button: a submit on an active, interactable button invokes onClick.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Button : MonoBehaviour, ISubmitHandler
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public bool interactable { get; set; } = true;
+
+        public void OnSubmit(BaseEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable)
+                onClick.Invoke();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine's UI Slider: holds a value kept within [minValue, maxValue].
+namespace UnityEngine.UI
+{
+    public class Slider : MonoBehaviour
+    {
+        private float current;
+
+        public float minValue { get; set; } = 0f;
+        public float maxValue { get; set; } = 1f;
+
+        public float value
+        {
+            get { return current; }
+            set { current = Mathf.Clamp(value, minValue, maxValue); }
+        }
+    }
+}
