@@ -1,22 +1,14 @@
-// The start: plays the engine's part. It creates what the first scene holds and the prefabs the boot loads,
-// then runs the frame loop; GameControl boots the game itself. Usage: Example [seconds of game time, default 120]
+// The start: plays the engine's part (see Host), then runs the frame loop until the game quits or the time is up.
+// Usage: Example [seconds of game time, default 120]
+using System.Globalization;
 using UnityEngine;
 
 public static class Program
 {
     public static void Main(string[] args)
     {
-        float seconds = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 120f;
-
-        GameObject analytics = new GameObject("GAv3");
-        EngineHost.RegisterPrefab("Prefabs/GoogleAnalytics/GAv3", analytics);
-        analytics.AddComponent<GoogleAnalyticsV3>();
-
-        GameObject canvas = new GameObject("OverlayCanvas");
-        canvas.tag = "OverlayCanvas";
-        canvas.AddComponent<Canvas>();
-
-        new GameObject("GameControl").AddComponent<GameControl>();
+        float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 120f;
+        Host.Start();
         EngineHost.Run(seconds);
     }
 }

@@ -1,0 +1,71 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A fresh game on the engine stand-in: its own data folder and an in-process game server stand-in, started the way
+/// the example starts it (Host.Start, then GameControl boots the game).
+/// </summary>
+public sealed class TestGame : IDisposable
+{
+    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+    public readonly GameServerHost Server;
+
+    public TestGame()
+    {
+        Clear();
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Server = new GameServerHost(port, Path.Combine(AppContext.BaseDirectory, "Config"));
+        Server.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+    }
+
+    /// <summary>Boots a player to the village; tutorialDone marks the tutorial as done first, as a returning player has it.</summary>
+    public void Boot(bool tutorialDone = true)
+    {
+        if (tutorialDone)
+            PlayerPrefs.SetInt("TutorialIsDone", 1);
+        Host.Start();
+        Assert.True(Run(() => GameControl.Exist && GameControl.Instance.State == GameState.LOADED
+            && Application.loadedLevelName == Constants.SceneName.VILLAGE, 120), "the game did not reach the village");
+        EngineHost.Step();
+    }
+
+    /// <summary>Stops the game and starts it again on the same data folder and server, as a second start does.</summary>
+    public void Restart(bool tutorialDone = true)
+    {
+        Clear();
+        Boot(tutorialDone);
+    }
+
+    public bool Run(Func<bool> done, float gameSeconds = 30) => EngineHost.RunUntil(done, gameSeconds);
+
+    public void Dispose()
+    {
+        Clear();
+        Server.Dispose();
+        try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+
+    /// <summary>Destroys every object and forgets every manager singleton (AManager's statics outlive the objects).</summary>
+    static void Clear()
+    {
+        EngineHost.Reset();
+        foreach (Type type in typeof(GameControl).Assembly.GetTypes())
+        {
+            if (type.IsAbstract || type.BaseType == null || !type.BaseType.IsGenericType
+                || type.BaseType.GetGenericTypeDefinition() != typeof(AManager<>))
+                continue;
+            foreach (FieldInfo field in type.BaseType.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+        }
+    }
+}
