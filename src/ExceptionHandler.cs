@@ -12,6 +12,10 @@ public class ExceptionHandler : MonoBehaviour
 		Application.logMessageReceived += HandleException;
 	}
 
+	void OnDestroy() {
+		Application.logMessageReceived -= HandleException;
+	}
+
 	void HandleException(string condition, string stackTrace, LogType type) {
 		if(type == LogType.Exception || type == LogType.Error) {
 			AManager<AnalyticsManager>.Instance.LogException(condition, stackTrace, type);

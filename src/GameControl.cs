@@ -88,6 +88,8 @@ public class GameControl : AManager<GameControl>
             persistence.RegistrationDate = DateTime.Now.ToString();
         }
 
+        // The login stamps LastOnline with the server time; the auto activities pay from the time before it.
+        DateTime lastOnline = persistence.LastOnline;
         yield return StartCoroutine(Request(server.Login));
 
         bool settingsLoaded = false;
@@ -118,15 +120,28 @@ public class GameControl : AManager<GameControl>
 
         yield return StartCoroutine(Request(server.FindUserProfile));
         string data64 = response["response"]["data64"];
-        UserData = (string.IsNullOrEmpty(data64) ? null : UserData.GetUserDataFromBase64(data64)) ?? NewUserData();
+        bool newPlayer = string.IsNullOrEmpty(data64);
+        UserData = (newPlayer ? null : UserData.GetUserDataFromBase64(data64)) ?? NewUserData();
 
         units.InitUserData(UserData);
         resources.InitWithUserData(UserData);
         quests.InitWithUserData(UserData);
         // Created only now: its Init stamps the quests, which must already be the saved ones.
-        AManager<StoryLineController>.Instance.InitWithUserData(UserData);
+        StoryLineController storyLine = AManager<StoryLineController>.Instance;
+        // The only district, which the camps' save data looks its points up in.
+        storyLine.currentDistrictID = DistrictID.METIS;
+        storyLine.InitWithUserData(UserData);
         AManager<AchievementsController>.Instance.InitUserData(UserData);
+        if (lastOnline != new DateTime())
+        {
+            persistence.LastOnline = lastOnline;
+        }
         activities.InitWithUserData(UserData);
+        if (newPlayer)
+        {
+            // Stored at once, so the next start continues this player.
+            ForceUpdateUserProfile();
+        }
 
         AManager<MagicCreationManager>.Instance.StartUp();
         quests.Subscribe();
@@ -222,6 +237,8 @@ public class GameControl : AManager<GameControl>
 
         UserData.userUID = AManager<PersistenceManager>.Instance.UserId;
         UserData.userRating = resources.Rating;
+        UserData.socID = AManager<PersistenceManager>.Instance.SocialFBUserID;
+        UserData.platformID = AManager<PersistenceManager>.Instance.PlatformGameCenterID;
         UserData.wasInGame = DateTime.Now;
         UserData.activeTeam = units.ActiveUnits;
         UserData.userUnits = units.PlayerUnits;

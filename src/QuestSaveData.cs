@@ -17,7 +17,8 @@ public class QuestSaveData {
 		if(finishedQuests == null) {
 			finishedQuests = qsd.finishedQuests;
 		} else {
-			foreach(AQuest pQuest in qsd.finishedQuests) {
+			// A copy, since qsd.finishedQuests may be this very list.
+			foreach(AQuest pQuest in new List<AQuest>(qsd.finishedQuests)) {
 				if(finishedQuests.Contains(pQuest)) {
 					int qINdex = finishedQuests.IndexOf(pQuest);
 					finishedQuests[qINdex] = pQuest;

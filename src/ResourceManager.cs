@@ -29,6 +29,7 @@ public class ResourceManager : AManager<ResourceManager> {
 	/// </summary>
 	public int startLife = 3;
 	public int startFood = 50;
+	public int startLightSpell = 1; // cast in the tutorial's first battle
 
 	private Dictionary<ResourceType, Resource> resources;
 	private ShopDropFactory shopDropFactory;
@@ -78,6 +79,7 @@ public class ResourceManager : AManager<ResourceManager> {
 		resources = new Dictionary<ResourceType, Resource>();
 		resources[ResourceType.LIFE] = new Resource(ResourceType.LIFE, startLife, startLife);
 		resources[ResourceType.FOOD] = new Resource(ResourceType.FOOD, startFood, startFood);
+		resources[ResourceType.SPELL_LIGHT] = new Resource(ResourceType.SPELL_LIGHT, startLightSpell);
 		base.Init();
 	}
 

@@ -602,7 +602,7 @@ public class TutorialManager : AManager<TutorialManager>
         // Step05_03 runs only when the next scene loads.
         ToNextStep(Step05_03, true, false);
 
-        Destroy(block);
+        UnityEngine.Object.Destroy(block);
     }
 
     private void Step05_03()
@@ -695,7 +695,7 @@ public class TutorialManager : AManager<TutorialManager>
 
         AManager<UnitManager>.Instance.EnemyUnits = enemyUnits;
 
-        Destroy(block);
+        UnityEngine.Object.Destroy(block);
     }
 
     private void Step05_05()
@@ -999,7 +999,7 @@ public class TutorialManager : AManager<TutorialManager>
     {
         GameObject block = CreateBlock();
         yield return null;
-        Destroy(block);
+        UnityEngine.Object.Destroy(block);
     }
 
     /// <summary>
@@ -1212,7 +1212,7 @@ public class TutorialManager : AManager<TutorialManager>
                     continue;
                 }
 
-                Destroy(go);
+                UnityEngine.Object.Destroy(go);
             }
         }
     }

@@ -1,8 +1,10 @@
 // Stand-in for the game's server: not the real server, a plain HttpListener on 127.0.0.1 that answers each
-// request ServerManager sends, in the envelope the client reads, from what earlier requests stored in memory.
+// request ServerManager sends, in the envelope the client reads, from what earlier requests stored in memory
+// (the users and profiles also in a state file, if one is given).
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 public class GameServerHost : IDisposable
@@ -18,6 +20,8 @@ public class GameServerHost : IDisposable
 
     readonly HttpListener listener = new HttpListener();
     readonly string configDir;
+    readonly string stateFile;
+    static readonly JsonSerializerOptions StateJson = new JsonSerializerOptions { IncludeFields = true };
     readonly Dictionary<int, Profile> profiles = new Dictionary<int, Profile>();
     readonly List<JsonObject> fights = new List<JsonObject>();
     readonly List<JsonObject> feedbacks = new List<JsonObject>();
@@ -25,9 +29,18 @@ public class GameServerHost : IDisposable
 
     public string Url { get; }
 
-    public GameServerHost(int port, string configDir)
+    /// <summary>Maintenance that get_tw announces, in seconds from now; end_in 0 is none.</summary>
+    public int TechWorksStartIn, TechWorksEndIn;
+
+    /// <summary>stateFile, if given, keeps the users and profiles between runs.</summary>
+    public GameServerHost(int port, string configDir, string stateFile = null)
     {
         this.configDir = configDir;
+        this.stateFile = stateFile;
+        if (stateFile != null && File.Exists(stateFile))
+            foreach (Profile p in JsonSerializer.Deserialize<List<Profile>>(File.ReadAllText(stateFile), StateJson))
+                profiles[p.uid] = p;
+        nextUid = profiles.Count == 0 ? 1 : profiles.Keys.Max() + 1;
         Url = "http://127.0.0.1:" + port + "/";
         listener.Prefixes.Add(Url);
     }
@@ -74,6 +87,7 @@ public class GameServerHost : IDisposable
         {
             Console.WriteLine("[server] " + api);
             Write(context, 200, Answer(api, args).ToJsonString());
+            if (stateFile != null) File.WriteAllText(stateFile, JsonSerializer.Serialize(profiles.Values, StateJson));
         }
     }
 
@@ -137,7 +151,7 @@ public class GameServerHost : IDisposable
             case "get_version":
                 return Envelope(new JsonObject { ["version"] = Environment.GetEnvironmentVariable("GAME_VERSION") ?? "" });
             case "get_tw":
-                return Envelope(new JsonObject());
+                return Envelope(new JsonObject { ["start_in"] = TechWorksStartIn, ["end_in"] = TechWorksEndIn });
             case "get_files":
                 var md5 = new JsonObject();
                 foreach (string file in Directory.GetFiles(configDir, "*.xml").OrderBy(f => f))

@@ -1,17 +1,365 @@
+using System.Reflection;
+using Assets.Scripts.UI.General;
+using SimpleJSON;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class BootTests
 {
+    static string Local(TestGame game, string config) =>
+        Path.Combine(game.DataPath, Path.GetFileNameWithoutExtension(config) + ".angoria");
+
+    static string[] Configs => Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Config"), "*.xml");
+
     [Fact]
-    public void FirstStartRegistersDownloadsSettingsAndSavesTheProfile()
+    public void FirstStartDownloadsEverySettingsFileAndTheNextStartNone()
     {
         using var game = new TestGame();
         game.Boot();
+        foreach (string config in Configs)
+            Assert.Equal(File.ReadAllText(config), File.ReadAllText(Local(game, config)));
 
+        var written = Configs.ToDictionary(c => c, c => File.GetLastWriteTimeUtc(Local(game, c)));
+        game.Restart();
+        foreach (string config in Configs)
+            Assert.Equal(written[config], File.GetLastWriteTimeUtc(Local(game, config)));
+    }
+
+    [Fact]
+    public void AChangedSettingsFileIsDownloadedAgain()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        string units = Path.Combine(game.DataPath, "UnitTypeData.angoria");
+        string served = File.ReadAllText(units);
+        File.AppendAllText(units, "<!-- edited -->");
+
+        game.Restart();
+        Assert.Equal(served, File.ReadAllText(units));
+    }
+
+    [Fact]
+    public void FirstStartRegistersThisDeviceOnTheServer()
+    {
+        using var game = new TestGame();
+        game.Boot();
         int uid = AManager<PersistenceManager>.Instance.UserId;
         Assert.True(uid > 0);
-        Assert.True(File.Exists(Path.Combine(game.DataPath, "UnitTypeData.angoria")));
-        Assert.NotNull(AManager<UnitManager>.Instance);
+        JSONNode linked = TestUi.Ask(game, answer => AManager<ServerManager>.Instance.MigrationCheck(answer));
+        Assert.Equal(uid, linked["uid"].AsInt);
+    }
+
+    [Fact]
+    public void LoginKeepsTheAuthKeyAndTheServerTime()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        Assert.Matches("^[0-9a-f]{32}$", AManager<ServerManager>.Instance.CurretnAuthKey);
+        Assert.InRange(AManager<PersistenceManager>.Instance.LastOnline, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
+    }
+
+    [Fact]
+    public void TheSavedProfileComesBackAtTheNextStart()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        int uid = AManager<PersistenceManager>.Instance.UserId;
+        UnitManager units = AManager<UnitManager>.Instance;
+        AManager<ResourceManager>.Instance.AddRes(ResourceType.COIN, 321);
+        UnitData unit = units.HireUnits[0];
+        units.HireUnit(unit);
+        TestUi.Save(game, saved => saved.userUnits.Exists(u => u.uid == unit.uid));
+        int coins = AManager<ResourceManager>.Instance.GetRes(ResourceType.COIN).count;
+
+        game.Restart();
+        Assert.Equal(uid, AManager<PersistenceManager>.Instance.UserId);
+        Assert.Equal(coins, AManager<ResourceManager>.Instance.GetRes(ResourceType.COIN).count);
+        Assert.Contains(AManager<UnitManager>.Instance.PlayerUnits, u => u.uid == unit.uid && u.id == unit.id);
+    }
+
+    [Fact]
+    public void AnotherVersionOnTheServerStopsTheStartAtTheUpdateDialog()
+    {
+        using var game = new TestGame();
+        Environment.SetEnvironmentVariable("GAME_VERSION", "99.0");
+        try
+        {
+            Host.Start();
+            TestUi.Dialogs();
+            Assert.True(game.Run(() => TestUi.Shown != null));
+            LocaleManager locale = AManager<LocaleManager>.Instance;
+            Assert.Equal(locale.TechText(Tech_Txt.UPDATE_VERSION_HEADER).ToUpper(), TestUi.Shown.headerText.text);
+
+            var urls = TestUi.OpenedUrls(() => TestUi.Shown.yesButton.onClick.Invoke());
+            Assert.StartsWith("market://details?id=", Assert.Single(urls));
+            game.Run(() => false, 2);
+            Assert.False(AManager<PersistenceManager>.Instance.UserRegistered);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_VERSION", null);
+        }
+    }
+
+    [Fact]
+    public void MaintenanceNowStopsTheStartWithOnlyQuit()
+    {
+        using var game = new TestGame();
+        game.Server.TechWorksEndIn = 3600;
+        Host.Start();
+        TestUi.Dialogs();
+        Assert.True(game.Run(() => TestUi.Shown != null));
+        LocaleManager locale = AManager<LocaleManager>.Instance;
+        Assert.Equal(locale.TechText(Tech_Txt.TECH_WORKS_MESSAGE_CURRENT), TestUi.Shown.GetComponentInChildren<TechWorksView>().messageText.text);
+        Assert.False(TestUi.Shown.closeButton.gameObject.activeSelf);
+        Assert.False(AManager<PersistenceManager>.Instance.UserRegistered);
+
+        TestUi.Shown.yesButton.onClick.Invoke();
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void ComingMaintenanceIsAnnouncedAndTheStartGoesOn()
+    {
+        using var game = new TestGame();
+        game.Server.TechWorksStartIn = 600;
+        game.Server.TechWorksEndIn = 4200;
+        Host.Start();
+        TestUi.Dialogs();
+        Assert.True(game.Run(() => TestUi.Shown != null));
+        string message = TestUi.Shown.GetComponentInChildren<TechWorksView>().messageText.text;
+        Assert.Equal(AManager<LocaleManager>.Instance.TechText(Tech_Txt.TECH_WORKS_MESSAGE_FUTURE), message);
+
+        TestUi.Shown.yesButton.onClick.Invoke();
+        Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED, 60));
+    }
+
+    [Fact]
+    public void AServerErrorShowsTheErrorDialogInsteadOfTheAnswerAndRetryStartsAgain()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        TestUi.Dialogs();
+        bool answered = false;
+        AManager<ServerManager>.Instance.GetUserInfo(999999, (node, error) => answered = true);
+        Assert.True(game.Run(() => TestUi.Shown != null));
+        Assert.False(answered);
+        Assert.Equal("ERROR", TestUi.Shown.headerText.text);
+        string text = TestUi.Shown.contentGroup.GetComponentInChildren<Text>().text;
+        Assert.EndsWith(AManager<LocaleManager>.Instance.TechText(Tech_Txt.SOMETHING_WENT_WRONG), text);
+
+        ResourceManager before = AManager<ResourceManager>.Instance;
+        TestUi.Shown.yesButton.onClick.Invoke();
+        TestUi.Started(game);
+        Assert.NotSame(before, AManager<ResourceManager>.Instance);
+    }
+
+    [Fact]
+    public void StartingOverMakesANewPlayerWithoutOfferingTheOldProfile()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        TestUi.Dialogs();
+        TestUi.Migration();
+        int old = AManager<PersistenceManager>.Instance.UserId;
+
+        new GameObject("StartOver").AddComponent<StartFromTheBeginning>().OnClick();
+        // Past the tutorial, where the boot would ask the server for this device's other profiles.
+        PlayerPrefs.SetInt("TutorialIsDone", 1);
+        TestUi.Started(game);
+        Assert.NotEqual(old, AManager<PersistenceManager>.Instance.UserId);
+        game.Run(() => false, 2);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MigrationWindow>());
+    }
+
+    [Fact]
+    public void TheButtonsTravelToTheStoryLineAndBackKeepingTheManagers()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        ResourceManager resources = AManager<ResourceManager>.Instance;
+
+        new GameObject("ToStoryLine").AddComponent<LoadStoryLineScene>().LoadStoryLine();
+        Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.STORY_LINE));
+        new GameObject("ToVillage").AddComponent<LoadVillageScene>().LoadVillage();
+        Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.VILLAGE));
+        Assert.Same(resources, AManager<ResourceManager>.Instance);
+    }
+
+    [Fact]
+    public void ErrorsAreWrittenToExceptionsTxtOnceAlsoAfterARestart()
+    {
+        using var game = new TestGame();
+        game.Boot();
+        string log = Path.Combine(game.DataPath, "exceptions.txt");
+        Debug.Log("a plain message");
+        Debug.LogException(new InvalidOperationException("first fault"));
+        int once = File.ReadAllText(log).Split("first fault").Length - 1;
+        Assert.True(once > 0);
+
+        GameControl.Instance.RestartGame();
+        TestUi.Started(game);
+        Debug.LogError("second fault");
+        string written = File.ReadAllText(log);
+        Assert.Equal(once, written.Split("second fault").Length - 1);
+        Assert.DoesNotContain("a plain message", written);
+    }
+
+    [Fact]
+    public void TheTestNotificationIsSetAndCancelled()
+    {
+        using var game = new TestGame();
+        GameObject buttons = new GameObject("DebugButtons");
+        buttons.AddComponent<SetNotifiButton>().Set();
+        Assert.InRange(LocalNotifications.Scheduled[1], DateTime.Now.AddSeconds(5), DateTime.Now.AddSeconds(15));
+        buttons.AddComponent<CancelNotifiButton>().Cancel();
+        Assert.False(LocalNotifications.Scheduled.ContainsKey(1));
+    }
+}
+
+/// <summary>
+/// The dialogs' engine content for these tests: prefabs whose components' inspector fields point at child objects
+/// of the field's type (a button with its label, a toggle with its on/off look), and a few waits on the game.
+/// </summary>
+static class TestUi
+{
+    const string General = Constants.Paths.UI_GENERAL_PREF_PATH;
+
+    /// <summary>The dialog currently shown, or null.</summary>
+    public static ModalPanelElements Shown
+    {
+        get
+        {
+            ModalPanel panel = ModalPanel.CurrentModalPanel;
+            ModalPanelElements elements = panel == null ? null : panel.ModalPanelElements;
+            return elements != null && elements.gameObject.activeSelf ? elements : null;
+        }
+    }
+
+    /// <summary>The modal panel, message and error text prefabs, on a dialog stack emptied of earlier tests' panels.</summary>
+    public static void Dialogs()
+    {
+        foreach (FieldInfo field in typeof(ModalPanel).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            if (field.GetValue(null) is Stack<ModalPanel> stack)
+                stack.Clear();
+            else
+                field.SetValue(null, null);
+        Prefab(General + Constants.PrefabNames.UI.MAIN_MODAL_PANEL, typeof(ModalPanelElements));
+        Prefab(General + Constants.PrefabNames.UI.MESSAGE_PANEL, typeof(Text));
+        Prefab(General + Constants.PrefabNames.UI.ERROR_TEXT, typeof(Text));
+        Prefab(General + Constants.PrefabNames.UI.TECH_WORK, typeof(TechWorksView));
+    }
+
+    public static void Migration()
+    {
+        Prefab(General + Constants.PrefabNames.UI.MIGRATION_DIALOG_PANEL, typeof(MigrationWindow));
+    }
+
+    public static GameObject Prefab(string path, params Type[] components)
+    {
+        GameObject root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+        root.AddComponent<RectTransform>();
+        EngineHost.RegisterPrefab(path, root);
+        foreach (Type type in components)
+            Fill(root, type, 3);
+        return root;
+    }
+
+    /// <summary>A child at the slash-separated path with the component T.</summary>
+    public static T Child<T>(GameObject parent, string path) where T : Component
+    {
+        foreach (string name in path.Split('/'))
+        {
+            Transform found = parent.transform.Find(name);
+            if (found == null)
+            {
+                found = new GameObject(name).transform;
+                found.SetParent(parent.transform, false);
+                found.gameObject.AddComponent<RectTransform>();
+            }
+            parent = found.gameObject;
+        }
+        return (T)Fill(parent, typeof(T), 2);
+    }
+
+    static Component Fill(GameObject go, Type type, int depth)
+    {
+        Component component = go.GetComponent(type) ?? go.AddComponent(type);
+        if (component is Button && go.transform.Find("Text") == null)
+        {
+            go.AddComponent<Image>();
+            Child<Text>(go, "Text");
+        }
+        if (component is Toggle)
+            Fill(go, typeof(ToggleActivator), depth);
+        if (depth == 0 || type.Assembly != typeof(GameControl).Assembly)
+            return component;
+        foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            Type fieldType = field.FieldType == typeof(GameObject) ? typeof(Button) : field.FieldType;
+            object value = field.GetValue(component);
+            if (value is Array array && typeof(Component).IsAssignableFrom(fieldType.GetElementType()))
+                for (int i = 0; i < array.Length; i++)
+                    array.SetValue(Fill(Node(go, field.Name + i), fieldType.GetElementType(), depth - 1), i);
+            else if (value == null && typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+            {
+                Component child = Fill(Node(go, field.Name), fieldType, depth - 1);
+                field.SetValue(component, field.FieldType == typeof(GameObject) ? child.gameObject : child);
+            }
+        }
+        return component;
+    }
+
+    static GameObject Node(GameObject parent, string name) => Child<RectTransform>(parent, name).gameObject;
+
+    /// <summary>Sends one request and runs the game until its answer comes.</summary>
+    public static JSONNode Ask(TestGame game, Action<OnResponse> send)
+    {
+        JSONNode answer = null;
+        send((node, error) => answer = node);
+        Assert.True(game.Run(() => answer != null), "the server did not answer");
+        return answer;
+    }
+
+    /// <summary>
+    /// Saves the profile until the server's copy passes the check; a save asked for while an earlier one is still
+    /// under way is dropped, so it is asked for again.
+    /// </summary>
+    public static void Save(TestGame game, Func<UserData, bool> check)
+    {
+        Assert.True(game.Run(() =>
+        {
+            GameControl.Instance.ForceUpdateUserProfile();
+            string data64 = Ask(game, AManager<ServerManager>.Instance.FindUserProfile)["response"]["data64"];
+            return data64 != null && data64.Length > 20 && check(UserData.GetUserDataFromBase64(data64));
+        }), "the profile was not saved");
+    }
+
+    /// <summary>Runs the restarted game until it is back in the village.</summary>
+    public static void Started(TestGame game)
+    {
+        Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED
+            && Application.loadedLevelName == Constants.SceneName.VILLAGE, 120), "the game did not start again");
+    }
+
+    public static List<string> OpenedUrls(Action action)
+    {
+        var urls = new List<string>();
+        Application.LogCallback log = (message, stack, type) =>
+        {
+            if (message.StartsWith("OpenURL: "))
+                urls.Add(message.Substring("OpenURL: ".Length));
+        };
+        Application.logMessageReceived += log;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        return urls;
     }
 }

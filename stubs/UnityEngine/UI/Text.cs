@@ -3,7 +3,10 @@ namespace UnityEngine.UI
 {
     public class Text : Graphic
     {
-        public string text { get; set; } = "";
+        string value = "";
+
+        /// <summary>Null is kept as "", as the engine does.</summary>
+        public string text { get { return value; } set { this.value = value ?? ""; } }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
     }

@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# The start: the game server stand-in and the game together on this machine; the server stops when the game ends.
+# Usage: example/start.sh [seconds of game time, default 120]
+# Settings: PERSISTENT_DATA_PATH (the game's data folder, default ./save; the server keeps its users in server.json
+# there), PORT (the server's port, default 8090).
+set -e
+root=$(dirname "$0")/..
+data=${PERSISTENT_DATA_PATH:-./save}
+port=${PORT:-8090}
+dotnet build -v q -nologo "$root/stubs/GameServer/GameServer.csproj"
+dotnet build -v q -nologo "$root/example/Example.csproj"
+mkdir -p "$data"
+dotnet run --no-build --project "$root/stubs/GameServer" -- "$port" "$root/src/Config" "$data/server.json" &
+server=$!
+trap 'kill $server' EXIT
+until (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; do sleep 0.2; done
+PERSISTENT_DATA_PATH="$data" GAME_SERVER_URL="http://127.0.0.1:$port/" dotnet run --no-build --project "$root/example" -- "$@"

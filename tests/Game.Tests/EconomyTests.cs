@@ -1,0 +1,410 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The engine content the economy, unit and magic tests open. A prefab holds the components the code looks up
+/// there; their inspector fields point at child objects of the field's type, as the editor wires them, and a
+/// GameObject field named as a prefab points at a separate resource-view prefab.
+/// </summary>
+static class EconomyUi
+{
+    public static T Prefab<T>(string path = null) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        EngineHost.RegisterPrefab(path ?? "Tests/" + Guid.NewGuid(), go);
+        return Add<T>(go);
+    }
+
+    public static T Add<T>(GameObject go) where T : Component
+    {
+        return Wire(go.AddComponent<T>());
+    }
+
+    public static GameObject Child(Component parent, string name, params Type[] types)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        foreach (Type type in types)
+            go.AddComponent(type);
+        return go;
+    }
+
+    /// <summary>Sets the component's empty inspector fields.</summary>
+    public static T Wire<T>(T c, int depth = 3) where T : Component
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (f.GetValue(c) != null)
+                continue;
+            if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, f.Name.Contains("refab") ? Prefab<ResourceView>().gameObject : Child(c, f.Name));
+            else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
+            {
+                Component field = Child(c, f.Name).AddComponent(f.FieldType);
+                if (field is Button)
+                    Child(field, "Text", typeof(Text));
+                if (f.FieldType.Assembly == typeof(GameControl).Assembly)
+                    Wire(field, depth - 1);
+                f.SetValue(c, field);
+            }
+        }
+        return c;
+    }
+
+    /// <summary>The prefabs of the bank, the shop and the dialogs of these jobs, registered after the start (Host).</summary>
+    public static void Register()
+    {
+        ModalPanelElements modal = Prefab<ModalPanelElements>("Prefabs/UI/General/GeneralModalPanel");
+        modal.yesButton.transform.SetParent(modal.YesButtonContainer, false);
+        modal.noButton.transform.SetParent(modal.NoButtonContainer, false);
+        modal.cancelButton.transform.SetParent(modal.CancelButtonContainer, false);
+
+        Prefab<BankPanel>("Prefabs/UI/Bank/BankPanel");
+        Prefab<BankEntryView>("Prefabs/UI/Bank/BankEntry");
+        Child(Prefab<RewardsView>("Prefabs/UI/Bank/BuyResFromBankInfo"), "Ok", typeof(Button));
+        Prefab<RewardsView>("Prefabs/UI/Rewards/ShopEntryRewards");
+        Prefab<MissingResourcesView>("Prefabs/UI/Resources/MissingResources").spendingButtonPrefab = Button<SpendingResourcesView>("Tests/Spending");
+        Button<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton");
+        Prefab<MissingLifeContent>("Prefabs/UI/Life/MissingLifeContent");
+        Prefab<BuyLifeModalContent>("Prefabs/UI/Life/BuyLifesModalContent");
+
+        ShopEntryView shopEntry = Prefab<ShopEntryView>();
+        shopEntry.buyButton.gameObject.AddComponent<Button>();
+        shopEntry.openButton.gameObject.AddComponent<Button>();
+        Prefab<ShopEntriesBuilder>("Prefabs/UI/Shop/ShopPanelExt").shopEntryPrefab = shopEntry.gameObject;
+
+        Child(Prefab<SalesWindow>("Prefabs/UI/Sales/SalesModalContent").bannerView.transform, "Text", typeof(Text));
+        Prefab<VideoBoostPanel>("Prefabs/UI/Ads/VideoBoostContent");
+        Child(Prefab<Image>("Prefabs/UI/Ads/VideoResourceContent"), "ResourceImage", typeof(Image));
+        Prefab<Image>("Prefabs/UI/Ads/VideoLifeContent");
+        Button<Image>("Prefabs/UI/Ads/VideoButton");
+    }
+
+    /// <summary>A scene object built like the prefab of T.</summary>
+    public static T Spawn<T>() where T : Component
+    {
+        return UnityEngine.Object.Instantiate(Prefab<T>());
+    }
+
+    /// <summary>A prefab whose root is a button carrying T.</summary>
+    public static GameObject Button<T>(string path) where T : Component
+    {
+        T component = Prefab<T>(path);
+        component.gameObject.AddComponent<Button>();
+        return component.gameObject;
+    }
+
+    public static ModalPanelElements Dialog
+    {
+        get { return ModalPanel.CurrentModalPanel.ModalPanelElements; }
+    }
+
+    /// <summary>Presses the dialog's live yes button, as the player does.</summary>
+    public static void Yes()
+    {
+        Button yes = Dialog.YesButtonContainer.Cast<Transform>().Select(t => t.GetComponent<Button>()).Last(b => b && b.gameObject.activeSelf);
+        yes.onClick.Invoke();
+        EngineHost.Step();
+    }
+
+    /// <summary>Saves the profile through the game and waits until the server stand-in has answered.</summary>
+    public static void Save(TestGame game)
+    {
+        AManager<GameControl>.Instance.ForceUpdateUserProfile();
+        bool saved = false;
+        int frame = 0;
+        Assert.True(game.Run(() =>
+        {
+            if (frame++ % 15 == 0)
+                AManager<ServerManager>.Instance.UpdateProfile(AManager<GameControl>.Instance.UserData, (answer, error) => saved = error == null);
+            return saved;
+        }, 30), "the profile was not saved");
+    }
+
+    /// <summary>Gives or takes through the wallet so that exactly count is held.</summary>
+    public static void Hold(ResourceType type, int count)
+    {
+        ResourceManager wallet = AManager<ResourceManager>.Instance;
+        int held = wallet.GetRes(type).count;
+        if (held < count)
+            wallet.AddRes(type, count - held);
+        else
+            wallet.PayRes(new Resource(type, held - count));
+    }
+
+    public static T Content<T>() where T : Component
+    {
+        return Dialog.contentGroup.GetComponentInChildren<T>();
+    }
+}
+
+public class EconomyTests
+{
+    static ResourceManager Wallet
+    {
+        get { return AManager<ResourceManager>.Instance; }
+    }
+
+    static TestGame Start()
+    {
+        TestGame game = new TestGame();
+        game.Boot();
+        EconomyUi.Register();
+        return game;
+    }
+
+    static BankEntryView[] OpenBank(ResourceType type)
+    {
+        AManager<UIManager>.Instance.OpenBankWindow(type);
+        EngineHost.Step();
+        return AManager<UIManager>.Instance.BankPanel.contentScroll.GetComponentsInChildren<BankEntryView>();
+    }
+
+    static int Count(ResourceType type)
+    {
+        return Wallet.GetRes(type).count;
+    }
+
+    static List<Resource> Price(ResourceType type, int count)
+    {
+        return new List<Resource> { new Resource(type, count) };
+    }
+
+    [Fact]
+    public void FoodIsBoughtInTheBankWithDiamonds()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.DIAMOND, 25);
+        int food = Wallet.GetRes(ResourceType.FOOD).count;
+
+        OpenBank(ResourceType.FOOD).Single().OnClick();
+
+        Assert.Equal(15, Wallet.Diamods);
+        Assert.Equal(food + 50, Wallet.GetRes(ResourceType.FOOD).count);
+        Assert.NotNull(EconomyUi.Content<RewardsView>());
+    }
+
+    [Fact]
+    public void PayingMoreThanHeldIsRefusedAndTakesNothing()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.DIAMOND, 5);
+        int food = Count(ResourceType.FOOD);
+
+        OpenBank(ResourceType.FOOD).Single().OnClick();
+        Assert.False(Wallet.PayRes(new List<Resource> { new Resource(ResourceType.DIAMOND, 3), new Resource(ResourceType.DIAMOND, 3) }));
+
+        Assert.Equal(5, Wallet.Diamods);
+        Assert.Equal(food, Count(ResourceType.FOOD));
+        Assert.Equal("5", EconomyUi.Content<MissingResourcesView>().container.GetComponentInChildren<ResourceView>().count.text);
+    }
+
+    [Fact]
+    public void RealMoneyPackIsNotCreditedWhileTheStoreAnswersUnpaid()
+    {
+        using TestGame game = Start();
+        int diamonds = Wallet.Diamods;
+        Assert.False(Store.PaymentsSucceed);
+
+        OpenBank(ResourceType.DIAMOND)[0].OnClick();
+        game.Run(() => false, 2);
+
+        Assert.Equal(diamonds, Wallet.Diamods);
+        Assert.True(string.IsNullOrEmpty(AManager<PersistenceManager>.Instance.PurchasedId));
+    }
+
+    static ShopEntryView OpenShop(string entryId)
+    {
+        AManager<UIManager>.Instance.OpenShopPanel();
+        EngineHost.Step();
+        return UnityEngine.Object.FindObjectOfType<ShopEntriesBuilder>().Views.Single(view => view.Data.id == entryId);
+    }
+
+    /// <summary>The button's inspector call (Buy), then its code-wired listeners.</summary>
+    static void Press(ResourcePriceButton button)
+    {
+        button.Buy();
+        button.GetComponent<Button>().onClick.Invoke();
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void ShopChestIsPaidAndUnpacked()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.DIAMOND, 20);
+        List<Resource> added = new List<Resource>();
+        Wallet.onResAdded += res => added.Add(res);
+
+        Press(OpenShop("COOL").buyButton);
+
+        Assert.NotEmpty(added);
+        Assert.Equal(5 + added.Where(res => res.type == ResourceType.DIAMOND).Sum(res => res.count), Wallet.Diamods);
+        Assert.Equal(added.Count, EconomyUi.Content<RewardsView>().rewardsPanel.childCount);
+    }
+
+    [Fact]
+    public void FreeDailyChestOpensOnceUntilMidnight()
+    {
+        using TestGame game = Start();
+        ShopEntryView chest = OpenShop("BLACK");
+        int unpacked = 0;
+        Wallet.onSpheresUpacked += count => unpacked += count;
+
+        Press(chest.openButton);
+
+        ActivityData cooldown = AManager<ActivityManager>.Instance.GetActivityData("BLACK");
+        Assert.Equal(1, unpacked);
+        Assert.InRange((DateTime.Today.AddDays(1) - cooldown.EndTime).TotalSeconds, -1, 1);
+        Assert.False(chest.openButton.gameObject.activeSelf);
+        Assert.True(chest.processPanel.gameObject.activeSelf);
+
+        cooldown.CompleteNow();
+        Assert.True(game.Run(() => chest.openButton.gameObject.activeSelf, 120));
+        Assert.False(AManager<ActivityManager>.Instance.IsEntryInCooldown("BLACK"));
+    }
+
+    [Fact]
+    public void ShortfallIsBoughtWithDiamonds()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.COIN, 70);
+        EconomyUi.Hold(ResourceType.DIAMOND, 50);
+        bool paid = false;
+
+        AManager<UIManager>.Instance.ShowMissingResources(Price(ResourceType.COIN, 100), () => paid = true);
+        EconomyUi.Yes();
+
+        Assert.True(paid);
+        Assert.Equal(0, Count(ResourceType.COIN));
+        Assert.Equal(20, Wallet.Diamods);
+    }
+
+    [Fact]
+    public void LivesAreRefilledWithDiamonds()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.LIFE, 1);
+        EconomyUi.Hold(ResourceType.DIAMOND, 25);
+        AManager<PersistenceManager>.Instance.FightsToday = 4;
+        bool refilled = false;
+
+        AManager<UIManager>.Instance.ShowMissingLife(() => refilled = true);
+        EconomyUi.Yes();
+        Assert.Equal("2", EconomyUi.Content<BuyLifeModalContent>().lifeCountText.text);
+        EconomyUi.Yes();
+
+        Assert.True(refilled);
+        Assert.Equal(Wallet.MaxLife, Wallet.Life);
+        Assert.Equal(5, Wallet.Diamods);
+        Assert.Equal(0, AManager<PersistenceManager>.Instance.FightsToday);
+    }
+
+    static SalesView Sale(SalesType type)
+    {
+        SalesController sales = EconomyUi.Spawn<SalesController>();
+        sales.viewPrefab = EconomyUi.Prefab<SalesView>().gameObject;
+        EngineHost.Step();
+        return sales.container.GetComponentsInChildren<SalesView>().Single(view => view.Data.type == type);
+    }
+
+    [Fact]
+    public void SaleBundleShowsItsPriceBeforeTheDiscount()
+    {
+        using TestGame game = Start();
+
+        Sale(SalesType.BUNDLE).button.onClick.Invoke();
+
+        SalesWindow window = EconomyUi.Content<SalesWindow>();
+        Assert.Equal("$4.27", window.normalPrice.text);
+        Assert.Equal("$2.99", window.fakePrice.text);
+        Assert.Contains("30", window.bannerView.GetComponentInChildren<Text>().text);
+    }
+
+    [Fact]
+    public void BankBonusSaleRaisesTheGoodsOfItsType()
+    {
+        using TestGame game = Start();
+
+        Sale(SalesType.MODIFICATOR).button.onClick.Invoke();
+        EngineHost.Step();
+
+        BankPanel bank = AManager<UIManager>.Instance.BankPanel;
+        Assert.Equal("+25%!", bank.salesText.text);
+        Assert.Equal("625", bank.contentScroll.GetComponentInChildren<BankEntryView>().discountAmount.count.text);
+    }
+
+    [Fact]
+    public void VideoFinishesAShortTimer()
+    {
+        using TestGame game = Start();
+        ActivityData magic = AManager<ActivityManager>.Instance.StartCreateMagic("MAGIC_SPELL_LIGHT");
+
+        Assert.True(AManager<UIManager>.Instance.TryShowVideoBoost(magic));
+        EconomyUi.Yes();
+
+        Assert.True(game.Run(() => Count(ResourceType.SPELL_LIGHT) == 1, 120));
+    }
+
+    [Fact]
+    public void VideoPaysTheOneMissingResource()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.COIN, 49);
+        bool paid = false;
+
+        Assert.True(AManager<UIManager>.Instance.TryShowVideoResource(Price(ResourceType.COIN, 50), () => paid = true));
+        EconomyUi.Yes();
+
+        Assert.True(paid);
+        Assert.Equal(0, Count(ResourceType.COIN));
+    }
+
+    [Fact]
+    public void VideoGivesALife()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.LIFE, 1);
+
+        Assert.True(AManager<UIManager>.Instance.TryShowVideoLife());
+        EconomyUi.Yes();
+
+        Assert.Equal(2, Wallet.Life);
+    }
+
+    [Fact]
+    public void MaximumsKeepTheirMeaningAcrossARestart()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.MEDAL, 20);
+        Wallet.PayRes(new Resource(ResourceType.MEDAL, 15));
+        UIInfoPanel hud = UnityEngine.Object.FindObjectOfType<UIInfoPanel>();
+        Assert.True(Wallet.FoodIsMax);
+        Assert.True(hud.maxTimePanel.gameObject.activeSelf);
+
+        Wallet.PayRes(new Resource(ResourceType.FOOD, 1));
+        Assert.False(Wallet.FoodIsMax);
+        Assert.True(hud.timePanel.gameObject.activeSelf);
+        EconomyUi.Save(game);
+        game.Restart();
+
+        Assert.Equal(new[] { 5, 20 }, new[] { Wallet.Rating, Wallet.MaxMedals });
+        Assert.Equal(new[] { 49, 50 }, new[] { Count(ResourceType.FOOD), Wallet.GetRes(ResourceType.FOOD).maxCount });
+    }
+
+    [Fact]
+    public void LivesGeneratedOfflineStopAtTheMaximum()
+    {
+        using TestGame game = Start();
+        EconomyUi.Hold(ResourceType.LIFE, 1);
+        AManager<PersistenceManager>.Instance.LastOnline = DateTime.Now.AddDays(-3);
+        EconomyUi.Save(game);
+
+        game.Restart();
+
+        Assert.Equal(3, Wallet.MaxLife);
+        Assert.Equal(3, Wallet.Life);
+    }
+}

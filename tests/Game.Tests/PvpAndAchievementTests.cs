@@ -1,0 +1,322 @@
+using Assets.Scripts.UI.General;
+using Assets.Scripts.UI.Pvp;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class PvpAndAchievementTests
+{
+    /// <summary>The rating, defence-report and team panels.</summary>
+    static void Register()
+    {
+        UIBuilder rating = World.Prefab<RatingEntriesBuilder>("Prefabs/UI/Rating/RatingPanel");
+        rating.viewPrefab = World.Prefab<RatingView>(null, typeof(Image)).gameObject;
+        UIBuilder reports = World.Prefab<AttackReportBuilder>("Prefabs/UI/Attack Reports/AttackReportsPanel");
+        AttackReportView report = World.Prefab<AttackReportView>(null, typeof(Image));
+        report.attackReportSprites = new Sprite[2];
+        reports.viewPrefab = report.gameObject;
+        World.Prefab<UserShortInfoView>("Prefabs/UI/User/PlayerShortView");
+        PlayerTeamView team = World.Prefab<PlayerTeamView>("Prefabs/UI/User/TeamInfoContentPanel");
+        team.upUnitPrefab = team.downUnitPrefab = World.Prefab<UnitShortView>().gameObject;
+    }
+
+    /// <summary>The league, achievement and advisor panels and the social buttons on them.</summary>
+    static void RegisterRewards()
+    {
+        World.Label(World.Prefab<Button>("Prefabs/UI/Facebook/FBLoginWithRewardButton"));
+        World.Label(World.Prefab<Button>("Prefabs/UI/Facebook/FacebookButton"));
+        World.Prefab<LeagueView>("Prefabs/UI/Rating/ToNextLeague").rewardsView.viewPrefab = World.Prefab<ResourceView>().gameObject;
+
+        AchievementsEntryBuilder achievements = World.Prefab<AchievementsEntryBuilder>("Prefabs/UI/Achievements/AchievementsPanel");
+        achievements.scrollRect.verticalScrollbar = Host.Child(achievements.gameObject, "Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
+        AchievementEntryView entry = World.Prefab<AchievementEntryView>("Prefabs/UI/Achievements/AchievementsEntry");
+        entry.acceptButton.AddComponent<Button>();
+        entry.achIconsList = new Sprite[0];
+        entry.stars = Enumerable.Range(0, 5).Select(i => Host.Child(entry.gameObject, "Star", typeof(Image)).GetComponent<Image>()).ToArray();
+        BorderlessPanel congrats = World.Prefab<BorderlessPanel>("Prefabs/UI/Achievements/AchievementCongratsContentPanel");
+        GameObject glow = Host.Child(congrats.gameObject, "Glow");
+        Host.Child(glow, "AchievmentIcon", typeof(Image));
+        Host.Child(glow, "AchievementName", typeof(Text));
+
+        AdvisorPanelBuilder advisor = World.Prefab<AdvisorPanelBuilder>("Prefabs/UI/Advisor/AdvisorPanelExt");
+        advisor.advicePrefab = World.Prefab<AdviceView>().gameObject;
+    }
+
+    /// <summary>Opens the arena from the village and waits until the search has found an opponent.</summary>
+    static PvpPanel OpenArena(TestGame game)
+    {
+        new GameObject("ArenaButton").AddComponent<OpenPvpPanel>().Open();
+        PvpPanel pvp = Object.FindObjectOfType<PvpPanel>();
+        Assert.True(game.Run(() => pvp.attackButton.interactable), "no opponent found");
+        return pvp;
+    }
+
+    [Fact]
+    public void TheArenaFindsAnotherPlayerAndAnAttackCostsALife()
+    {
+        using TestGame game = World.Start(false);
+        World.Opponent(game, 12, "Rival");
+
+        PvpPanel pvp = OpenArena(game);
+        Assert.Equal("Rival", pvp.enemyInfoView.userName.text);
+        Assert.Equal(2, AManager<UnitManager>.Instance.EnemyUnits.Count);
+        Assert.Equal(2, pvp.enemyUnitsPanel.GetComponentsInChildren<PvpUnitView>().Length);
+        Assert.NotEmpty(pvp.possibleRewardsContainer.GetComponentsInChildren<ResourceDropView>());
+
+        int lives = World.Wallet.Life;
+        pvp.Attack();
+        Assert.Equal(lives - 1, World.Wallet.Life);
+        Assert.Equal(BattleType.PvP, AManager<PersistenceManager>.Instance.CurrentBattleType);
+        Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.BATTLE), "no battle");
+    }
+
+    [Fact]
+    public void AWonArenaFightGivesBackTheLifeAndMedalsAndTheServerKeepsTheNewRating()
+    {
+        using TestGame game = World.Start(false);
+        int rival = World.Opponent(game, 12, "Rival");
+        int lives = World.Wallet.Life;
+        OpenArena(game).Attack();
+
+        World.EndBattle(game, true);
+        Assert.True(game.Run(() => Object.FindObjectOfType<BattleRewardView>() != null), "no reward shown");
+        Assert.Equal(lives, World.Wallet.Life);
+        Assert.InRange(World.Wallet.Rating, 1, 3);
+        Assert.True(game.Run(() => World.Api(game, "get_u", "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}")["rating"].AsInt == World.Wallet.Rating),
+            "the server has not the new rating");
+
+        // the rival's defence report
+        FightActivityEntry report = FightActivityEntry.CreateList(World.Api(game, "get_def", "{\"id_us_def\":" + rival + ", \"def_count\":30}").ToString()).Single();
+        Assert.Equal(World.Wallet.Rating, report.rating);
+        Assert.Equal(AManager<PersistenceManager>.Instance.UserId, report.id_us_at);
+    }
+
+    [Fact]
+    public void DefenceReportsListTheFightsAnotherPlayerStartedAgainstUs()
+    {
+        using TestGame game = World.Start(false);
+        Register();
+        int me = AManager<PersistenceManager>.Instance.UserId;
+        int rival = World.Opponent(game, 0, "Rival");
+        Assert.Equal(me, World.Api(game, "get_op", "{\"uid\":" + rival + ", \"rating\":0}")["uid"].AsInt);
+        World.Api(game, "rat_edit", "{\"uid\":" + rival + ", \"rating\":2}");
+
+        new GameObject("Reports").AddComponent<OpenAttackReportPanel>().Open();
+        AttackReportBuilder builder = Object.FindObjectOfType<AttackReportBuilder>();
+        Assert.True(game.Run(() => builder.container.GetComponentsInChildren<AttackReportView>().Length == 1), "no report");
+        AttackReportView view = builder.container.GetComponentInChildren<AttackReportView>();
+        Assert.Equal("Rival", view.enemyName.text);
+        Assert.Equal("+", view.resultRatingText.text);
+        Assert.Equal("2", view.resultDeltaRating.count.text);
+        Assert.False(builder.noAttacksPanel.activeSelf);
+    }
+
+    [Fact]
+    public void TheWorldRatingListsThePlayersByTheirMedals()
+    {
+        using TestGame game = World.Start(false);
+        Register();
+        World.Opponent(game, 40, "Second");
+        World.Opponent(game, 90, "First");
+
+        new GameObject("Rating").AddComponent<OpenRatingPanel>().Open();
+        RatingEntriesBuilder builder = Object.FindObjectOfType<RatingEntriesBuilder>();
+        Assert.True(game.Run(() => builder.container.GetComponentsInChildren<RatingView>().Length == 3), "no rating");
+        RatingView[] views = builder.container.GetComponentsInChildren<RatingView>();
+        Assert.Equal(new[] { "First", "Second", "Village" }, views.Select(v => v.nameText.text));
+        Assert.Equal(new[] { "1.", "2.", "3." }, views.Select(v => v.positionText.text));
+        Assert.Equal("90", views[0].ratingText.text);
+        Assert.False(builder.noRatingPanel.activeSelf);
+
+        views[0].ShowTeam();
+        Assert.True(game.Run(() => Object.FindObjectOfType<PlayerTeamView>() != null), "no team shown");
+        Assert.Equal(2, Object.FindObjectOfType<PlayerTeamView>().upContainer.GetComponentsInChildren<UnitShortView>().Length);
+        Assert.Equal("First", ModalPanel.CurrentModalPanel.CustomHeader.GetComponent<UserShortInfoView>().userName.text);
+    }
+
+    /// <summary>The promotion on show: a framed dialog (the day's league reward is borderless).</summary>
+    static LeagueView Promotion()
+    {
+        ModalPanel modal = ModalPanel.CurrentModalPanel;
+        return modal == null ? null : modal.ModalPanelElements.contentGroup.GetComponentInChildren<LeagueView>();
+    }
+
+    [Fact]
+    public void ReachingTheNextLeaguesMedalsInTheVillagePromotesAndPaysItsJoinRewards()
+    {
+        using TestGame game = World.Start(false);
+        RegisterRewards();
+        LeagueManager leagues = AManager<LeagueManager>.Instance;
+        List<LeagueEntryData> promotions = new List<LeagueEntryData>();
+        leagues.OnNewLeagueDelegate += promotions.Add;
+        LeagueEntryData second = leagues.Leagues[1];
+        int coins = World.Wallet.GetRes(ResourceType.COIN).count, diamonds = World.Wallet.Diamods;
+
+        World.Wallet.AddRes(ResourceType.MEDAL, second.needMedals - 1);
+        Assert.Empty(promotions);
+        World.Wallet.AddRes(ResourceType.MEDAL, 1);
+
+        Assert.Equal(new[] { second }, promotions);
+        Assert.Same(second, leagues.CurrentLeague);
+        LeagueView view = Promotion();
+        Assert.Equal(AManager<LocaleManager>.Instance.Text(second.name), view.nameText.text);
+        Assert.Equal(coins + second.joinRewards.Single(r => r.type == ResourceType.COIN).count, World.Wallet.GetRes(ResourceType.COIN).count);
+        Assert.Equal(diamonds + second.joinRewards.Single(r => r.type == ResourceType.DIAMOND).count, World.Wallet.Diamods);
+    }
+
+    [Fact]
+    public void TheLeagueFollowsTheBestMedalCountAndAPromotionAwayFromTheVillageWaitsForIt()
+    {
+        using TestGame game = World.Start();
+        RegisterRewards();
+        LeagueManager leagues = AManager<LeagueManager>.Instance;
+        Assert.Equal(new[] { 1, 1, 2, 2, 3 }, new[] { 0, 29, 30, 79, 80 }.Select(m => leagues.FindLeague(m).id));
+        LeagueEntryData third = leagues.Leagues[2];
+
+        World.Wallet.AddRes(ResourceType.MEDAL, third.needMedals);
+        Assert.Same(third, leagues.CurrentLeague);
+        Assert.Null(Promotion());
+        int diamonds = World.Wallet.Diamods;
+
+        World.Load(game, () => GameControl.Instance.LoadVillageScene(), Constants.SceneName.VILLAGE);
+        LeagueView view = Promotion();
+        Assert.Equal(AManager<LocaleManager>.Instance.Text(third.name), view.nameText.text);
+        Assert.Equal(diamonds + third.joinRewards.Single(r => r.type == ResourceType.DIAMOND).count, World.Wallet.Diamods);
+
+        World.Wallet.PayRes(new Resource(ResourceType.MEDAL, third.needMedals));
+        Assert.Equal(0, World.Wallet.Rating);
+        Assert.Same(third, leagues.CurrentLeague);
+    }
+
+    [Fact]
+    public void TheFirstStartOfTheDayPaysTheLeaguesDailyRewardAndASecondStartDoesNot()
+    {
+        using TestGame game = new TestGame();
+        World.RegisterDaily();
+        game.Boot();
+        LeagueEntryData rookie = AManager<LeagueManager>.Instance.Leagues[0];
+        int reward = rookie.everydayRewards.Single(r => r.type == ResourceType.COIN).count;
+        LeagueView view = Object.FindObjectOfType<LeagueView>();
+        Assert.Equal(AManager<LocaleManager>.Instance.Text(rookie.name), view.nameText.text);
+        Assert.Equal(reward, World.Wallet.GetRes(ResourceType.COIN).count);
+        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+        Assert.True(game.Run(() => World.Api(game, "get_pr", me)["data64"].Value.Length > 0), "the reward was not saved");
+
+        GameControl.Instance.RestartGame();
+        Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED && Application.loadedLevelName == Constants.SceneName.VILLAGE), "no second start");
+        EngineHost.Step();
+        Assert.Equal(reward, World.Wallet.GetRes(ResourceType.COIN).count);
+    }
+
+    [Fact]
+    public void HiringUnitsRaisesTheRecruiterAchievementAndItsLevelIsKept()
+    {
+        using TestGame game = World.Start(false);
+        AchievementsController achievements = AManager<AchievementsController>.Instance;
+        Assert.Equal(1, achievements.GetAchievementState("recruiter").level);
+
+        UnitManager units = AManager<UnitManager>.Instance;
+        units.HireUnit(units.HireUnits.First());
+        Assert.Equal(2, achievements.GetAchievementState("recruiter").level);
+        Assert.Equal(0, achievements.GetAchievementState("recruiter").acceptedLevel);
+        Assert.Equal(1, achievements.numAchievementsGot);
+
+        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+        Assert.True(game.Run(() => UserData.GetUserDataFromBase64(World.Api(game, "get_pr", me)["data64"]).userUnits.Count == 2), "not saved");
+        game.Restart();
+        Assert.Equal(2, AManager<AchievementsController>.Instance.GetAchievementState("recruiter").level);
+    }
+
+    [Fact]
+    public void ClaimingAnAchievementPaysItsLevelsRewardAndShowsTheCongratulation()
+    {
+        using TestGame game = World.Start(false);
+        RegisterRewards();
+        AchievementData recruiter = AManager<AchievementsController>.Instance.achievementsData.Single(a => a.id == "recruiter");
+        int diamonds = World.Wallet.Diamods;
+
+        new GameObject("Achievements").AddComponent<OpenAchievementsPanel>().Open();
+        AchievementsEntryBuilder builder = Object.FindObjectOfType<AchievementsEntryBuilder>();
+        Assert.True(game.Run(() => builder.Views.Count == AManager<AchievementsController>.Instance.achievementsData.Count), "no entries");
+        AchievementEntryView entry = builder.Views.Single(v => v.Data == recruiter);
+        Assert.Same(recruiter, AchievementsEntryBuilder.firstActiveItemData);
+        Assert.True(entry.acceptButton.activeSelf);
+
+        entry.acceptButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(diamonds + recruiter.levels[0].reward[0].count, World.Wallet.Diamods);
+        Assert.Equal(1, AManager<AchievementsController>.Instance.GetAchievementState("recruiter").acceptedLevel);
+        Assert.False(entry.acceptButton.activeSelf);
+        Assert.Equal("1/" + recruiter.levels[1].task, entry.progressText.text);
+        Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_ACHS_CONGRATS_HEADER), ModalPanel.CurrentModalPanel.ModalPanelElements.GetComponentInChildren<BorderlessPanel>().header.text);
+    }
+
+    [Fact]
+    public void AnAchievementRisesSeveralLevelsAtOnceUpToTheLastAndIsClaimedOneLevelAtATime()
+    {
+        using TestGame game = World.Start(false);
+        AchievementsController achievements = AManager<AchievementsController>.Instance;
+        AchievementData light = achievements.achievementsData.Single(a => a.statId == Constants.AchievementsStatId.USING_SPELL_LIGHT_COUNTER);
+        World.Wallet.AddRes(ResourceType.SPELL_LIGHT, 100000);
+
+        World.Wallet.PayRes(new Resource(ResourceType.SPELL_LIGHT, light.levels[2].task - 1));
+        Assert.Equal(2, achievements.GetAchievementState(light.id).level);
+        World.Wallet.PayRes(new Resource(ResourceType.SPELL_LIGHT, 90000));
+        Assert.Equal(Constants.Achievements.MAX_LEVEL, achievements.GetAchievementState(light.id).level);
+
+        int diamonds = World.Wallet.Diamods;
+        achievements.AcceptAchievement(light.id);
+        achievements.AcceptAchievement(light.id);
+        Assert.Equal(2, achievements.GetAchievementState(light.id).acceptedLevel);
+        Assert.Equal(diamonds + light.levels[0].reward[0].count + light.levels[1].reward[0].count, World.Wallet.Diamods);
+        Assert.Same(light.levels[2].reward, achievements.GetAchievementReward(light));
+    }
+
+    static AdviceType Current
+    {
+        get { return AManager<AdvisorManager>.Instance.CurrentAdvice.dataType.type; }
+    }
+
+    [Fact]
+    public void TheVillagesAdviceFollowsWhatThePlayerCanDo()
+    {
+        using TestGame game = World.Start(false);
+        AdvisorVillageController village = Host.Build("Advisor", null, typeof(AdvisorVillageController)).GetComponent<AdvisorVillageController>();
+        EngineHost.Step();
+        Assert.Equal(AdviceType.SHOPING, Current);
+        Assert.Equal(AManager<AdvisorManager>.Instance.CurrentAdvice.dataType.head, village.adviceText.text);
+
+        World.Wallet.AddRes(ResourceType.CONTRACT_ARCHER, 1);
+        Assert.Equal(AdviceType.HIRING, Current);
+        Assert.Equal(AManager<AdvisorManager>.Instance.CurrentAdvice.dataType.head, village.adviceText.text);
+
+        World.Wallet.PayRes(new Resource(ResourceType.CONTRACT_ARCHER, 1));
+        Assert.Equal(AdviceType.SHOPING, Current);
+    }
+
+    [Fact]
+    public void FollowingTheFightingAdviceLeadsToTheArenaWithItsHint()
+    {
+        using TestGame game = World.Start(false);
+        RegisterRewards();
+        GameObject arena = new GameObject("Arena");
+        Object.DontDestroyOnLoad(arena);
+        GameObject finger = Host.Child(Host.Child(arena, "FingerWrapper"), "FingerPointer", typeof(Animator));
+        finger.SetActive(false);
+
+        new GameObject("Advisor").AddComponent<OpenAdvisorPanel>().Open();
+        EngineHost.Step();
+        AdvisorPanelBuilder panel = Object.FindObjectOfType<AdvisorPanelBuilder>();
+        AdviceView[] advices = panel.advicePanel.GetComponentsInChildren<AdviceView>();
+        Assert.Equal(AManager<AdvisorManager>.Instance.SortedAdvices, advices.Select(a => a.Data));
+        Assert.Equal(AdviceType.SHOPING, advices[0].Data.dataType.type);
+        Assert.True(advices[0].importantPanel.activeSelf);
+
+        advices.Single(a => a.Data.dataType.type == AdviceType.FIGHTING).actionContent.actionButton.onClick.Invoke();
+        Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.STORY_LINE), "no story line");
+        Assert.False(panel);
+        Assert.True(finger.activeSelf);
+        Assert.False(AManager<StoryLineController>.Instance.showPvPHint);
+    }
+}

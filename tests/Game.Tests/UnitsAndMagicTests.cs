@@ -1,0 +1,306 @@
+using Assets.Scripts.UI.General;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class UnitsAndMagicTests
+{
+    static UnitManager Units
+    {
+        get { return AManager<UnitManager>.Instance; }
+    }
+
+    static ActivityManager Activities
+    {
+        get { return AManager<ActivityManager>.Instance; }
+    }
+
+    static ResourceManager Wallet
+    {
+        get { return AManager<ResourceManager>.Instance; }
+    }
+
+    static TestGame Start()
+    {
+        TestGame game = new TestGame();
+        game.Boot();
+        Register();
+        return game;
+    }
+
+    /// <summary>The tavern, the barracks, the magic workshop and their dialogs, on top of the economy prefabs.</summary>
+    static void Register()
+    {
+        EconomyUi.Register();
+        UnitView hireEntry = EconomyUi.Prefab<UnitView>();
+        hireEntry.gameObject.AddComponent<Button>();
+        HireUnitView hireView = hireEntry.gameObject.AddComponent<HireUnitView>();
+        hireView.unitView = hireEntry;
+        EconomyUi.Wire(hireView);
+        PublicHouseController tavern = EconomyUi.Prefab<PublicHouseController>("Prefabs/UI/PublicHouse/PublicHousePanel");
+        tavern.unitViewList.viewPrefab = hireEntry.gameObject;
+        tavern.unitHireTrainingView.nextLevelFullText = null;
+
+        UnitView barracksEntry = EconomyUi.Prefab<UnitView>();
+        barracksEntry.gameObject.AddComponent<Button>();
+        TrainingController barracks = EconomyUi.Prefab<TrainingController>("Prefabs/UI/Units/TrainingPanel");
+        barracks.unitViewList.viewPrefab = barracksEntry.gameObject;
+        barracks.unitHireTrainingView.hireButton = null;
+        EconomyUi.Child(barracks.unitHireTrainingView, "ArrowContainer");
+
+        EconomyUi.Add<BorderlessPanel>(EconomyUi.Prefab<UnitShortView>("Prefabs/UI/Units/TrainingDoneContent").gameObject);
+        EconomyUi.Child(EconomyUi.Button<Image>("Prefabs/UI/Facebook/FBLoginWithRewardButton").transform, "DiamondCount", typeof(Text));
+        EconomyUi.Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
+        EconomyUi.Prefab<InstantInfoView>("Prefabs/UI/Units/AccelerateCurrentUnitModalContent");
+
+        MagicProdEntryView recipe = EconomyUi.Prefab<MagicProdEntryView>();
+        recipe.gameObject.AddComponent<Image>();
+        EconomyUi.Child(recipe.createContainer.transform, "Create", typeof(Button));
+        EconomyUi.Child(EconomyUi.Child(recipe.creatingContainer.transform, "SpeedUp", typeof(Button)).transform, "Price", typeof(Text));
+        recipe.needResources = Enumerable.Range(0, 3).Select(i => EconomyUi.Child(EconomyUi.Child(recipe, "Need" + i).transform, "Count", typeof(Text)).transform.parent).ToList();
+        CreateMagicPanel workshop = EconomyUi.Prefab<CreateMagicPanel>("Prefabs/UI/Magic/CreateMagicPanel");
+        workshop.entryPrefab = recipe.gameObject;
+        workshop.subpanels = Enumerable.Range(0, 3).Select(i => EconomyUi.Child(workshop, "Tab" + i)).ToList();
+        workshop.tabButtons = new List<Button>();
+        EconomyUi.Add<ResourceIndication>(EconomyUi.Child(EconomyUi.Prefab<RectTransform>("Prefabs/UI/Resources/ResourceIndicationVFXScreenSpace"), "Indication"));
+    }
+
+    /// <summary>The clock moves on by seconds for this activity.</summary>
+    static void Elapse(ActivityData activity, double seconds)
+    {
+        activity.StartTime = activity.StartTime.AddSeconds(-seconds);
+        activity.EndTime = activity.EndTime.AddSeconds(-seconds);
+    }
+
+    static UnitData Hire(string id)
+    {
+        UnitData unit = UnitData.CreateNewUnitData(Units.GetUnitTypeDataById(id));
+        Units.HireUnit(unit);
+        return unit;
+    }
+
+    static void Hold(List<Resource> price)
+    {
+        foreach (Resource res in price)
+            EconomyUi.Hold(res.type, res.count);
+    }
+
+    [Fact]
+    public void UnitIsHiredInTheTavern()
+    {
+        using TestGame game = Start();
+        UnitData archer = Units.HireUnits.First();
+        Hold(archer.CurrentUnitLevelData.cost);
+
+        AManager<UIManager>.Instance.OpenPublicHouse();
+        EngineHost.Step();
+        UnityEngine.Object.FindObjectOfType<PublicHouseController>().unitHireTrainingView.hireButton.onClick.Invoke();
+
+        Assert.Contains(Units.PlayerUnits, unit => unit.id == archer.id);
+        Assert.Contains(Units.ActiveUnits, unit => unit.id == archer.id);
+        Assert.DoesNotContain(Units.HireUnits, unit => unit.id == archer.id);
+        Assert.All(archer.CurrentUnitLevelData.cost, res => Assert.Equal(0, Wallet.GetRes(res.type).count));
+        Assert.NotNull(EconomyUi.Dialog.GetComponentInChildren<UnitShortView>());
+    }
+
+    static TrainingController OpenBarracks(UnitData unit)
+    {
+        Hold(unit.NextUnitLevelData.cost);
+        AManager<UIManager>.Instance.OpenTrainingPanel();
+        EngineHost.Step();
+        return UnityEngine.Object.FindObjectOfType<TrainingController>();
+    }
+
+    [Fact]
+    public void UnitIsTrainedToTheNextLevelWhenItsTimerEnds()
+    {
+        using TestGame game = Start();
+        UnitData warrior = Hire("WARRIOR");
+        TrainingController barracks = OpenBarracks(warrior);
+
+        barracks.trainButton.onClick.Invoke();
+        ActivityData training = Activities.GetActivityDataForUnit(warrior);
+        Assert.Equal(warrior.NextUnitLevelData.durationInSec, training.DurationInSec);
+        Assert.All(warrior.NextUnitLevelData.cost, res => Assert.Equal(0, Wallet.GetRes(res.type).count));
+        Assert.True(barracks.accelerateButton.gameObject.activeSelf);
+
+        Elapse(training, training.DurationInSec);
+        Assert.True(game.Run(() => warrior.Level == 2, 120));
+        Assert.Equal("2", barracks.unitHireTrainingView.levelText.text);
+        Assert.NotNull(EconomyUi.Dialog.GetComponentInChildren<UnitShortView>());
+    }
+
+    [Fact]
+    public void TrainingIsSpedUpWithDiamonds()
+    {
+        using TestGame game = Start();
+        UnitData warrior = Hire("WARRIOR");
+        TrainingController barracks = OpenBarracks(warrior);
+        barracks.trainButton.onClick.Invoke();
+        EconomyUi.Hold(ResourceType.DIAMOND, 5);
+
+        barracks.accelerateButton.onClick.Invoke();
+        Assert.Equal("1", EconomyUi.Content<AccelerateInfoView>().gemsCountText.text);
+        EconomyUi.Yes();
+
+        Assert.Equal(2, warrior.Level);
+        Assert.Equal(4, Wallet.Diamods);
+        Assert.False(Activities.IsUnitOnTraining(warrior));
+    }
+
+    [Fact]
+    public void UnitIsLevelledUpInstantlyWithDiamonds()
+    {
+        using TestGame game = Start();
+        UnitData warrior = Hire("WARRIOR");
+        TrainingController barracks = OpenBarracks(warrior);
+        int price = warrior.NextUnitLevelData.InstantDiamonds.count;
+        EconomyUi.Hold(ResourceType.DIAMOND, price);
+
+        barracks.instantButton.onClick.Invoke();
+        EconomyUi.Yes();
+
+        Assert.Equal(2, warrior.Level);
+        Assert.Equal(0, Wallet.Diamods);
+        Assert.False(Activities.IsUnitOnTraining(warrior));
+    }
+
+    [Fact]
+    public void ActiveTeamTakesTheNextUnitOfTheClass()
+    {
+        using TestGame game = Start();
+        Hire("WARRIOR");
+        UnitData bandit = Hire("ENEMY_BANDIT_WEAK");
+        bool changed = false;
+        Units.onActiveTeamChanged += () => changed = true;
+        PvpUnitView card = EconomyUi.Spawn<PvpUnitView>();
+        card.unitImageACont.AddComponent<Animator>();
+        card.unitImageBCont.AddComponent<Animator>();
+        PvpUnitView.isEnemyParam = false;
+        card.SetData(Units.ActiveUnits.Single());
+
+        card.nextUnitButton.onClick.Invoke();
+
+        Assert.True(changed);
+        Assert.Equal(bandit.id, Units.ActiveUnits.Single().id);
+    }
+
+    [Fact]
+    public void ActivityTimersSurviveARestart()
+    {
+        using TestGame game = Start();
+        UnitData warrior = Hire("WARRIOR");
+        DateTime end = Activities.StartTraining(warrior.uid).EndTime;
+        ActivityData magic = Activities.StartCreateMagic("MAGIC_SPELL_LIGHT");
+        Activities.StopAllCoroutines();
+        Elapse(magic, magic.DurationInSec);
+        int lights = Wallet.LightSpell;
+        EconomyUi.Save(game);
+
+        game.Restart();
+        Register();
+
+        Assert.Equal(lights + 1, Wallet.LightSpell);
+        Assert.Null(Activities.GetActivityData("MAGIC_SPELL_LIGHT"));
+        warrior = Units.GetUnitByUID(warrior.uid);
+        ActivityData training = Activities.GetActivityDataForUnit(warrior);
+        Assert.Equal(end, training.EndTime);
+        Elapse(training, training.DurationInSec);
+        Assert.True(game.Run(() => warrior.Level == 2, 120));
+    }
+
+    [Fact]
+    public void SpeedUpCostsAGemPerStartedQuarterHour()
+    {
+        using TestGame game = Start();
+
+        Assert.Equal(new[] { 1, 1, 1, 2, 2, 3 }, new[] { 0, 60, 900, 901, 1800, 1801 }.Select(secs => Activities.GetGemsForAcceleration(secs).count));
+        Assert.Equal(1, Activities.GetGemsForAcceleration(UnitData.CreateNewUnitData(Units.GetUnitTypeDataById("WARRIOR"))).count);
+    }
+
+    static MagicProdEntryView OpenWorkshop()
+    {
+        AManager<UIManager>.Instance.OpenCreateMagicPanel();
+        EngineHost.Step();
+        return UnityEngine.Object.FindObjectOfType<CreateMagicPanel>().entriesContainer.GetComponentsInChildren<MagicProdEntryView>()
+            .Single(view => view.UniqueMagicId() == "MAGIC_SPELL_LIGHT");
+    }
+
+    [Fact]
+    public void MagicIsCreatedWhenItsTimerEnds()
+    {
+        using TestGame game = Start();
+        Hold(AManager<MagicCreationManager>.Instance.GetMagicProdInfoByUniqueId("MAGIC_SPELL_LIGHT").cost);
+        MagicProdEntryView recipe = OpenWorkshop();
+        int lights = Wallet.LightSpell;
+
+        recipe.createContainer.GetComponentInChildren<Button>().onClick.Invoke();
+
+        ActivityData creation = Activities.GetActivityData("MAGIC_SPELL_LIGHT");
+        Assert.True(recipe.creatingContainer.activeSelf);
+        Assert.Equal(0, Wallet.GetRes(ResourceType.ENERGY_WATER).count);
+        Elapse(creation, creation.DurationInSec);
+        Assert.True(game.Run(() => recipe.createContainer.activeSelf, 120));
+        Assert.Equal(lights + 1, Wallet.LightSpell);
+    }
+
+    [Fact]
+    public void MagicCreationIsSpedUpWithDiamonds()
+    {
+        using TestGame game = Start();
+        Hold(AManager<MagicCreationManager>.Instance.GetMagicProdInfoByUniqueId("MAGIC_SPELL_LIGHT").cost);
+        EconomyUi.Hold(ResourceType.DIAMOND, 3);
+        MagicProdEntryView recipe = OpenWorkshop();
+        int lights = Wallet.LightSpell;
+        recipe.createContainer.GetComponentInChildren<Button>().onClick.Invoke();
+
+        recipe.creatingContainer.GetComponentInChildren<Button>().onClick.Invoke();
+        EconomyUi.Yes();
+
+        Assert.Equal(lights + 1, Wallet.LightSpell);
+        Assert.Equal(2, Wallet.Diamods);
+        Assert.Null(Activities.GetActivityData("MAGIC_SPELL_LIGHT"));
+    }
+
+    static FriendGiftsEntriesBuilder SendGiftsTab()
+    {
+        FBUnitGiftView row = EconomyUi.Prefab<FBUnitGiftView>();
+        row.avatarHolder.gameObject.AddComponent<RectTransform>();
+        FriendGiftsEntriesBuilder tab = EconomyUi.Prefab<FriendGiftsEntriesBuilder>();
+        tab.viewPrefab = row.gameObject;
+        UnityEngine.Object.DestroyImmediate(tab.controller.builder.gameObject);
+        tab.controller.builder = tab;
+        EconomyUi.Child(tab.noFriendsPanel.transform, "InviteFriendsLabel", typeof(Text));
+        tab.fbButtonFromNoFriendsPanel.gameObject.AddComponent<Button>();
+        EconomyUi.Child(tab.fbButtonFromNoFriendsPanel, "Text", typeof(Text));
+        return UnityEngine.Object.Instantiate(tab);
+    }
+
+    [Fact]
+    public void MagicGiftIsSentToAFriendOnceADay()
+    {
+        using TestGame game = Start();
+        Environment.SetEnvironmentVariable("FB_USER_ID", "fb-gifts-1");
+        try
+        {
+            SocialManager social = AManager<SocialManager>.Instance;
+            social.FBManager.Login();
+            // A friend the Graph listed earlier (the stand-in's own graph lists no friends).
+            social.FBManager.Friends["fb-gifts-2"] = new FBUserInfo("fb-gifts-2", "Friend");
+            FriendGiftsEntriesBuilder tab = SendGiftsTab();
+            Assert.True(game.Run(() => tab.container.GetComponentInChildren<FBUnitGiftView>() != null, 10));
+
+            tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+
+            Assert.True(game.Run(() => social.NotAvailableFriendsToSend().ContainsKey("fb-gifts-2"), 10));
+            Assert.Equal(DateTime.Today.AddDays(1), social.NotAvailableFriendsToSend()["fb-gifts-2"]);
+            Assert.Empty(tab.friendsOnScreen);
+            Assert.True(tab.noFriendsPanel.activeSelf);
+        }
+        finally
+        {
+            FB.Logout();
+            Environment.SetEnvironmentVariable("FB_USER_ID", null);
+        }
+    }
+}
