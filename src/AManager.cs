@@ -69,7 +69,7 @@ public class AManager<T> : MonoBehaviour where T : AManager<T>
         else if (instance != this)
         {
             // A second copy of the same manager destroys its own GameObject.
-            Destroy(gameObject);
+            UnityEngine.Object.Destroy(gameObject);
         }
     }
 
@@ -125,7 +125,7 @@ public class AManager<T> : MonoBehaviour where T : AManager<T>
             if (immediate)
                 DestroyImmediate(instance.gameObject);
             else
-                Destroy(instance.gameObject);
+                UnityEngine.Object.Destroy(instance.gameObject);
 
             // The next Instance access creates a new manager.
             instance = null;

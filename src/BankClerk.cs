@@ -35,11 +35,7 @@ public class BankClerk : AManager<BankClerk> {
 	}
 
 	private List<T> LoadConfig<T>(string fileName) {
-		string xml = AManager<PersistenceManager>.Instance.LoadConfigFile(fileName);
-		if (string.IsNullOrEmpty(xml)) {
-			return new List<T>();
-		}
-		return new XMLLoader<T>().LoadFromString(xml);
+		return new XMLLoader<T>().LoadFromString(AManager<PersistenceManager>.Instance.LoadConfigFile(fileName));
 	}
 
 	public bool AvailableType(ResourceType type) {

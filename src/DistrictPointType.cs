@@ -3,6 +3,5 @@ public enum DistrictPointType
     NONE,
     QUEST_POINT,
     PRODUCTION_POINT,
-    CAMP,
-    COUNT
+    CAMP
 }

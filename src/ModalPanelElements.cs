@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -56,7 +55,7 @@ public class ModalPanelElements : MonoBehaviour
 
     public Sprite GetBanner(string name)
     {
-        return Array.Find(banners, banner => banner.name == name);
+        return AManager<AngoriaAssetsStore>.Instance.FindSprite(banners, name);
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ public class SpellPanel : MonoBehaviour
 	{
 		GameObject prefab = AManager<AngoriaAssetsStore>.Instance.Load(Constants.Paths.UI_BATTLE_PREF_PATH + Constants.PrefabNames.UI.SPELL_BTN);
 
-		foreach (ResourceType spell in new[] { ResourceType.SPELL_LIGHT, ResourceType.SPELL_HEAL, ResourceType.SPELL_RESURRECTION })
+		foreach (ResourceType spell in AManager<ResourceManager>.Instance.SpellTypes)
 		{
 			SpellButtonView button = Instantiate(prefab).GetComponent<SpellButtonView>();
 			button.transform.SetParent(transform, false);

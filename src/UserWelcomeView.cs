@@ -50,11 +50,7 @@ namespace Assets.Scripts.UI.General
 
         private void OnOkay()
         {
-            string userName = nameInput.text.Trim();
-            if (!IsValidName(userName))
-                return;
-
-            AManager<GameControl>.Instance.UserData.userName = userName;
+            AManager<GameControl>.Instance.UserData.userName = nameInput.text.Trim();
             AManager<GameControl>.Instance.ForceUpdateUserProfile();
 
             modalPanel.Close(false);

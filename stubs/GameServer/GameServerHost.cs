@@ -12,9 +12,8 @@ public class GameServerHost : IDisposable
     class Profile
     {
         public int uid;
-        public string nick, team64 = "", data64 = "", soc_id = "FAKE", platform_id = "FAKE", device_id, authKey;
+        public string nick, team64 = "", data64 = "", soc_id = "FAKE", platform_id = "FAKE", device_id;
         public int rating;
-        public DateTime regTime = DateTime.UtcNow;
         public int lastOpponent;
     }
 
@@ -24,7 +23,6 @@ public class GameServerHost : IDisposable
     static readonly JsonSerializerOptions StateJson = new JsonSerializerOptions { IncludeFields = true };
     readonly Dictionary<int, Profile> profiles = new Dictionary<int, Profile>();
     readonly List<JsonObject> fights = new List<JsonObject>();
-    readonly List<JsonObject> feedbacks = new List<JsonObject>();
     int nextUid = 1;
 
     public string Url { get; }
@@ -81,7 +79,7 @@ public class GameServerHost : IDisposable
         }
 
         string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-        JsonObject args = ReadArgs(request, body);
+        JsonObject args = ReadArgs(body);
         string api = (string)args["method"] ?? Path.GetFileNameWithoutExtension(path);
         lock (profiles)
         {
@@ -91,18 +89,11 @@ public class GameServerHost : IDisposable
         }
     }
 
-    // The arguments come as a query string, a form, a JSON body, or a form field that holds JSON.
-    static JsonObject ReadArgs(HttpListenerRequest request, string body)
+    // The arguments come as form fields; a field that holds JSON (such as "data") gives its members.
+    static JsonObject ReadArgs(string body)
     {
         var args = new JsonObject();
-        var pairs = new List<string>();
-        if (!string.IsNullOrEmpty(request.Url.Query)) pairs.AddRange(request.Url.Query.TrimStart('?').Split('&'));
-        string trimmed = body.TrimStart();
-        if (trimmed.StartsWith("{"))
-            Merge(args, trimmed);
-        else if (trimmed.Length > 0)
-            pairs.AddRange(body.Split('&'));
-        foreach (string pair in pairs)
+        foreach (string pair in body.Split('&'))
         {
             int eq = pair.IndexOf('=');
             if (eq < 0) continue;
@@ -136,14 +127,12 @@ public class GameServerHost : IDisposable
                 me = new Profile { uid = nextUid++, device_id = Str(args, "device_id") };
                 profiles[me.uid] = me;
                 return Envelope(new JsonObject { ["uid"] = me.uid });
-            case "api":
             case "login":
                 if (me == null) return Error("key_false");
-                me.authKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
                 var login = Envelope(new JsonObject { ["uid"] = me.uid });
                 login["login_info"] = new JsonObject
                 {
-                    ["auth_key"] = me.authKey,
+                    ["auth_key"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant(),
                     ["server_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"),
                     ["est"] = "+00:00"
                 };
@@ -169,7 +158,6 @@ public class GameServerHost : IDisposable
                 me.data64 = Str(args, "data64") ?? "";
                 me.soc_id = Str(args, "soc_id") ?? "FAKE";
                 me.platform_id = Str(args, "platform_id") ?? "FAKE";
-                if (Str(args, "updateRegTime") == "true") me.regTime = DateTime.UtcNow;
                 return Envelope(new JsonObject { ["uid"] = me.uid });
             case "u_delete":
                 profiles.Remove(Int(args, "uid"));
@@ -229,10 +217,9 @@ public class GameServerHost : IDisposable
                 return linked == null ? new JsonObject { ["uid"] = 0 }
                     : new JsonObject { ["uid"] = linked.uid, ["nick"] = linked.nick, ["rating"] = linked.rating };
             case "feedback":
-                feedbacks.Add(args);
                 return Envelope(new JsonObject { ["report"] = true });
             case "get_fb_og_object":
-                return Envelope(new JsonObject { ["report"] = new JsonObject { ["id"] = "og" + (fights.Count + feedbacks.Count + profiles.Count) + DateTime.UtcNow.Ticks }.ToJsonString() });
+                return Envelope(new JsonObject { ["report"] = new JsonObject { ["id"] = "og" + DateTime.UtcNow.Ticks }.ToJsonString() });
             case "get_last_pay_data":
                 // No payment ever completes here, so no earlier payment is reported.
                 return Envelope(new JsonObject { ["report"] = false });

@@ -1,15 +1,8 @@
-// Stand-in for the Unity engine's Bounds: an axis-aligned box given by its centre and size.
+// Stand-in for the Unity engine's Bounds: an axis-aligned box; the game reads only its size.
 namespace UnityEngine
 {
     public struct Bounds
     {
-        public Vector3 center;
         public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size)
-        {
-            this.center = center;
-            this.size = size;
-        }
     }
 }

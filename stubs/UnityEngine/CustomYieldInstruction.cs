@@ -1,14 +1,8 @@
 // Stand-in for the Unity engine's CustomYieldInstruction: a coroutine yield that waits while keepWaiting is true.
-using System.Collections;
-
 namespace UnityEngine
 {
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
     }
 }

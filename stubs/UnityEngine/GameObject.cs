@@ -46,9 +46,8 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null)
-                        AddComponent(needed);
+                if (GetComponent(req.m_Type0) == null)
+                    AddComponent(req.m_Type0);
 
             if (typeof(Transform).IsAssignableFrom(componentType))
                 return componentType.IsInstanceOfType(tr) ? tr : ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));

@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+        private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
         public Material()
         {
@@ -17,9 +15,7 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
-            ints = new Dictionary<string, int>(source.ints);
+            properties = new Dictionary<string, object>(source.properties);
         }
 
         /// <summary>The "_Color" property; a material that never had it set tints white.</summary>
@@ -27,14 +23,14 @@ namespace UnityEngine
         {
             get
             {
-                Color value;
-                return colors.TryGetValue("_Color", out value) ? value : Color.white;
+                object value;
+                return properties.TryGetValue("_Color", out value) ? (Color)value : Color.white;
             }
             set { SetColor("_Color", value); }
         }
 
-        public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-        public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public void SetInt(string propertyName, int value) { ints[propertyName] = value; }
+        public void SetColor(string propertyName, Color value) { properties[propertyName] = value; }
+        public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
+        public void SetInt(string propertyName, int value) { properties[propertyName] = value; }
     }
 }

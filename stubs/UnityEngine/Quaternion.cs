@@ -1,21 +1,8 @@
-// Stand-in for the Unity engine's Quaternion: a rotation; the game only uses identity.
+// Stand-in for the Unity engine's Quaternion: a rotation; the game only uses identity, so no components are kept.
 namespace UnityEngine
 {
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        public Quaternion(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
-
-        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+        public static Quaternion identity { get { return new Quaternion(); } }
     }
 }

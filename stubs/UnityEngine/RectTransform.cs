@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
+        public enum Axis { Horizontal = 0 }
 
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
@@ -19,7 +19,6 @@ namespace UnityEngine
 
         public Vector3 anchoredPosition3D
         {
-            get { return localPosition; }
             set { localPosition = value; }
         }
 
@@ -31,17 +30,6 @@ namespace UnityEngine
                 Vector2 offset = value - offsetMin;
                 sizeDelta = sizeDelta - offset;
                 anchoredPosition = anchoredPosition + new Vector2(offset.x * (1f - pivot.x), offset.y * (1f - pivot.y));
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return new Vector2(anchoredPosition.x + sizeDelta.x * (1f - pivot.x), anchoredPosition.y + sizeDelta.y * (1f - pivot.y)); }
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                sizeDelta = sizeDelta + offset;
-                anchoredPosition = anchoredPosition + new Vector2(offset.x * pivot.x, offset.y * pivot.y);
             }
         }
 
@@ -57,13 +45,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Sets the width (the only axis here), keeping the anchors.</summary>
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Vector2 parentSize = parentTr is RectTransform p ? p.rect.size : Vector2.zero;
-            if (axis == Axis.Horizontal)
-                sizeDelta.x = size - parentSize.x * (anchorMax.x - anchorMin.x);
-            else
-                sizeDelta.y = size - parentSize.y * (anchorMax.y - anchorMin.y);
+            sizeDelta.x = size - parentSize.x * (anchorMax.x - anchorMin.x);
         }
 
         /// <summary>Bottom-left, top-left, top-right, bottom-right corners in world space.</summary>

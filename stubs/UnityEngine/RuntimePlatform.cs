@@ -1,16 +1,10 @@
-// Stand-in for the Unity engine's RuntimePlatform: the platforms the game tells apart and the desktop ones.
+// Stand-in for the Unity engine's RuntimePlatform: the platforms the game tells apart.
 namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor,
-        OSXPlayer,
-        WindowsPlayer,
-        WindowsEditor,
         IPhonePlayer,
         Android,
-        LinuxPlayer,
-        LinuxEditor,
         WP8Player
     }
 }

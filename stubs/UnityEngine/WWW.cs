@@ -16,8 +16,6 @@ namespace UnityEngine
         byte[] responseBytes;
         string responseError;
 
-        public string url { get; private set; }
-
         public WWW(string url) : this(url, null, null)
         {
         }
@@ -26,14 +24,9 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
         /// <summary>GET without postData, else POST of postData with the headers.</summary>
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null)
                 request.Content = new ByteArrayContent(postData);

@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK: sign-in is not rebuilt; FB.Login signs in the user named by the FB_USER_ID setting, and the Graph calls answer from that user's own small in-memory graph.
+// Stand-in for the Facebook SDK: sign-in is not rebuilt; FB.Login signs in the user named by the FB_USER_ID setting, and the Graph calls answer
+// from a small in-memory graph: the users who logged in here are each other's friends, and app requests wait for their recipient.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +10,8 @@ using Facebook.MiniJSON;
 public static class FB
 {
     static readonly HashSet<string> granted = new HashSet<string>();
+    static readonly Dictionary<string, string> users = new Dictionary<string, string>();
+    static readonly List<Dictionary<string, object>> requests = new List<Dictionary<string, object>>();
     static int lastId;
 
     public static bool IsInitialized { get; private set; }
@@ -34,6 +37,7 @@ public static class FB
             return;
         }
         UserId = id;
+        users[id] = Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "FB user " + id;
         granted.UnionWith(scope.Split(','));
         Answer(callback, new Dictionary<string, object> { { "user_id", id }, { "granted_scopes", string.Join(",", granted) } });
     }
@@ -55,12 +59,16 @@ public static class FB
         if (method == HttpMethod.POST)
             Answer(callback, new Dictionary<string, object> { { "id", NewId() } });
         else if (method == HttpMethod.DELETE)
-            Answer(callback, new Dictionary<string, object> { { "success", true } });
+            Answer(callback, new Dictionary<string, object> { { "success", requests.RemoveAll(r => (string)r["id"] == path) > 0 } });
         else if (path == "me")
-            Answer(callback, new Dictionary<string, object> { { "id", UserId }, { "name", Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "FB user " + UserId } });
+            Answer(callback, new Dictionary<string, object> { { "id", UserId }, { "name", users[UserId] } });
         else if (path == "me/permissions")
             Answer(callback, Data(granted.Select(p => (object)new Dictionary<string, object> { { "permission", p }, { "status", "granted" } }).ToList()));
-        else if (path == "me/friends" || path == "me/apprequests" || path == "me/likes")
+        else if (path == "me/friends")
+            Answer(callback, Data(users.Where(u => u.Key != UserId).Select(u => (object)new Dictionary<string, object> { { "id", u.Key }, { "name", u.Value } }).ToList()));
+        else if (path == "me/apprequests")
+            Answer(callback, Data(requests.Where(r => (string)r["to"] == UserId).Cast<object>().ToList()));
+        else if (path == "me/likes")
             Answer(callback, Data(new List<object>()));
         else if (path.EndsWith("/picture?redirect=false"))
             Answer(callback, Data(new Dictionary<string, object> { { "url", "" }, { "is_silhouette", true } }));
@@ -76,18 +84,27 @@ public static class FB
 
     public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate callback)
     {
-        Request(to, callback);
+        Request(message, to, callback);
     }
 
     public static void AppRequest(string message, OGActionType actionType, string objectId, string[] to, string data, string title, FacebookDelegate callback)
     {
-        Request(to, callback);
+        Request(message, to, callback);
     }
 
-    static void Request(string[] to, FacebookDelegate callback)
+    // Each recipient gets the request as "<request id>_<recipient id>", as the Graph names it.
+    static void Request(string message, string[] to, FacebookDelegate callback)
     {
-        if (!IsLoggedIn) Answer(callback, null, "not logged in");
-        else Answer(callback, new Dictionary<string, object> { { "request", NewId() }, { "to", to ?? new string[0] } });
+        if (!IsLoggedIn)
+        {
+            Answer(callback, null, "not logged in");
+            return;
+        }
+        string request = NewId();
+        foreach (string recipient in to ?? new string[0])
+            requests.Add(new Dictionary<string, object> { { "id", request + "_" + recipient }, { "to", recipient }, { "message", message },
+                { "from", new Dictionary<string, object> { { "id", UserId }, { "name", users[UserId] } } } });
+        Answer(callback, new Dictionary<string, object> { { "request", request }, { "to", to ?? new string[0] } });
     }
 
     static Dictionary<string, object> Data(object data)

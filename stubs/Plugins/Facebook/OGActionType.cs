@@ -3,8 +3,6 @@ namespace Facebook
 {
     public enum OGActionType
     {
-        Send,
-        AskFor,
-        Turn
+        Send
     }
 }

@@ -8,7 +8,6 @@ namespace SimpleJSON
     {
         readonly List<JSONNode> list = new List<JSONNode>();
 
-
         internal void Add(JSONNode aItem)
         {
             list.Add(aItem);

@@ -1,15 +1,13 @@
 // Stand-in for the SimpleJSON library: a parsed JSON value; missing keys read as a node equal to null.
 using System.Collections;
 using System.Globalization;
-using System.Text.Encodings.Web;
 using System.Text.Json;
+using Facebook.MiniJSON;
 
 namespace SimpleJSON
 {
     public class JSONNode : IEnumerable
     {
-        static readonly JsonSerializerOptions quoteOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
         public virtual JSONNode this[string aKey] { get { return new JSONLazyCreator(); } }
         public virtual string Value { get { return ""; } }
         protected virtual bool IsNull { get { return false; } }
@@ -23,15 +21,8 @@ namespace SimpleJSON
 
         public static JSONNode Parse(string aJSON)
         {
-            if (string.IsNullOrEmpty(aJSON)) return null;
-            try
-            {
-                using (JsonDocument doc = JsonDocument.Parse(aJSON)) return From(doc.RootElement);
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
+            JsonElement? root = Json.Parse(aJSON);
+            return root == null ? null : From(root.Value);
         }
 
         static JSONNode From(JsonElement e)
@@ -54,7 +45,7 @@ namespace SimpleJSON
 
         internal static string Quote(string s)
         {
-            return JsonSerializer.Serialize(s, quoteOptions);
+            return Json.Serialize(s);
         }
 
         public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }

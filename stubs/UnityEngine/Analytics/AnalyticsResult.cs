@@ -3,9 +3,6 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        InvalidData
+        Ok
     }
 }

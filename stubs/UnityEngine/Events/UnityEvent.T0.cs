@@ -12,8 +12,6 @@ namespace UnityEngine.Events
         /// <summary>Removes every registration of call.</summary>
         public void RemoveListener(UnityAction<T0> call) { listeners.RemoveAll(l => l.Equals(call)); }
 
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         /// <summary>Calls the listeners registered when Invoke starts; a listener may add or remove listeners.</summary>
         public void Invoke(T0 arg0)
         {

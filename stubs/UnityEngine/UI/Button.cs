@@ -10,7 +10,7 @@ namespace UnityEngine.UI
         {
         }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
         public bool interactable { get; set; } = true;
 
         public void OnSubmit(BaseEventData eventData)

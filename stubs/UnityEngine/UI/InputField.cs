@@ -11,7 +11,7 @@ namespace UnityEngine.UI
 
         private string current = "";
 
-        public OnChangeEvent onValueChange { get; set; } = new OnChangeEvent();
+        public OnChangeEvent onValueChange { get; } = new OnChangeEvent();
 
         public string text
         {

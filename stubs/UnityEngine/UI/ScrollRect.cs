@@ -4,9 +4,9 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : MonoBehaviour
     {
-        public RectTransform content { get; set; }
+        public RectTransform content { get; }
         public Scrollbar verticalScrollbar { get; set; }
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
+        public float verticalNormalizedPosition { get; }
     }
 }

@@ -5,8 +5,8 @@ namespace UnityEngine.UI
     {
         private float current;
 
-        public float minValue { get; set; } = 0f;
-        public float maxValue { get; set; } = 1f;
+        public float minValue { get; } = 0f;
+        public float maxValue { get; } = 1f;
 
         public float value
         {

@@ -1,4 +1,5 @@
 // Stand-in for the Facebook SDK's MiniJSON: JSON text to and from Dictionary<string, object>, List<object>, string, long, double and bool.
+// The SimpleJSON stand-in parses and quotes through it too.
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -11,10 +12,17 @@ namespace Facebook.MiniJSON
 
         public static object Deserialize(string json)
         {
-            if (json == null) return null;
+            JsonElement? root = Parse(json);
+            return root == null ? null : From(root.Value);
+        }
+
+        /// <summary>The parsed text, or null when it is null, empty or not JSON.</summary>
+        internal static JsonElement? Parse(string json)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
             try
             {
-                using (JsonDocument doc = JsonDocument.Parse(json)) return From(doc.RootElement);
+                using (JsonDocument doc = JsonDocument.Parse(json)) return doc.RootElement.Clone();
             }
             catch (JsonException)
             {
