@@ -23,5 +23,9 @@ public class SceneObjects : MonoBehaviour
             Host.Build("BoardControllerMask", null).tag = "BoardControllerMask";
             Host.Build("BattleController", null, typeof(BattleController));
         }
+        else if (scene == Constants.SceneName.STORY_LINE)
+            Host.Child(Host.Child(Host.Build("Arena", null), "FingerWrapper"), "FingerPointer", typeof(Animator)).SetActive(false);
+        else if (scene == Constants.SceneName.METIS_D)
+            Host.Build("WorldCanvas", null, typeof(Canvas)).tag = "WorldCanvas";
     }
 }

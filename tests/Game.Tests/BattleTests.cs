@@ -108,18 +108,6 @@ public class BattleTests
         Assert.Equal(0, soul.Health);
     }
 
-    /// <summary>What the reward view prefab holds beyond Host's empty fields: a ResourceView on its list item, a label on its button.</summary>
-    internal static void RewardViewContent()
-    {
-        GameObject prefab = Resources.Load<GameObject>("Prefabs/UI/Battle/BattleRewardViewPrefab");
-        GameObject item = prefab.GetComponent<BattleRewardView>().resourceViewPrefab;
-        if (item.GetComponent<ResourceView>() == null)
-            item.AddComponent<ResourceView>();
-        Transform button = prefab.GetComponent<BorderlessPanel>().closeButton.transform;
-        if (button.GetComponentInChildren<Text>() == null)
-            new GameObject("Label").AddComponent<Text>().transform.SetParent(button, false);
-    }
-
     static void Hire(string id)
     {
         AManager<UnitManager>.Instance.HireUnit(UnitData.CreateNewUnitData(AManager<UnitManager>.Instance.GetUnitTypeDataById(id)));
@@ -158,7 +146,6 @@ public class BattleTests
     {
         using var game = new TestGame();
         game.Boot();
-        RewardViewContent();
         var log = new List<string>();
         Application.LogCallback onLog = (message, stack, type) => log.Add(type + " " + message);
         Application.logMessageReceived += onLog;
@@ -245,16 +232,9 @@ public class BattleTests
     {
         using var game = new TestGame();
         game.Boot();
-        GameObject prefab = new GameObject("BattleHelp"), list = new GameObject("List"), tip = new GameObject("Tip"), icon = new GameObject("Icon");
-        EngineHost.RegisterPrefab("Prefabs/UI/Battle/BattleHelp", prefab);
-        list.transform.SetParent(prefab.transform);
-        tip.transform.SetParent(prefab.transform);
-        icon.transform.SetParent(tip.transform);
-        icon.AddComponent<Image>();
-        tip.AddComponent<BattleHelpTextView>().textInfo = tip.AddComponent<Text>();
-        BattleHelpBuilder builder = prefab.AddComponent<BattleHelpBuilder>();
-        builder.container = list.transform;
-        builder.viewPrefab = tip;
+        BattleHelpBuilder builder = Host.Prefab<BattleHelpBuilder>("Prefabs/UI/Battle/BattleHelp");
+        builder.viewPrefab = Host.Prefab<BattleHelpTextView>().gameObject;
+        Host.Child(builder.viewPrefab, "Icon", typeof(Image));
         Hire("WARRIOR");
         StartBattle(game, new UnitData { id = "ENEMY_BANDIT_WEAK", level = 1 });
 

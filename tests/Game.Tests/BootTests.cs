@@ -1,4 +1,3 @@
-using System.Reflection;
 using Assets.Scripts.UI.General;
 using SimpleJSON;
 using UnityEngine;
@@ -86,7 +85,6 @@ public class BootTests
         try
         {
             Host.Start();
-            TestUi.Dialogs();
             Assert.True(game.Run(() => TestUi.Shown != null));
             LocaleManager locale = AManager<LocaleManager>.Instance;
             Assert.Equal(locale.TechText(Tech_Txt.UPDATE_VERSION_HEADER).ToUpper(), TestUi.Shown.headerText.text);
@@ -108,7 +106,6 @@ public class BootTests
         using var game = new TestGame();
         game.Server.TechWorksEndIn = 3600;
         Host.Start();
-        TestUi.Dialogs();
         Assert.True(game.Run(() => TestUi.Shown != null));
         LocaleManager locale = AManager<LocaleManager>.Instance;
         Assert.Equal(locale.TechText(Tech_Txt.TECH_WORKS_MESSAGE_CURRENT), TestUi.Shown.GetComponentInChildren<TechWorksView>().messageText.text);
@@ -126,7 +123,6 @@ public class BootTests
         game.Server.TechWorksStartIn = 600;
         game.Server.TechWorksEndIn = 4200;
         Host.Start();
-        TestUi.Dialogs();
         Assert.True(game.Run(() => TestUi.Shown != null));
         string message = TestUi.Shown.GetComponentInChildren<TechWorksView>().messageText.text;
         Assert.Equal(AManager<LocaleManager>.Instance.TechText(Tech_Txt.TECH_WORKS_MESSAGE_FUTURE), message);
@@ -140,7 +136,6 @@ public class BootTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
         bool answered = false;
         AManager<ServerManager>.Instance.GetUserInfo(999999, (node, error) => answered = true);
         Assert.True(game.Run(() => TestUi.Shown != null));
@@ -160,8 +155,6 @@ public class BootTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        TestUi.Migration();
         int old = AManager<PersistenceManager>.Instance.UserId;
 
         new GameObject("StartOver").AddComponent<StartFromTheBeginning>().OnClick();
@@ -218,14 +211,9 @@ public class BootTests
     }
 }
 
-/// <summary>
-/// The dialogs' engine content for these tests: prefabs whose components' inspector fields point at child objects
-/// of the field's type (a button with its label, a toggle with its on/off look), and a few waits on the game.
-/// </summary>
+/// <summary>The dialog on show and a few waits on the game.</summary>
 static class TestUi
 {
-    const string General = Constants.Paths.UI_GENERAL_PREF_PATH;
-
     /// <summary>The dialog currently shown, or null.</summary>
     public static ModalPanelElements Shown
     {
@@ -236,82 +224,6 @@ static class TestUi
             return elements != null && elements.gameObject.activeSelf ? elements : null;
         }
     }
-
-    /// <summary>The modal panel, message and error text prefabs, on a dialog stack emptied of earlier tests' panels.</summary>
-    public static void Dialogs()
-    {
-        foreach (FieldInfo field in typeof(ModalPanel).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            if (field.GetValue(null) is Stack<ModalPanel> stack)
-                stack.Clear();
-            else
-                field.SetValue(null, null);
-        Prefab(General + Constants.PrefabNames.UI.MAIN_MODAL_PANEL, typeof(ModalPanelElements));
-        Prefab(General + Constants.PrefabNames.UI.MESSAGE_PANEL, typeof(Text));
-        Prefab(General + Constants.PrefabNames.UI.ERROR_TEXT, typeof(Text));
-        Prefab(General + Constants.PrefabNames.UI.TECH_WORK, typeof(TechWorksView));
-    }
-
-    public static void Migration()
-    {
-        Prefab(General + Constants.PrefabNames.UI.MIGRATION_DIALOG_PANEL, typeof(MigrationWindow));
-    }
-
-    public static GameObject Prefab(string path, params Type[] components)
-    {
-        GameObject root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-        root.AddComponent<RectTransform>();
-        EngineHost.RegisterPrefab(path, root);
-        foreach (Type type in components)
-            Fill(root, type, 3);
-        return root;
-    }
-
-    /// <summary>A child at the slash-separated path with the component T.</summary>
-    public static T Child<T>(GameObject parent, string path) where T : Component
-    {
-        foreach (string name in path.Split('/'))
-        {
-            Transform found = parent.transform.Find(name);
-            if (found == null)
-            {
-                found = new GameObject(name).transform;
-                found.SetParent(parent.transform, false);
-                found.gameObject.AddComponent<RectTransform>();
-            }
-            parent = found.gameObject;
-        }
-        return (T)Fill(parent, typeof(T), 2);
-    }
-
-    static Component Fill(GameObject go, Type type, int depth)
-    {
-        Component component = go.GetComponent(type) ?? go.AddComponent(type);
-        if (component is Button && go.transform.Find("Text") == null)
-        {
-            go.AddComponent<Image>();
-            Child<Text>(go, "Text");
-        }
-        if (component is Toggle)
-            Fill(go, typeof(ToggleActivator), depth);
-        if (depth == 0 || type.Assembly != typeof(GameControl).Assembly)
-            return component;
-        foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            Type fieldType = field.FieldType == typeof(GameObject) ? typeof(Button) : field.FieldType;
-            object value = field.GetValue(component);
-            if (value is Array array && typeof(Component).IsAssignableFrom(fieldType.GetElementType()))
-                for (int i = 0; i < array.Length; i++)
-                    array.SetValue(Fill(Node(go, field.Name + i), fieldType.GetElementType(), depth - 1), i);
-            else if (value == null && typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
-            {
-                Component child = Fill(Node(go, field.Name), fieldType, depth - 1);
-                field.SetValue(component, field.FieldType == typeof(GameObject) ? child.gameObject : child);
-            }
-        }
-        return component;
-    }
-
-    static GameObject Node(GameObject parent, string name) => Child<RectTransform>(parent, name).gameObject;
 
     /// <summary>Sends one request and runs the game until its answer comes.</summary>
     public static JSONNode Ask(TestGame game, Action<OnResponse> send)

@@ -1,99 +1,38 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// The engine content the economy, unit and magic tests open. A prefab holds the components the code looks up
-/// there; their inspector fields point at child objects of the field's type, as the editor wires them, and a
-/// GameObject field named as a prefab points at a separate resource-view prefab.
-/// </summary>
+/// <summary>The engine content the economy, unit and magic tests open (on top of Host's), and the player's steps.</summary>
 static class EconomyUi
 {
-    public static T Prefab<T>(string path = null) where T : Component
-    {
-        GameObject go = new GameObject(typeof(T).Name);
-        EngineHost.RegisterPrefab(path ?? "Tests/" + Guid.NewGuid(), go);
-        return Add<T>(go);
-    }
-
-    public static T Add<T>(GameObject go) where T : Component
-    {
-        return Wire(go.AddComponent<T>());
-    }
-
-    public static GameObject Child(Component parent, string name, params Type[] types)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        foreach (Type type in types)
-            go.AddComponent(type);
-        return go;
-    }
-
-    /// <summary>Sets the component's empty inspector fields.</summary>
-    public static T Wire<T>(T c, int depth = 3) where T : Component
-    {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            if (f.GetValue(c) != null)
-                continue;
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, f.Name.Contains("refab") ? Prefab<ResourceView>().gameObject : Child(c, f.Name));
-            else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && depth > 0)
-            {
-                Component field = Child(c, f.Name).AddComponent(f.FieldType);
-                if (field is Button)
-                    Child(field, "Text", typeof(Text));
-                if (f.FieldType.Assembly == typeof(GameControl).Assembly)
-                    Wire(field, depth - 1);
-                f.SetValue(c, field);
-            }
-        }
-        return c;
-    }
-
     /// <summary>The prefabs of the bank, the shop and the dialogs of these jobs, registered after the start (Host).</summary>
     public static void Register()
     {
-        ModalPanelElements modal = Prefab<ModalPanelElements>("Prefabs/UI/General/GeneralModalPanel");
-        modal.yesButton.transform.SetParent(modal.YesButtonContainer, false);
-        modal.noButton.transform.SetParent(modal.NoButtonContainer, false);
-        modal.cancelButton.transform.SetParent(modal.CancelButtonContainer, false);
+        Host.Prefab<BankPanel>("Prefabs/UI/Bank/BankPanel");
+        Host.Prefab<BankEntryView>("Prefabs/UI/Bank/BankEntry");
+        Host.Child(Host.Prefab<RewardsView>("Prefabs/UI/Bank/BuyResFromBankInfo").gameObject, "Ok", typeof(Button));
+        Host.Prefab<RewardsView>("Prefabs/UI/Rewards/ShopEntryRewards");
+        Host.Prefab<MissingResourcesView>("Prefabs/UI/Resources/MissingResources").spendingButtonPrefab = Host.Prefab<SpendingResourcesView>(null, typeof(Button)).gameObject;
+        Host.Prefab<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton", typeof(Button));
+        Host.Prefab<MissingLifeContent>("Prefabs/UI/Life/MissingLifeContent");
+        Host.Prefab<BuyLifeModalContent>("Prefabs/UI/Life/BuyLifesModalContent");
 
-        Prefab<BankPanel>("Prefabs/UI/Bank/BankPanel");
-        Prefab<BankEntryView>("Prefabs/UI/Bank/BankEntry");
-        Child(Prefab<RewardsView>("Prefabs/UI/Bank/BuyResFromBankInfo"), "Ok", typeof(Button));
-        Prefab<RewardsView>("Prefabs/UI/Rewards/ShopEntryRewards");
-        Prefab<MissingResourcesView>("Prefabs/UI/Resources/MissingResources").spendingButtonPrefab = Button<SpendingResourcesView>("Tests/Spending");
-        Button<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton");
-        Prefab<MissingLifeContent>("Prefabs/UI/Life/MissingLifeContent");
-        Prefab<BuyLifeModalContent>("Prefabs/UI/Life/BuyLifesModalContent");
-
-        ShopEntryView shopEntry = Prefab<ShopEntryView>();
+        ShopEntryView shopEntry = Host.Prefab<ShopEntryView>();
         shopEntry.buyButton.gameObject.AddComponent<Button>();
         shopEntry.openButton.gameObject.AddComponent<Button>();
-        Prefab<ShopEntriesBuilder>("Prefabs/UI/Shop/ShopPanelExt").shopEntryPrefab = shopEntry.gameObject;
+        Host.Prefab<ShopEntriesBuilder>("Prefabs/UI/Shop/ShopPanelExt").shopEntryPrefab = shopEntry.gameObject;
 
-        Child(Prefab<SalesWindow>("Prefabs/UI/Sales/SalesModalContent").bannerView.transform, "Text", typeof(Text));
-        Prefab<VideoBoostPanel>("Prefabs/UI/Ads/VideoBoostContent");
-        Child(Prefab<Image>("Prefabs/UI/Ads/VideoResourceContent"), "ResourceImage", typeof(Image));
-        Prefab<Image>("Prefabs/UI/Ads/VideoLifeContent");
-        Button<Image>("Prefabs/UI/Ads/VideoButton");
+        Host.Child(Host.Prefab<SalesWindow>("Prefabs/UI/Sales/SalesModalContent").bannerView.gameObject, "Text", typeof(Text));
+        Host.Prefab<VideoBoostPanel>("Prefabs/UI/Ads/VideoBoostContent");
+        Host.Child(Host.Prefab<Image>("Prefabs/UI/Ads/VideoResourceContent").gameObject, "ResourceImage", typeof(Image));
+        Host.Prefab<Image>("Prefabs/UI/Ads/VideoLifeContent");
+        Host.Prefab<Image>("Prefabs/UI/Ads/VideoButton", typeof(Button));
     }
 
     /// <summary>A scene object built like the prefab of T.</summary>
     public static T Spawn<T>() where T : Component
     {
-        return UnityEngine.Object.Instantiate(Prefab<T>());
-    }
-
-    /// <summary>A prefab whose root is a button carrying T.</summary>
-    public static GameObject Button<T>(string path) where T : Component
-    {
-        T component = Prefab<T>(path);
-        component.gameObject.AddComponent<Button>();
-        return component.gameObject;
+        return UnityEngine.Object.Instantiate(Host.Prefab<T>());
     }
 
     public static ModalPanelElements Dialog
@@ -305,7 +244,7 @@ public class EconomyTests
     static SalesView Sale(SalesType type)
     {
         SalesController sales = EconomyUi.Spawn<SalesController>();
-        sales.viewPrefab = EconomyUi.Prefab<SalesView>().gameObject;
+        sales.viewPrefab = Host.Prefab<SalesView>().gameObject;
         EngineHost.Step();
         return sales.container.GetComponentsInChildren<SalesView>().Single(view => view.Data.type == type);
     }

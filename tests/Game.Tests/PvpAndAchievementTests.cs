@@ -11,37 +11,27 @@ public class PvpAndAchievementTests
     /// <summary>The rating, defence-report and team panels.</summary>
     static void Register()
     {
-        UIBuilder rating = World.Prefab<RatingEntriesBuilder>("Prefabs/UI/Rating/RatingPanel");
-        rating.viewPrefab = World.Prefab<RatingView>(null, typeof(Image)).gameObject;
-        UIBuilder reports = World.Prefab<AttackReportBuilder>("Prefabs/UI/Attack Reports/AttackReportsPanel");
-        AttackReportView report = World.Prefab<AttackReportView>(null, typeof(Image));
-        report.attackReportSprites = new Sprite[2];
-        reports.viewPrefab = report.gameObject;
-        World.Prefab<UserShortInfoView>("Prefabs/UI/User/PlayerShortView");
-        PlayerTeamView team = World.Prefab<PlayerTeamView>("Prefabs/UI/User/TeamInfoContentPanel");
-        team.upUnitPrefab = team.downUnitPrefab = World.Prefab<UnitShortView>().gameObject;
+        Host.Prefab<RatingEntriesBuilder>("Prefabs/UI/Rating/RatingPanel").viewPrefab = Host.Prefab<RatingView>(null, typeof(Image)).gameObject;
+        Host.Prefab<AttackReportBuilder>("Prefabs/UI/Attack Reports/AttackReportsPanel").viewPrefab = Host.Prefab<AttackReportView>(null, typeof(Image)).gameObject;
+        Host.Prefab<UserShortInfoView>("Prefabs/UI/User/PlayerShortView");
+        PlayerTeamView team = Host.Prefab<PlayerTeamView>("Prefabs/UI/User/TeamInfoContentPanel");
+        team.upUnitPrefab = team.downUnitPrefab = Host.Prefab<UnitShortView>().gameObject;
     }
 
-    /// <summary>The league, achievement and advisor panels and the social buttons on them.</summary>
+    /// <summary>The achievement and advisor panels and the social buttons on them.</summary>
     static void RegisterRewards()
     {
-        World.Label(World.Prefab<Button>("Prefabs/UI/Facebook/FBLoginWithRewardButton"));
-        World.Label(World.Prefab<Button>("Prefabs/UI/Facebook/FacebookButton"));
-        World.Prefab<LeagueView>("Prefabs/UI/Rating/ToNextLeague").rewardsView.viewPrefab = World.Prefab<ResourceView>().gameObject;
+        Host.Prefab<Button>("Prefabs/UI/Facebook/FBLoginWithRewardButton");
+        Host.Prefab<Button>("Prefabs/UI/Facebook/FacebookButton");
 
-        AchievementsEntryBuilder achievements = World.Prefab<AchievementsEntryBuilder>("Prefabs/UI/Achievements/AchievementsPanel");
+        AchievementsEntryBuilder achievements = Host.Prefab<AchievementsEntryBuilder>("Prefabs/UI/Achievements/AchievementsPanel");
         achievements.scrollRect.verticalScrollbar = Host.Child(achievements.gameObject, "Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
-        AchievementEntryView entry = World.Prefab<AchievementEntryView>("Prefabs/UI/Achievements/AchievementsEntry");
-        entry.acceptButton.AddComponent<Button>();
-        entry.achIconsList = new Sprite[0];
-        entry.stars = Enumerable.Range(0, 5).Select(i => Host.Child(entry.gameObject, "Star", typeof(Image)).GetComponent<Image>()).ToArray();
-        BorderlessPanel congrats = World.Prefab<BorderlessPanel>("Prefabs/UI/Achievements/AchievementCongratsContentPanel");
-        GameObject glow = Host.Child(congrats.gameObject, "Glow");
+        Host.Prefab<AchievementEntryView>("Prefabs/UI/Achievements/AchievementsEntry");
+        GameObject glow = Host.Child(Host.Prefab<BorderlessPanel>("Prefabs/UI/Achievements/AchievementCongratsContentPanel").gameObject, "Glow");
         Host.Child(glow, "AchievmentIcon", typeof(Image));
         Host.Child(glow, "AchievementName", typeof(Text));
 
-        AdvisorPanelBuilder advisor = World.Prefab<AdvisorPanelBuilder>("Prefabs/UI/Advisor/AdvisorPanelExt");
-        advisor.advicePrefab = World.Prefab<AdviceView>().gameObject;
+        Host.Prefab<AdvisorPanelBuilder>("Prefabs/UI/Advisor/AdvisorPanelExt").advicePrefab = Host.Prefab<AdviceView>().gameObject;
     }
 
     /// <summary>Opens the arena from the village and waits until the search has found an opponent.</summary>
@@ -194,8 +184,9 @@ public class PvpAndAchievementTests
     public void TheFirstStartOfTheDayPaysTheLeaguesDailyRewardAndASecondStartDoesNot()
     {
         using TestGame game = new TestGame();
-        World.RegisterDaily();
-        game.Boot();
+        PlayerPrefs.SetInt("TutorialIsDone", 1);
+        Host.Start();
+        Assert.True(game.Run(() => Object.FindObjectOfType<LeagueView>() != null, 120), "no daily reward shown");
         LeagueEntryData rookie = AManager<LeagueManager>.Instance.Leagues[0];
         int reward = rookie.everydayRewards.Single(r => r.type == ResourceType.COIN).count;
         LeagueView view = Object.FindObjectOfType<LeagueView>();
@@ -300,10 +291,6 @@ public class PvpAndAchievementTests
     {
         using TestGame game = World.Start(false);
         RegisterRewards();
-        GameObject arena = new GameObject("Arena");
-        Object.DontDestroyOnLoad(arena);
-        GameObject finger = Host.Child(Host.Child(arena, "FingerWrapper"), "FingerPointer", typeof(Animator));
-        finger.SetActive(false);
 
         new GameObject("Advisor").AddComponent<OpenAdvisorPanel>().Open();
         EngineHost.Step();
@@ -316,6 +303,7 @@ public class PvpAndAchievementTests
         advices.Single(a => a.Data.dataType.type == AdviceType.FIGHTING).actionContent.actionButton.onClick.Invoke();
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.STORY_LINE), "no story line");
         Assert.False(panel);
+        GameObject finger = GameObject.Find("Arena").transform.Find("FingerWrapper/FingerPointer").gameObject;
         Assert.True(finger.activeSelf);
         Assert.False(AManager<StoryLineController>.Instance.showPvPHint);
     }

@@ -6,65 +6,34 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The engine content of the story line, quest and PvP jobs: prefabs built by Host with their inspector fields set,
-/// plus what those views look up beyond their fields. Also the steps a player (or the match-3 board) takes.
+/// The engine content of the story line, quest and PvP jobs on top of Host's: prefabs with what their views look up
+/// beyond their fields. Also the steps a player (or the match-3 board) takes.
 /// </summary>
 static class World
 {
-    public static T Prefab<T>(string path = null, params Type[] more) where T : Component
-    {
-        Type[] types = new[] { typeof(T) }.Concat(more).ToArray();
-        return Host.Build(typeof(T).Name, path ?? "Tests/World/" + Guid.NewGuid(), types).GetComponent<T>();
-    }
-
-    public static void Label(Component button)
-    {
-        Host.Child(button.gameObject, "Text", typeof(Text));
-    }
-
-    /// <summary>What the start itself shows: the day's league reward.</summary>
-    public static void RegisterDaily()
-    {
-        LeagueView daily = Prefab<LeagueView>("Prefabs/UI/Rating/DailyLeagueRewards", typeof(BorderlessPanel));
-        daily.rewardsView.viewPrefab = Prefab<ResourceView>().gameObject;
-        daily.showEverydayRewards = true;
-        Label(daily.GetComponent<BorderlessPanel>().closeButton);
-    }
-
     public static void Register()
     {
-        QuestView quest = Prefab<QuestView>();
-        Prefab<DistrictPointPanel>("Prefabs/StoryLine/UI/DistrictPointPanel").questViewPrefab = quest.gameObject;
-        Prefab<QuestPointMapView>("Prefabs/StoryLine/DistrictQuestPoint").progressImages = new Sprite[3];
-        Prefab<CampPointMapView>("Prefabs/StoryLine/DistrictCampPoint").campSprites = new Sprite[5];
-        Prefab<ProductionPointMapView>("Prefabs/StoryLine/DistrictProductionPoint").productionSprites = new Sprite[3];
+        Host.Prefab<DistrictPointPanel>("Prefabs/StoryLine/UI/DistrictPointPanel").questViewPrefab = Host.Prefab<QuestView>().gameObject;
+        Host.Prefab<QuestPointMapView>("Prefabs/StoryLine/DistrictQuestPoint").progressImages = new Sprite[3];
+        Host.Prefab<CampPointMapView>("Prefabs/StoryLine/DistrictCampPoint");
+        Host.Prefab<ProductionPointMapView>("Prefabs/StoryLine/DistrictProductionPoint");
 
-        GameObject resource = Prefab<ResourceView>().gameObject;
-        BattleRewardView battleReward = Prefab<BattleRewardView>("Prefabs/UI/Battle/BattleRewardViewPrefab", typeof(BorderlessPanel));
-        battleReward.resourceViewPrefab = resource;
-        Label(battleReward.GetComponent<BorderlessPanel>().closeButton);
-        QuestRewardView reward = Prefab<QuestRewardView>("Prefabs/StoryLine/UI/QuestRewardsContent", typeof(BorderlessPanel));
-        reward.resourceViewPrefab = resource;
-        Label(reward.GetComponent<BorderlessPanel>().closeButton);
-        CampPanel camp = Prefab<CampPanel>("Prefabs/StoryLine/District/CampPanel");
-        camp.campSprites = new Sprite[5];
-        Label(camp.refreshEffortsBtn);
+        CampPanel camp = Host.Prefab<CampPanel>("Prefabs/StoryLine/District/CampPanel");
         GameObject withCount = Host.Build("ResourceWithCount", "Prefabs/StoryLine/UI/ResourceWithCount");
         Host.Child(withCount, "Image", typeof(Image));
         Host.Child(withCount, "Text", typeof(Text));
-        Prefab<RectTransform>("Prefabs/UI/General/SpendDiamondsContent");
-        Prefab<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton", typeof(Button));
-        Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
-        Prefab<ResourceIndication>("Prefabs/StoryLine/District/VFX/ResourceIndicationVFX");
-        Prefab<WorldCanvasFingerPointer>("Prefabs/StoryLine/FingerPointerPrefab");
-        Prefab<QuestDialogView>("Prefabs/StoryLine/UI/QuestDialogPanel", typeof(CanvasGroup)).npcSprites = new[] { new Sprite() };
+        Host.Prefab<RectTransform>("Prefabs/UI/General/SpendDiamondsContent");
+        Host.Prefab<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton", typeof(Button));
+        Host.Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
+        Host.Prefab<ResourceIndication>("Prefabs/StoryLine/District/VFX/ResourceIndicationVFX");
+        Host.Prefab<WorldCanvasFingerPointer>("Prefabs/StoryLine/FingerPointerPrefab");
 
-        PvpPanel pvp = Prefab<PvpPanel>("Prefabs/UI/Pvp/PvpPanel");
-        PvpUnitView unit = Prefab<PvpUnitView>();
+        PvpPanel pvp = Host.Prefab<PvpPanel>("Prefabs/UI/Pvp/PvpPanel");
+        PvpUnitView unit = Host.Prefab<PvpUnitView>();
         foreach (GameObject animated in new[] { unit.infoPanel, unit.unitImageACont, unit.unitImageBCont })
             animated.AddComponent<Animator>();
         pvp.unitInfoPrefab = unit.gameObject;
-        ResourceDropView drop = Prefab<ResourceDropView>();
+        ResourceDropView drop = Host.Prefab<ResourceDropView>();
         drop.icon.gameObject.AddComponent<Button>();
         pvp.possibleRewardPrefab = drop.gameObject;
         camp.possibleRewardPrefab = drop.gameObject;
@@ -103,9 +72,7 @@ static class World
     public static TestGame Start(bool inDistrict = true)
     {
         TestGame game = new TestGame();
-        RegisterDaily();
         game.Boot();
-        Close();
         Register();
         UnitManager units = AManager<UnitManager>.Instance;
         units.HireUnit(units.HireUnits.First(u => u.Type.type == UnitType.WARRIOR));
@@ -251,7 +218,6 @@ public class QuestAndStoryTests
         Assert.Equal(DistrictPointState.NEW, World.Story.GetPointByID(DistrictPointID.METIS_DISTRICT_POINT_03).State);
         Assert.True(World.Quests.ResQuestInProgress(quest.uid));
 
-        new GameObject("WorldCanvas").tag = "WorldCanvas";
         World.OpenPoint(DistrictPointID.METIS_DISTRICT_POINT_03)[0].actionButton.thisButton.onClick.Invoke();
         Assert.False(World.Story.DPP.gameObject.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<WorldCanvasFingerPointer>());

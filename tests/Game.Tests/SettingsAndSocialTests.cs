@@ -31,8 +31,7 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        TestUi.Prefab(General + Constants.PrefabNames.UI.CHOOSE_LANGUAGE_PANEL, typeof(ChooseLanguagePanel));
+        Host.Prefab<ChooseLanguagePanel>(General + Constants.PrefabNames.UI.CHOOSE_LANGUAGE_PANEL).viewPrefab = Host.Prefab<Button>().gameObject;
 
         ChooseLanguagePanel panel = Open<ChooseLanguagePanel>(AManager<UIManager>.Instance.ShowChooseLanguage).GetComponent<ChooseLanguagePanel>();
         panel.container.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == "Русский").onClick.Invoke();
@@ -46,11 +45,12 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        GameObject settings = TestUi.Prefab(General + Constants.PrefabNames.UI.SETTINGS_PANEL, typeof(SettingsView));
-        TestUi.Child<Button>(settings, "FacebookSettings/Button");
-        TestUi.Child<Button>(settings, "FacebookSettings/ButtonReward");
-        TestUi.Child<Text>(settings, "FacebookSettings/ButtonReward/DiamondCount");
+        SettingsView settings = Host.Prefab<SettingsView>(General + Constants.PrefabNames.UI.SETTINGS_PANEL);
+        settings.musicToggle = Host.Child(settings.gameObject, "Music", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
+        settings.soundToggle = Host.Child(settings.gameObject, "Sound", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
+        GameObject facebook = Host.Child(settings.gameObject, "FacebookSettings");
+        Host.Child(facebook, "Button", typeof(Button));
+        Host.Child(Host.Child(facebook, "ButtonReward", typeof(Button)), "DiamondCount", typeof(Text));
 
         SettingsView view = Open<SettingsView>(AManager<UIManager>.Instance.ShowSettings).GetComponent<SettingsView>();
         game.Run(() => false, 0.1f);
@@ -82,8 +82,7 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        TestUi.Prefab(General + Constants.PrefabNames.UI.FEEDBACK_PANEL, typeof(FeedbackView));
+        Host.Prefab<FeedbackView>(General + Constants.PrefabNames.UI.FEEDBACK_PANEL);
 
         OpenFeedback("The gate", "The village gate does not open.", "mira@example.com");
         Assert.True(game.Run(() => TestUi.Shown == null), "the dialog stayed open");
@@ -101,8 +100,7 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        TestUi.Prefab(General + Constants.PrefabNames.UI.FEEDBACK_PANEL, typeof(FeedbackView));
+        Host.Prefab<FeedbackView>(General + Constants.PrefabNames.UI.FEEDBACK_PANEL);
 
         FeedbackView view = OpenFeedback("ab", "The village gate does not open.", "mira.example.com");
         LocaleManager locale = AManager<LocaleManager>.Instance;
@@ -115,8 +113,7 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        TestUi.Prefab(Constants.Paths.UI_RATE_APP_PATH + Constants.PrefabNames.UI.RATE_APP_CONTENT, typeof(RateAppView));
+        Host.Prefab<RateAppView>(Constants.Paths.UI_RATE_APP_PATH + Constants.PrefabNames.UI.RATE_APP_CONTENT);
         PersistenceManager persistence = AManager<PersistenceManager>.Instance;
 
         RateAppView view = Open<RateAppView>(AManager<UIManager>.Instance.ShowRateApp).GetComponent<RateAppView>();
@@ -132,11 +129,10 @@ public class SettingsAndSocialTests
 
     static void FacebookDialogs()
     {
-        TestUi.Dialogs();
         foreach (string content in new[] { Constants.PrefabNames.UI.FACEBOOK_LOGIN_WITH_REWARD_CONTENT, Constants.PrefabNames.UI.FACEBOOK_ASK_LIKE_CONTENT })
-            TestUi.Child<Text>(TestUi.Prefab(Facebook + content), "InsideContainer/DiamondsCount");
+            Host.Child(Host.Child(Host.Build(content, Facebook + content), "InsideContainer"), "DiamondsCount", typeof(Text));
         foreach (string button in new[] { Constants.PrefabNames.UI.FACEBOOK_LOGIN_WITH_REWARD_BUTTON, Constants.PrefabNames.UI.FACEBOOK_ASK_LIKE_BUTTON })
-            TestUi.Child<Text>(TestUi.Prefab(Facebook + button, typeof(Button)), "DiamondCount");
+            Host.Child(Host.Build(button, Facebook + button, typeof(Button)), "DiamondCount", typeof(Text));
     }
 
     static void PressDialogButton() => TestUi.Shown.YesButtonContainer.GetComponentsInChildren<Button>().Last().onClick.Invoke();
@@ -207,8 +203,6 @@ public class SettingsAndSocialTests
             File.Delete(Path.Combine(game.DataPath, "device_id.txt"));
             game.Restart();
             Assert.NotEqual(first, AManager<PersistenceManager>.Instance.UserId);
-            TestUi.Dialogs();
-            TestUi.Migration();
 
             AManager<SocialManager>.Instance.FBManager.Login();
             Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<MigrationWindow>() != null));
@@ -225,8 +219,6 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        TestUi.Dialogs();
-        TestUi.Prefab(Constants.Paths.UI_USER_PREF_PATH + Constants.PrefabNames.UI.WELCOME_CONTENT_PANEL, typeof(UserWelcomeView));
 
         bool named = false;
         AManager<UIManager>.Instance.ShowEnterName(() => named = true);

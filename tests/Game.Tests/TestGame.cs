@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using Assets.Scripts.UI.General;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,10 @@ public sealed class TestGame : IDisposable
     public TestGame()
     {
         Clear();
+        // The Facebook stand-in's graph (who logged in, their requests) is this test's world, as the server is.
+        FB.Logout();
+        foreach (FieldInfo field in typeof(FB).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            field.FieldType.GetMethod("Clear")?.Invoke(field.GetValue(null), null);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -28,7 +33,10 @@ public sealed class TestGame : IDisposable
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
     }
 
-    /// <summary>Boots a player to the village; tutorialDone marks the tutorial as done first, as a returning player has it.</summary>
+    /// <summary>
+    /// Boots a player to the village (tutorialDone marks the tutorial as done first, as a returning player has it)
+    /// and closes the day's league reward that the first start of a day shows, as the player does.
+    /// </summary>
     public void Boot(bool tutorialDone = true)
     {
         if (tutorialDone)
@@ -37,6 +45,12 @@ public sealed class TestGame : IDisposable
         Assert.True(Run(() => GameControl.Exist && GameControl.Instance.State == GameState.LOADED
             && Application.loadedLevelName == Constants.SceneName.VILLAGE, 120), "the game did not reach the village");
         EngineHost.Step();
+        LeagueView daily = UnityEngine.Object.FindObjectOfType<LeagueView>();
+        if (daily != null)
+        {
+            daily.GetComponent<BorderlessPanel>().closeButton.onClick.Invoke();
+            Run(() => false, 0.1f);
+        }
     }
 
     /// <summary>Stops the game and starts it again on the same data folder and server, as a second start does.</summary>
@@ -55,10 +69,15 @@ public sealed class TestGame : IDisposable
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 
-    /// <summary>Destroys every object and forgets every manager singleton (AManager's statics outlive the objects).</summary>
+    /// <summary>Destroys every object and forgets every manager singleton and the dialog stack (statics outlive the objects).</summary>
     static void Clear()
     {
         EngineHost.Reset();
+        foreach (FieldInfo field in typeof(ModalPanel).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            if (field.GetValue(null) is Stack<ModalPanel> stack)
+                stack.Clear();
+            else
+                field.SetValue(null, null);
         foreach (Type type in typeof(GameControl).Assembly.GetTypes())
         {
             if (type.IsAbstract || type.BaseType == null || !type.BaseType.IsGenericType

@@ -18,46 +18,16 @@ public class TutorialTests
         EngineHost.Step();
     }
 
-    /// <summary>The hint panel prefab and the battle scene's camera with its spotlight (engine content Host leaves out).</summary>
-    static void HintContent()
-    {
-        GameObject panel = new GameObject("HintPanel"), label = new GameObject("Hint");
-        EngineHost.RegisterPrefab(Constants.Paths.UI_TUTORIAL_PATH + Constants.PrefabNames.UI.TUTORIAL_HINT_PANEL, panel);
-        label.transform.SetParent(panel.transform);
-        panel.AddComponent<RectTransform>();
-        HintRayCastBlocker blocker = panel.AddComponent<HintRayCastBlocker>();
-        blocker.hintPanel = label.AddComponent<RectTransform>();
-        blocker.hintText = label.AddComponent<Text>();
-        GameObject camera = new GameObject("Main Camera");
-        camera.AddComponent<Camera>();
-        camera.AddComponent<CameraHint>().hintMaterial = new Material();
-    }
-
-    /// <summary>The name entry prefab: its view with a name field and an okay button.</summary>
-    static void WelcomeContent()
-    {
-        GameObject prefab = new GameObject("WelcomeContentPanel"), input = new GameObject("Name"), okay = new GameObject("Okay");
-        EngineHost.RegisterPrefab(Constants.Paths.UI_USER_PREF_PATH + Constants.PrefabNames.UI.WELCOME_CONTENT_PANEL, prefab);
-        input.transform.SetParent(prefab.transform);
-        okay.transform.SetParent(prefab.transform);
-        UserWelcomeView welcome = prefab.AddComponent<UserWelcomeView>();
-        welcome.nameInput = input.AddComponent<InputField>();
-        welcome.okayButton = okay.AddComponent<Button>();
-    }
-
     [Fact]
     public void ANewPlayerStartsWithTheScriptedBattleAndWinsItWithTheLightSpell()
     {
         using var game = new TestGame();
         game.Boot(false);
-        BattleTests.RewardViewContent();
-        WelcomeContent();
         ResourceManager resources = AManager<ResourceManager>.Instance;
         int coins = resources.GetRes(ResourceType.COIN).count;
 
         TutorialDialogView dialog = Find<TutorialDialogView>(game);
         Assert.Equal(Constants.SceneName.BATTLE, Application.loadedLevelName);
-        HintContent();
         BattleController battle = BattleController.Instance;
         Assert.IsType<TutBOT>(battle.BOT);
         Assert.IsType<TutorialBoardController>(battle.BoardController);
@@ -89,7 +59,6 @@ public class TutorialTests
     {
         using var game = new TestGame();
         game.Boot();
-        WelcomeContent();
         bool entered = false;
 
         AManager<UIManager>.Instance.ShowEnterName(() => entered = true);

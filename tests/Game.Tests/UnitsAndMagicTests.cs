@@ -32,37 +32,31 @@ public class UnitsAndMagicTests
     static void Register()
     {
         EconomyUi.Register();
-        UnitView hireEntry = EconomyUi.Prefab<UnitView>();
-        hireEntry.gameObject.AddComponent<Button>();
-        HireUnitView hireView = hireEntry.gameObject.AddComponent<HireUnitView>();
-        hireView.unitView = hireEntry;
-        EconomyUi.Wire(hireView);
-        PublicHouseController tavern = EconomyUi.Prefab<PublicHouseController>("Prefabs/UI/PublicHouse/PublicHousePanel");
+        UnitView hireEntry = Host.Prefab<UnitView>(null, typeof(Button));
+        hireEntry.gameObject.AddComponent<HireUnitView>().unitView = hireEntry;
+        PublicHouseController tavern = Host.Prefab<PublicHouseController>("Prefabs/UI/PublicHouse/PublicHousePanel");
         tavern.unitViewList.viewPrefab = hireEntry.gameObject;
         tavern.unitHireTrainingView.nextLevelFullText = null;
 
-        UnitView barracksEntry = EconomyUi.Prefab<UnitView>();
-        barracksEntry.gameObject.AddComponent<Button>();
-        TrainingController barracks = EconomyUi.Prefab<TrainingController>("Prefabs/UI/Units/TrainingPanel");
-        barracks.unitViewList.viewPrefab = barracksEntry.gameObject;
+        TrainingController barracks = Host.Prefab<TrainingController>("Prefabs/UI/Units/TrainingPanel");
+        barracks.unitViewList.viewPrefab = Host.Prefab<UnitView>(null, typeof(Button)).gameObject;
         barracks.unitHireTrainingView.hireButton = null;
-        EconomyUi.Child(barracks.unitHireTrainingView, "ArrowContainer");
+        Host.Child(barracks.unitHireTrainingView.gameObject, "ArrowContainer");
 
-        EconomyUi.Add<BorderlessPanel>(EconomyUi.Prefab<UnitShortView>("Prefabs/UI/Units/TrainingDoneContent").gameObject);
-        EconomyUi.Child(EconomyUi.Button<Image>("Prefabs/UI/Facebook/FBLoginWithRewardButton").transform, "DiamondCount", typeof(Text));
-        EconomyUi.Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
-        EconomyUi.Prefab<InstantInfoView>("Prefabs/UI/Units/AccelerateCurrentUnitModalContent");
+        Host.Prefab<UnitShortView>("Prefabs/UI/Units/TrainingDoneContent", typeof(BorderlessPanel));
+        Host.Child(Host.Prefab<Image>("Prefabs/UI/Facebook/FBLoginWithRewardButton", typeof(Button)).gameObject, "DiamondCount", typeof(Text));
+        Host.Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
+        Host.Prefab<InstantInfoView>("Prefabs/UI/Units/AccelerateCurrentUnitModalContent");
 
-        MagicProdEntryView recipe = EconomyUi.Prefab<MagicProdEntryView>();
-        recipe.gameObject.AddComponent<Image>();
-        EconomyUi.Child(recipe.createContainer.transform, "Create", typeof(Button));
-        EconomyUi.Child(EconomyUi.Child(recipe.creatingContainer.transform, "SpeedUp", typeof(Button)).transform, "Price", typeof(Text));
-        recipe.needResources = Enumerable.Range(0, 3).Select(i => EconomyUi.Child(EconomyUi.Child(recipe, "Need" + i).transform, "Count", typeof(Text)).transform.parent).ToList();
-        CreateMagicPanel workshop = EconomyUi.Prefab<CreateMagicPanel>("Prefabs/UI/Magic/CreateMagicPanel");
+        MagicProdEntryView recipe = Host.Prefab<MagicProdEntryView>(null, typeof(Image));
+        Host.Child(recipe.createContainer, "Create", typeof(Button));
+        Host.Child(Host.Child(recipe.creatingContainer, "SpeedUp", typeof(Button)), "Price", typeof(Text));
+        recipe.needResources = Enumerable.Range(0, 3).Select(i => Host.Child(Host.Child(recipe.gameObject, "Need" + i), "Count", typeof(Text)).transform.parent).ToList();
+        CreateMagicPanel workshop = Host.Prefab<CreateMagicPanel>("Prefabs/UI/Magic/CreateMagicPanel");
         workshop.entryPrefab = recipe.gameObject;
-        workshop.subpanels = Enumerable.Range(0, 3).Select(i => EconomyUi.Child(workshop, "Tab" + i)).ToList();
+        workshop.subpanels = Enumerable.Range(0, 3).Select(i => Host.Child(workshop.gameObject, "Tab" + i)).ToList();
         workshop.tabButtons = new List<Button>();
-        EconomyUi.Add<ResourceIndication>(EconomyUi.Child(EconomyUi.Prefab<RectTransform>("Prefabs/UI/Resources/ResourceIndicationVFXScreenSpace"), "Indication"));
+        Host.Child(Host.Build("ResourceIndicationVFXScreenSpace", "Prefabs/UI/Resources/ResourceIndicationVFXScreenSpace"), "Indication", typeof(ResourceIndication));
     }
 
     /// <summary>The clock moves on by seconds for this activity.</summary>
@@ -262,45 +256,78 @@ public class UnitsAndMagicTests
         Assert.Null(Activities.GetActivityData("MAGIC_SPELL_LIGHT"));
     }
 
-    static FriendGiftsEntriesBuilder SendGiftsTab()
+    static FriendGiftsEntriesBuilder GiftsTab(FriendGiftsEntriesBuilder.FriendGiftsBuilderType type)
     {
-        FBUnitGiftView row = EconomyUi.Prefab<FBUnitGiftView>();
-        row.avatarHolder.gameObject.AddComponent<RectTransform>();
-        FriendGiftsEntriesBuilder tab = EconomyUi.Prefab<FriendGiftsEntriesBuilder>();
-        tab.viewPrefab = row.gameObject;
+        FriendGiftsEntriesBuilder tab = Host.Prefab<FriendGiftsEntriesBuilder>();
+        tab.viewPrefab = Host.Prefab<FBUnitGiftView>().gameObject;
+        tab.builderType = type;
         UnityEngine.Object.DestroyImmediate(tab.controller.builder.gameObject);
         tab.controller.builder = tab;
-        EconomyUi.Child(tab.noFriendsPanel.transform, "InviteFriendsLabel", typeof(Text));
-        tab.fbButtonFromNoFriendsPanel.gameObject.AddComponent<Button>();
-        EconomyUi.Child(tab.fbButtonFromNoFriendsPanel, "Text", typeof(Text));
+        Host.Child(tab.noFriendsPanel, "InviteFriendsLabel", typeof(Text));
+        tab.fbButtonFromNoFriendsPanel = Host.Child(tab.gameObject, "InviteButton", typeof(Button)).transform;
         return UnityEngine.Object.Instantiate(tab);
     }
 
-    [Fact]
-    public void MagicGiftIsSentToAFriendOnceADay()
+    // Another player, on another device, who uses the app through the Facebook stand-in.
+    static void OtherPlayer(string fbId, Action act)
     {
-        using TestGame game = Start();
-        Environment.SetEnvironmentVariable("FB_USER_ID", "fb-gifts-1");
+        Environment.SetEnvironmentVariable("FB_USER_ID", fbId);
+        FB.Login("user_friends", null);
+        act();
+        FB.Logout();
+    }
+
+    static T WithFacebook<T>(TestGame game, string fbId, Func<FriendGiftsEntriesBuilder.FriendGiftsBuilderType> tabType, Func<FriendGiftsEntriesBuilder, T> act)
+    {
         try
         {
-            SocialManager social = AManager<SocialManager>.Instance;
-            social.FBManager.Login();
-            // A friend the Graph listed earlier (the stand-in's own graph lists no friends).
-            social.FBManager.Friends["fb-gifts-2"] = new FBUserInfo("fb-gifts-2", "Friend");
-            FriendGiftsEntriesBuilder tab = SendGiftsTab();
-            Assert.True(game.Run(() => tab.container.GetComponentInChildren<FBUnitGiftView>() != null, 10));
-
-            tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
-
-            Assert.True(game.Run(() => social.NotAvailableFriendsToSend().ContainsKey("fb-gifts-2"), 10));
-            Assert.Equal(DateTime.Today.AddDays(1), social.NotAvailableFriendsToSend()["fb-gifts-2"]);
-            Assert.Empty(tab.friendsOnScreen);
-            Assert.True(tab.noFriendsPanel.activeSelf);
+            Environment.SetEnvironmentVariable("FB_USER_ID", fbId);
+            AManager<SocialManager>.Instance.FBManager.Login();
+            FriendGiftsEntriesBuilder tab = GiftsTab(tabType());
+            Assert.True(game.Run(() => tab.container.GetComponentInChildren<FBUnitGiftView>() != null));
+            return act(tab);
         }
         finally
         {
             FB.Logout();
             Environment.SetEnvironmentVariable("FB_USER_ID", null);
         }
+    }
+
+    [Fact]
+    public void MagicGiftIsSentToAFriendOnceADay()
+    {
+        using TestGame game = Start();
+        SocialManager social = AManager<SocialManager>.Instance;
+        OtherPlayer("fb-gifts-2", () => { });
+
+        WithFacebook(game, "fb-gifts-1", () => FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND, tab =>
+        {
+            tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+
+            Assert.True(game.Run(() => social.NotAvailableFriendsToSend().ContainsKey("fb-gifts-2")));
+            Assert.Equal(DateTime.Today.AddDays(1), social.NotAvailableFriendsToSend()["fb-gifts-2"]);
+            Assert.Empty(tab.friendsOnScreen);
+            Assert.True(tab.noFriendsPanel.activeSelf);
+            return 0;
+        });
+    }
+
+    [Fact]
+    public void MagicGiftFromAFriendIsReceived()
+    {
+        using TestGame game = Start();
+        OtherPlayer("fb-gifts-3", () => FB.AppRequest("gift", Facebook.OGActionType.Send, "og", new[] { "fb-gifts-4" }, "", "", null));
+        ResourceType[] gifts = { ResourceType.ENERGY_WATER, ResourceType.SHARDS_OF_CLOCK, ResourceType.SAGE_LEAVES };
+        int before = gifts.Sum(type => Wallet.GetRes(type).count);
+
+        WithFacebook(game, "fb-gifts-4", () => FriendGiftsEntriesBuilder.FriendGiftsBuilderType.RECEIVE, tab =>
+        {
+            tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+            return 0;
+        });
+
+        Assert.Equal(before + 1, gifts.Sum(type => Wallet.GetRes(type).count));
+        Assert.True(AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().ContainsKey("fb-gifts-3"));
     }
 }
