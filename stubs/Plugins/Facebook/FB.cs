@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK: sign-in is not rebuilt; FB.Login signs in the user named by the FB_USER_ID setting, and the Graph calls answer
+// Stand-in for the Facebook SDK: sign-in is not rebuilt; FB.Login signs in the user named by the FB_USER_ID setting, and the Graph calls answer, on the next frame,
 // from a small in-memory graph: the users who logged in here are each other's friends, and app requests wait for their recipient.
 using System;
 using System.Collections.Generic;
@@ -39,7 +39,8 @@ public static class FB
         UserId = id;
         users[id] = Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "FB user " + id;
         granted.UnionWith(scope.Split(','));
-        Answer(callback, new Dictionary<string, object> { { "user_id", id }, { "granted_scopes", string.Join(",", granted) } });
+        // The login dialog's answer comes at once.
+        if (callback != null) callback(new FBResult(Json.Serialize(new Dictionary<string, object> { { "user_id", id }, { "granted_scopes", string.Join(",", granted) } })));
     }
 
     public static void Logout()
@@ -117,8 +118,30 @@ public static class FB
         return (++lastId).ToString();
     }
 
+    // As the SDK does, Graph calls answer later (on the next frame), not inside the call.
     static void Answer(FacebookDelegate callback, object answer, string error = null)
     {
-        if (callback != null) callback(new FBResult(answer == null ? null : Json.Serialize(answer), error));
+        if (callback == null) return;
+        FBResult result = new FBResult(answer == null ? null : Json.Serialize(answer), error);
+        if (!dispatcher) dispatcher = new UnityEngine.GameObject("FB").AddComponent<Dispatcher>();
+        dispatcher.answers.Enqueue(() => callback(result));
+    }
+
+    static Dispatcher dispatcher;
+
+    class Dispatcher : UnityEngine.MonoBehaviour
+    {
+        public readonly Queue<Action> answers = new Queue<Action>();
+
+        void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        void Update()
+        {
+            for (int n = answers.Count; n > 0; n--)
+                answers.Dequeue()();
+        }
     }
 }

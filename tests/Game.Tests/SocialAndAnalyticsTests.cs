@@ -1,0 +1,137 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SocialAndAnalyticsTests : IDisposable
+{
+    // What the game logs during the test (the analytics stand-ins log each hit).
+    readonly List<string> log = new List<string>();
+
+    public SocialAndAnalyticsTests()
+    {
+        Application.logMessageReceived += Logged;
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= Logged;
+    }
+
+    void Logged(string message, string stackTrace, LogType type)
+    {
+        log.Add(message);
+    }
+
+    /// <summary>Runs act with the player logged in to Facebook as fbId (the stand-in's user), logged out after.</summary>
+    static void AsFacebookUser(string fbId, Action act, string permissions = "user_friends")
+    {
+        try
+        {
+            Environment.SetEnvironmentVariable("FB_USER_ID", fbId);
+            AManager<SocialManager>.Instance.FBManager.Login(permissions);
+            act();
+        }
+        finally
+        {
+            FB.Logout();
+            Environment.SetEnvironmentVariable("FB_USER_ID", null);
+        }
+    }
+
+    static RatingFriendsBuilder FriendsTab()
+    {
+        RatingFriendsBuilder prefab = Host.Prefab<RatingFriendsBuilder>();
+        prefab.viewPrefab = Host.Prefab<FBUnitView>(null, typeof(Image)).gameObject;
+        Host.Child(prefab.notLoggedInPanel, "ConnectToFBLabel", typeof(Text));
+        Host.Child(prefab.noFriendsPanel, "InviteFriendsLabel", typeof(Text));
+        prefab.fbButtonFromNotLoggedInPanel = Host.Child(prefab.gameObject, "LoginButton", typeof(Button)).transform;
+        prefab.fbButtonFromNoFriendsPanel = Host.Child(prefab.gameObject, "InviteButton", typeof(Button)).transform;
+        return prefab;
+    }
+
+    [Fact]
+    public void TheFriendsRatingListsFacebookFriendsWithTheirMedals()
+    {
+        using TestGame game = new TestGame();
+        game.Boot();
+        int uid = World.Api(game, "u_add", "{\"device_id\":\"friend\"}")["uid"].AsInt;
+        World.Api(game, "u_edit", "{\"uid\":" + uid + ", \"nick\":\"Friend\", \"rating\":42, \"soc_id\":\"fb-friend\"}");
+        Environment.SetEnvironmentVariable("FB_USER_ID", "fb-friend");
+        FB.Login("user_friends", null);
+        FB.Logout();
+        RatingFriendsBuilder prefab = FriendsTab();
+
+        AsFacebookUser("fb-me", () =>
+        {
+            RatingFriendsBuilder tab = UnityEngine.Object.Instantiate(prefab);
+            Assert.True(game.Run(() => tab.container.GetComponentInChildren<FBUnitView>() != null), "no friend listed");
+            Assert.Equal("42", tab.container.GetComponentInChildren<FBUnitView>().ratingText.text);
+        });
+    }
+
+    [Fact]
+    public void WithoutFriendsTheFriendsRatingOffersTheFacebookInvite()
+    {
+        using TestGame game = new TestGame();
+        game.Boot();
+        RatingFriendsBuilder prefab = FriendsTab();
+
+        AsFacebookUser("fb-alone", () =>
+        {
+            RatingFriendsBuilder tab = UnityEngine.Object.Instantiate(prefab);
+            Assert.True(game.Run(() => tab.noFriendsPanel.activeSelf), "no invite offered");
+            Assert.False(tab.notLoggedInPanel.activeSelf);
+            tab.fbButtonFromNoFriendsPanel.GetComponent<Button>().onClick.Invoke();
+            Assert.True(game.Run(() => log.Contains("[FBManager] InviteFriends SUCCESSFULL")), "no invite sent");
+        });
+    }
+
+    [Fact]
+    public void SharingAMedalPostsItToTheFeed()
+    {
+        using TestGame game = new TestGame();
+        game.Boot();
+        AsFacebookUser("fb-share", () =>
+        {
+            bool posted = false;
+            AManager<SocialManager>.Instance.FBPostMedalReceived("Hero", 1, "medal", true, () => posted = true);
+            Assert.True(game.Run(() => posted, 60), "the medal was not posted");
+        }, "user_friends,publish_actions");
+    }
+
+    [Fact]
+    public void TheHudFollowsThePlayersCoinsAndDiamonds()
+    {
+        using TestGame game = new TestGame();
+        game.Boot();
+        ResourceManager wallet = AManager<ResourceManager>.Instance;
+        UIInfoPanel hud = UnityEngine.Object.FindObjectOfType<UIInfoPanel>();
+        Assert.Equal(wallet.GetRes(ResourceType.COIN).count.ToString(), hud.goldView.count.text);
+
+        wallet.AddRes(ResourceType.COIN, 7);
+        wallet.PayRes(new Resource(ResourceType.DIAMOND, 1));
+        Assert.Equal(wallet.GetRes(ResourceType.COIN).count.ToString(), hud.goldView.count.text);
+        Assert.Equal(wallet.Diamods.ToString(), hud.diamondView.count.text);
+    }
+
+    [Fact]
+    public void ACompletedQuestIsLoggedToAnalytics()
+    {
+        using TestGame game = World.Start();
+        World.Complete(game, QuestID.METIS_DISTRICT_01_QUEST_01_01);
+        Assert.Contains(log, m => m.StartsWith("Analytics.CustomEvent quests {") && m.Contains("quest_"));
+    }
+
+    [Fact]
+    public void EachDayOfTheProfilesLifeIsLoggedOnce()
+    {
+        using TestGame game = new TestGame();
+        game.Boot();
+        AManager<PersistenceManager>.Instance.RegistrationDate = DateTime.Now.AddDays(-3).AddHours(-1).ToString();
+
+        game.Restart();
+        game.Restart();
+        Assert.Equal(new[] { "day=1", "day=2", "day=3" },
+            log.Where(m => m.StartsWith("Analytics.CustomEvent lifetime")).Select(m => m.Split('{', '}')[1]));
+    }
+}
