@@ -1,57 +1,268 @@
 // The engine's part of the start: what the first scene holds and the prefabs the game loads. Scenes and prefabs
 // are engine content that is not written; this builds the plain objects the game's code looks up in them.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.UI.General;
+using Assets.Scripts.UI.Pvp;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static class Host
 {
+    const string UI = "Prefabs/UI/", General = UI + "General/";
     static int unnamed;
 
     /// <summary>Registers the prefabs that the start and its scenes load, creates the first scene's objects; GameControl then boots the game.</summary>
     public static void Start()
     {
-        const string ui = "Prefabs/UI/", general = ui + "General/";
+        Dialogs();
+        Battle();
+        Economy();
+        Units();
+        Social();
+        World();
+        Build("Scenes", null, typeof(SceneObjects));
+        SceneObjects.Create(Application.loadedLevelName);
+        Build("GameControl", null, typeof(GameControl));
+    }
+
+    /// <summary>The modal panel, its contents and the general panels.</summary>
+    static void Dialogs()
+    {
         Prefab<GoogleAnalyticsV3>("Prefabs/GoogleAnalytics/GAv3");
-        ModalPanelElements modal = Prefab<ModalPanelElements>(general + "GeneralModalPanel");
-        modal.yesButton.transform.SetParent(modal.YesButtonContainer, false);
+        ModalPanelElements modal = Prefab<ModalPanelElements>(General + "GeneralModalPanel");
+        Place(modal.gameObject, "ModalCover/ContentGroup/Content", modal.contentGroup);
+        Place(modal.contentGroup.parent.gameObject, "Background/ButtonPanel", modal.buttonsPanel);
+        modal.yesButton.transform.SetParent(Place(modal.buttonsPanel.gameObject, "YesButtonContainer", modal.YesButtonContainer).transform, false);
         modal.noButton.transform.SetParent(modal.NoButtonContainer, false);
         modal.cancelButton.transform.SetParent(modal.CancelButtonContainer, false);
         modal.YesButtonText = modal.yesButton.GetComponentInChildren<Text>();
         modal.NoButtonText = modal.noButton.GetComponentInChildren<Text>();
         modal.CancelButtonText = modal.cancelButton.GetComponentInChildren<Text>();
         modal.banners[0].name = "Gift";
-        Prefab<Text>(general + "MessagePanel");
-        Prefab<Text>(general + "ErrorText");
-        Prefab<TechWorksView>(general + "TechWorkContent");
-        Prefab<MigrationWindow>(general + "MigrationDialogPanel");
-        Child(Child(Build("BackgroundSubMenu", general + "BackgroundSubMenu"), "PanelBackground"), "ContentWrapper");
-        Prefab<UIInfoPanel>(general + "MainInfoPanelTransparent");
-        Prefab<LeagueView>(ui + "Rating/DailyLeagueRewards", typeof(BorderlessPanel)).showEverydayRewards = true;
-        Prefab<LeagueView>(ui + "Rating/ToNextLeague");
-        Prefab<TutorialDialogView>(ui + "Tutorial/DialogPanel");
-        Prefab<HintRayCastBlocker>(ui + "Tutorial/HintPanel");
-        Prefab<UserWelcomeView>(ui + "User/WelcomeContentPanel");
-        Prefab<QuestDialogView>("Prefabs/StoryLine/UI/QuestDialogPanel", typeof(CanvasGroup));
-        Prefab<QuestRewardView>("Prefabs/StoryLine/UI/QuestRewardsContent", typeof(BorderlessPanel));
+        Prefab<Text>(General + "MessagePanel");
+        Prefab<Text>(General + "ErrorText");
+        Prefab<TechWorksView>(General + "TechWorkContent");
+        Prefab<MigrationWindow>(General + "MigrationDialogPanel");
+        Child(Child(Build("BackgroundSubMenu", General + "BackgroundSubMenu"), "PanelBackground"), "ContentWrapper");
+        Prefab<UIInfoPanel>(General + "MainInfoPanelTransparent");
+        Prefab<RectTransform>(General + "SpendDiamondsContent");
+        Prefab<Tooltip>(General + "Tooltip");
+        Prefab<ChooseLanguagePanel>(General + "ChooseLanguagePanel").viewPrefab = Prefab<Button>().gameObject;
+        Prefab<FeedbackView>(General + "FeedbackPanel");
+        SettingsView settings = Prefab<SettingsView>(General + "SettingsPanel");
+        settings.musicToggle = Child(settings.gameObject, "Music", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
+        settings.soundToggle = Child(settings.gameObject, "Sound", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
+        GameObject facebook = Child(settings.gameObject, "FacebookSettings");
+        Click(Child(facebook, "Button", typeof(Button), typeof(FacebookButton)).GetComponent<FacebookButton>(), "OnClick");
+        Child(Child(facebook, "ButtonReward", typeof(Button)), "DiamondCount", typeof(Text)).transform.parent.gameObject.SetActive(false);
+        Prefab<RateAppView>(UI + "RateApp/RateAppContent");
+        Child(Build("StepDebug", UI + "Tutorial/StepDebug"), "Text", typeof(Text));
+        Prefab<TutorialDialogView>(UI + "Tutorial/DialogPanel");
+        Prefab<HintRayCastBlocker>(UI + "Tutorial/HintPanel");
+        Prefab<UserWelcomeView>(UI + "User/WelcomeContentPanel");
+        Prefab<UserShortInfoView>(UI + "User/PlayerShortView");
+        PlayerTeamView team = Prefab<PlayerTeamView>(UI + "User/TeamInfoContentPanel");
+        team.upUnitPrefab = team.downUnitPrefab = Prefab<UnitShortView>().gameObject;
+    }
 
+    static void Battle()
+    {
         Prefab<Block>("Prefabs/Battle/BlockPrefab", typeof(Image));
         Prefab<Image>("Prefabs/Battle/CellBGPrefab");
-        Prefab<BattleUnitsPanel>(ui + "Battle/PlayerUnitPanel");
-        Prefab<BattleUnitsPanel>(ui + "Battle/EnemyUnitPanel");
-        Prefab<UnitBattleView>(ui + "Battle/UnitBattleView", typeof(Button));
-        Prefab<SpellPanel>(ui + "Battle/SpellPanel");
-        Prefab<SpellButtonView>(ui + "Battle/SpellButtonPrefab", typeof(Button));
-        Prefab<BattleRewardView>(ui + "Battle/BattleRewardViewPrefab", typeof(BorderlessPanel));
+        Prefab<BattleUnitsPanel>(UI + "Battle/PlayerUnitPanel");
+        Prefab<BattleUnitsPanel>(UI + "Battle/EnemyUnitPanel");
+        Prefab<UnitBattleView>(UI + "Battle/UnitBattleView", typeof(Button));
+        Prefab<SpellPanel>(UI + "Battle/SpellPanel");
+        Prefab<SpellButtonView>(UI + "Battle/SpellButtonPrefab", typeof(Button));
+        Prefab<BattleRewardView>(UI + "Battle/BattleRewardViewPrefab", typeof(BorderlessPanel));
         foreach (string vfx in new[] { "BlowVFXPrefab", "SpellVFXPrefab", "SoulVFXPrefab", "DamageIndicationVFX", "ManaCounterVFX" })
             Child(Build(vfx, "Prefabs/Battle/VFX/" + vfx), "Label", typeof(Text));
+        BattleHelpBuilder help = Prefab<BattleHelpBuilder>(UI + "Battle/BattleHelp");
+        help.viewPrefab = Prefab<BattleHelpTextView>().gameObject;
+        Child(help.viewPrefab, "Icon", typeof(Image));
+    }
 
-        Build("Scenes", null, typeof(SceneObjects));
-        SceneObjects.Create(Application.loadedLevelName);
-        Build("GameControl", null, typeof(GameControl));
+    /// <summary>The bank, the shop, sales, lives, ads and the resource dialogs.</summary>
+    static void Economy()
+    {
+        Prefab<BankPanel>(UI + "Bank/BankPanel");
+        Prefab<BankEntryView>(UI + "Bank/BankEntry");
+        Child(Prefab<RewardsView>(UI + "Bank/BuyResFromBankInfo").gameObject, "Ok", typeof(Button));
+        Prefab<RewardsView>(UI + "Rewards/ShopEntryRewards");
+        Prefab<ResourceView>(UI + "Rewards/ResourceContainer");
+        Prefab<ResourceView>(UI + "Resources/ResourceContainerInfo");
+        foreach (string missing in new[] { "Resources/MissingResources", "Magic/MissingMagicResources" })
+            Prefab<MissingResourcesView>(UI + missing).spendingButtonPrefab = Prefab<SpendingResourcesView>(null, typeof(Button)).gameObject;
+        Prefab<SpendingResourcesView>(UI + "Resources/SpendingResourceButton", typeof(Button));
+        Prefab<MissingLifeContent>(UI + "Life/MissingLifeContent");
+        Prefab<BuyLifeModalContent>(UI + "Life/BuyLifesModalContent");
+
+        ShopEntryView shopEntry = Prefab<ShopEntryView>();
+        Place(shopEntry.gameObject, "NameContainer/PriceContainer/BuyButton", shopEntry.buyButton).AddComponent<Button>();
+        Place(shopEntry.gameObject, "NameContainer/PriceContainer/OpenButton", shopEntry.openButton).AddComponent<Button>();
+        Prefab<ShopEntriesBuilder>(UI + "Shop/ShopPanelExt").shopEntryPrefab = shopEntry.gameObject;
+
+        Child(Prefab<SalesWindow>(UI + "Sales/SalesModalContent").bannerView.gameObject, "Text", typeof(Text));
+        Prefab<VideoBoostPanel>(UI + "Ads/VideoBoostContent");
+        Child(Prefab<Image>(UI + "Ads/VideoResourceContent").gameObject, "ResourceImage", typeof(Image));
+        Prefab<Image>(UI + "Ads/VideoLifeContent");
+        Prefab<Image>(UI + "Ads/VideoButton", typeof(Button));
+        Prefab<ChestInfoPanel>(UI + "Ads/ChestInfoContent");
+    }
+
+    /// <summary>The tavern, the barracks, the unit dialogs and the magic workshop.</summary>
+    static void Units()
+    {
+        UnitView hireEntry = Prefab<UnitView>(null, typeof(Button));
+        hireEntry.gameObject.AddComponent<HireUnitView>().unitView = hireEntry;
+        PublicHouseController tavern = Prefab<PublicHouseController>(UI + "PublicHouse/PublicHousePanel");
+        tavern.unitViewList.viewPrefab = hireEntry.gameObject;
+        tavern.unitHireTrainingView.nextLevelFullText = null;
+        Place(tavern.gameObject, "Content/UnitPanel/RightWrapper/HireButton", tavern.unitHireTrainingView.hireButton);
+        BackButton(tavern.gameObject);
+
+        TrainingController barracks = Prefab<TrainingController>(UI + "Units/TrainingPanel");
+        barracks.unitViewList.viewPrefab = Prefab<UnitView>(null, typeof(Button)).gameObject;
+        barracks.unitHireTrainingView.hireButton = null;
+        Child(barracks.unitHireTrainingView.gameObject, "ArrowContainer");
+        const string right = "Content/UnitPanel/Wrapper/MainUnitPanel/RightWrapper/Wrapper/";
+        Place(barracks.gameObject, right + "AccelerateButton", barracks.accelerateButton);
+        Place(barracks.gameObject, right + "ResourceTimeTrainingPanel/TimeTrainingButton", barracks.trainButton);
+        BackButton(barracks.gameObject);
+
+        Prefab<UnitShortView>(UI + "Units/TrainingDoneContent", typeof(BorderlessPanel));
+        Prefab<AccelerateInfoView>(UI + "Units/AccelerateOtherUnitModalContent");
+        Prefab<InstantInfoView>(UI + "Units/AccelerateCurrentUnitModalContent");
+        Prefab<UnitFullInfoView>(UI + "Units/PlayerUnitFullInfoPanel");
+        Prefab<UnitFullInfoView>(UI + "PublicHouse/HireUnitFullInfoPanel");
+        Build("HireRanksInfoPanel", UI + "PublicHouse/HireRanksInfoPanel");
+        Click(Prefab<OpenPublicHousePanel>(UI + "PublicHouse/OpenPublicHouseButton", typeof(Button)), "Open");
+        Build("ChangeTeamPanel", UI + "Change squad/ChangeTeamPanel");
+        Build("InventoryPanelExt", UI + "Inventory/InventoryPanelExt");
+
+        MagicProdEntryView recipe = Prefab<MagicProdEntryView>(null, typeof(Image));
+        Child(recipe.createContainer, "Create", typeof(Button));
+        Child(Child(recipe.creatingContainer, "SpeedUp", typeof(Button)), "Price", typeof(Text));
+        recipe.needResources = Enumerable.Range(0, 3).Select(i => Child(Child(recipe.gameObject, "Need" + i), "Count", typeof(Text)).transform.parent).ToList();
+        CreateMagicPanel workshop = Prefab<CreateMagicPanel>(UI + "Magic/CreateMagicPanel");
+        workshop.entryPrefab = recipe.gameObject;
+        workshop.subpanels = new List<GameObject> { Child(workshop.gameObject, "Create"), GiftsTab(workshop, FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND), GiftsTab(workshop, FriendGiftsEntriesBuilder.FriendGiftsBuilderType.RECEIVE) };
+        workshop.tabButtons = workshop.subpanels.Select(tab => Child(workshop.gameObject, tab.name + "Tab", typeof(Button)).GetComponent<Button>()).ToList();
+        Child(Build("ResourceIndicationVFXScreenSpace", UI + "Resources/ResourceIndicationVFXScreenSpace"), "Indication", typeof(ResourceIndication));
+        GameObject cantCreate = Build("CantCreateMagicContentPanel", UI + "Magic/CantCreateMagicContentPanel");
+        Child(Child(Child(cantCreate, "TimePanel"), "TimeTextContainer"), "TimeText", typeof(Text));
+        Child(Child(Child(cantCreate, "InstantButton", typeof(Button)), "PriceContainerPanel"), "InstantCostText", typeof(Text));
+        Build("SendMagicReachLimitPanel", UI + "Magic/SendMagicReachLimitPanel");
+    }
+
+    /// <summary>A tab of the magic workshop listing the friends to send gifts to, or whose gifts wait.</summary>
+    static GameObject GiftsTab(CreateMagicPanel workshop, FriendGiftsEntriesBuilder.FriendGiftsBuilderType type)
+    {
+        FBGiftsController tab = Child(workshop.gameObject, type.ToString(), typeof(FBGiftsController)).GetComponent<FBGiftsController>();
+        FriendGiftsEntriesBuilder builder = tab.builder;
+        builder.builderType = type;
+        UnityEngine.Object.DestroyImmediate(builder.controller.gameObject);
+        builder.controller = tab;
+        builder.viewPrefab = Prefab<FBUnitGiftView>().gameObject;
+        Child(builder.notLoggedInPanel, "ConnectToFBLabel", typeof(Text));
+        Child(builder.noFriendsPanel, "InviteFriendsLabel", typeof(Text));
+        builder.fbButtonFromNotLoggedInPanel = Child(builder.notLoggedInPanel, "LoginButton", typeof(Button)).transform;
+        builder.fbButtonFromNoFriendsPanel = Child(builder.noFriendsPanel, "InviteButton", typeof(Button)).transform;
+        return tab.gameObject;
+    }
+
+    /// <summary>Achievements, the advisor, the rating with its friends' tab, defence reports, Facebook's dialogs.</summary>
+    static void Social()
+    {
+        AchievementsEntryBuilder achievements = Prefab<AchievementsEntryBuilder>(UI + "Achievements/AchievementsPanel");
+        achievements.scrollRect.verticalScrollbar = Child(achievements.gameObject, "Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
+        Prefab<AchievementEntryView>(UI + "Achievements/AchievementsEntry");
+        GameObject glow = Child(Prefab<BorderlessPanel>(UI + "Achievements/AchievementCongratsContentPanel").gameObject, "Glow");
+        Child(glow, "AchievmentIcon", typeof(Image));
+        Child(glow, "AchievementName", typeof(Text));
+        Prefab<AdvisorPanelBuilder>(UI + "Advisor/AdvisorPanelExt").advicePrefab = Prefab<AdviceView>().gameObject;
+
+        GameObject rating = Build("RatingPanel", UI + "Rating/RatingPanel");
+        Child(rating, "World", typeof(RatingEntriesBuilder)).GetComponent<RatingEntriesBuilder>().viewPrefab = Prefab<RatingView>(null, typeof(Image)).gameObject;
+        RatingFriendsBuilder friends = Child(rating, "Friends", typeof(RatingFriendsBuilder)).GetComponent<RatingFriendsBuilder>();
+        friends.viewPrefab = Prefab<FBUnitView>(null, typeof(Image)).gameObject;
+        Child(friends.notLoggedInPanel, "ConnectToFBLabel", typeof(Text));
+        Child(friends.noFriendsPanel, "InviteFriendsLabel", typeof(Text));
+        friends.fbButtonFromNotLoggedInPanel = Child(friends.notLoggedInPanel, "LoginButton", typeof(Button)).transform;
+        friends.fbButtonFromNoFriendsPanel = Child(friends.noFriendsPanel, "InviteButton", typeof(Button)).transform;
+        friends.gameObject.SetActive(false);
+        ToggleActivator tabs = Child(rating, "FriendsTab", typeof(Toggle), typeof(ToggleActivator)).GetComponent<ToggleActivator>();
+        (tabs.onObject, tabs.offObject) = (friends.gameObject, rating.transform.Find("World").gameObject);
+        Build("LeaguesInfoContent", UI + "Rating/LeaguesInfoContent");
+        Prefab<LeagueView>(UI + "Rating/DailyLeagueRewards", typeof(BorderlessPanel)).showEverydayRewards = true;
+        Prefab<LeagueView>(UI + "Rating/ToNextLeague");
+        Prefab<AttackReportBuilder>(UI + "Attack Reports/AttackReportsPanel").viewPrefab = Prefab<AttackReportView>(null, typeof(Image)).gameObject;
+
+        foreach (string content in new[] { "FBLoginWithRewardContent", "AskFBLikeContent" })
+            Child(Child(Build(content, UI + "Facebook/" + content), "InsideContainer"), "DiamondsCount", typeof(Text));
+        foreach (string button in new[] { "FBLoginWithRewardButton", "AskFBLikeButton" })
+            Child(Build(button, UI + "Facebook/" + button, typeof(Button)), "DiamondCount", typeof(Text));
+        Prefab<Button>(UI + "Facebook/FacebookButton");
+    }
+
+    /// <summary>The story line: the district's points and panels, the camps, the quests' dialogs and the PvP panel.</summary>
+    static void World()
+    {
+        const string story = "Prefabs/StoryLine/";
+        Prefab<QuestDialogView>(story + "UI/QuestDialogPanel", typeof(CanvasGroup));
+        Prefab<QuestRewardView>(story + "UI/QuestRewardsContent", typeof(BorderlessPanel));
+        Prefab<DistrictPointPanel>(story + "UI/DistrictPointPanel").questViewPrefab = Prefab<QuestView>().gameObject;
+        Prefab<QuestPointMapView>(story + "DistrictQuestPoint").progressImages = new Sprite[3];
+        Prefab<CampPointMapView>(story + "DistrictCampPoint");
+        Prefab<ProductionPointMapView>(story + "DistrictProductionPoint");
+        Prefab<Bubble>(story + "UIBubble");
+        Prefab<WayPoint>(story + "WayPointPrefab", typeof(SpriteRenderer));
+        Prefab<ResourceIndication>(story + "District/VFX/ResourceIndicationVFX");
+        Prefab<WorldCanvasFingerPointer>(story + "FingerPointerPrefab");
+
+        ResourceDropView drop = Prefab<ResourceDropView>();
+        drop.icon.gameObject.AddComponent<Button>();
+        CampPanel camp = Prefab<CampPanel>(story + "District/CampPanel");
+        camp.possibleRewardPrefab = drop.gameObject;
+        GameObject withCount = Build("ResourceWithCount", story + "UI/ResourceWithCount");
+        Child(withCount, "Image", typeof(Image));
+        Child(withCount, "Text", typeof(Text));
+
+        PvpPanel pvp = Prefab<PvpPanel>(UI + "Pvp/PvpPanel");
+        PvpUnitView unit = Prefab<PvpUnitView>();
+        foreach (GameObject animated in new[] { unit.infoPanel, unit.unitImageACont, unit.unitImageBCont })
+            animated.AddComponent<Animator>();
+        pvp.unitInfoPrefab = unit.gameObject;
+        pvp.possibleRewardPrefab = drop.gameObject;
+    }
+
+    /// <summary>The part moved to the path under the parent (its missing steps made), named as the path's last step.</summary>
+    public static GameObject Place(GameObject parent, string path, Component part)
+    {
+        Transform at = parent.transform;
+        string[] steps = path.Split('/');
+        foreach (string step in steps.Take(steps.Length - 1))
+            at = at.Find(step) ?? Child(at.gameObject, step).transform;
+        part.name = steps.Last();
+        part.transform.SetParent(at, false);
+        return part.gameObject;
+    }
+
+    /// <summary>The button of the target's object calls the target's method on a click, as the editor wires it.</summary>
+    public static void Click(Component target, string method)
+    {
+        EditorClick click = target.gameObject.AddComponent<EditorClick>();
+        (click.target, click.method) = (target, method);
+    }
+
+    /// <summary>A panel's back button, closing the panel on top.</summary>
+    static void BackButton(GameObject panel)
+    {
+        EditorClick click = Child(panel, "BackBtn", typeof(Button), typeof(EditorClick)).GetComponent<EditorClick>();
+        (click.manager, click.method) = (typeof(UIManager).AssemblyQualifiedName, "CloseCurrentPanel");
     }
 
     /// <summary>A prefab of T and the more components at the Resources path, or (path null) one that only a field refers to.</summary>
@@ -139,5 +350,25 @@ public static class Host
             : name.EndsWith("refab") ? new[] { typeof(ResourceView) } : new Type[0];
         GameObject go = name.EndsWith("refab") ? Build(name, "Host/" + name + ++unnamed, holds) : Node(owner, name, holds, depth + 1);
         return type == typeof(GameObject) ? go : type.IsInstanceOfType(go.transform) ? go.transform : go.GetComponent(type);
+    }
+}
+
+/// <summary>
+/// A click wired in the editor (a persistent listener): it calls the method of the target, or of the live manager of
+/// that type, and an instance of the prefab calls its own copy of the target.
+/// </summary>
+public class EditorClick : MonoBehaviour
+{
+    public Component target;
+    public string manager;
+    public string method;
+
+    private void Awake()
+    {
+        GetComponent<Button>().onClick.AddListener(() =>
+        {
+            object on = target != null ? target : FindObjectOfType(Type.GetType(manager));
+            on.GetType().GetMethod(method, Type.EmptyTypes).Invoke(on, null);
+        });
     }
 }

@@ -232,9 +232,6 @@ public class BattleTests
     {
         using var game = new TestGame();
         game.Boot();
-        BattleHelpBuilder builder = Host.Prefab<BattleHelpBuilder>("Prefabs/UI/Battle/BattleHelp");
-        builder.viewPrefab = Host.Prefab<BattleHelpTextView>().gameObject;
-        Host.Child(builder.viewPrefab, "Icon", typeof(Image));
         Hire("WARRIOR");
         StartBattle(game, new UnitData { id = "ENEMY_BANDIT_WEAK", level = 1 });
 

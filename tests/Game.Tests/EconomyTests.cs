@@ -5,36 +5,6 @@ using Xunit;
 /// <summary>The engine content the economy, unit and magic tests open (on top of Host's), and the player's steps.</summary>
 static class EconomyUi
 {
-    /// <summary>The prefabs of the bank, the shop and the dialogs of these jobs, registered after the start (Host).</summary>
-    public static void Register()
-    {
-        Host.Prefab<BankPanel>("Prefabs/UI/Bank/BankPanel");
-        Host.Prefab<BankEntryView>("Prefabs/UI/Bank/BankEntry");
-        Host.Child(Host.Prefab<RewardsView>("Prefabs/UI/Bank/BuyResFromBankInfo").gameObject, "Ok", typeof(Button));
-        Host.Prefab<RewardsView>("Prefabs/UI/Rewards/ShopEntryRewards");
-        Host.Prefab<MissingResourcesView>("Prefabs/UI/Resources/MissingResources").spendingButtonPrefab = Host.Prefab<SpendingResourcesView>(null, typeof(Button)).gameObject;
-        Host.Prefab<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton", typeof(Button));
-        Host.Prefab<MissingLifeContent>("Prefabs/UI/Life/MissingLifeContent");
-        Host.Prefab<BuyLifeModalContent>("Prefabs/UI/Life/BuyLifesModalContent");
-
-        ShopEntryView shopEntry = Host.Prefab<ShopEntryView>();
-        shopEntry.buyButton.gameObject.AddComponent<Button>();
-        shopEntry.openButton.gameObject.AddComponent<Button>();
-        Host.Prefab<ShopEntriesBuilder>("Prefabs/UI/Shop/ShopPanelExt").shopEntryPrefab = shopEntry.gameObject;
-
-        Host.Child(Host.Prefab<SalesWindow>("Prefabs/UI/Sales/SalesModalContent").bannerView.gameObject, "Text", typeof(Text));
-        Host.Prefab<VideoBoostPanel>("Prefabs/UI/Ads/VideoBoostContent");
-        Host.Child(Host.Prefab<Image>("Prefabs/UI/Ads/VideoResourceContent").gameObject, "ResourceImage", typeof(Image));
-        Host.Prefab<Image>("Prefabs/UI/Ads/VideoLifeContent");
-        Host.Prefab<Image>("Prefabs/UI/Ads/VideoButton", typeof(Button));
-    }
-
-    /// <summary>A scene object built like the prefab of T.</summary>
-    public static T Spawn<T>() where T : Component
-    {
-        return UnityEngine.Object.Instantiate(Host.Prefab<T>());
-    }
-
     public static ModalPanelElements Dialog
     {
         get { return ModalPanel.CurrentModalPanel.ModalPanelElements; }
@@ -90,7 +60,6 @@ public class EconomyTests
     {
         TestGame game = new TestGame();
         game.Boot();
-        EconomyUi.Register();
         return game;
     }
 
@@ -243,9 +212,7 @@ public class EconomyTests
 
     static SalesView Sale(SalesType type)
     {
-        SalesController sales = EconomyUi.Spawn<SalesController>();
-        sales.viewPrefab = Host.Prefab<SalesView>().gameObject;
-        EngineHost.Step();
+        SalesController sales = UnityEngine.Object.FindObjectOfType<SalesController>();
         return sales.container.GetComponentsInChildren<SalesView>().Single(view => view.Data.type == type);
     }
 

@@ -8,32 +8,6 @@ using Object = UnityEngine.Object;
 
 public class PvpAndAchievementTests
 {
-    /// <summary>The rating, defence-report and team panels.</summary>
-    static void Register()
-    {
-        Host.Prefab<RatingEntriesBuilder>("Prefabs/UI/Rating/RatingPanel").viewPrefab = Host.Prefab<RatingView>(null, typeof(Image)).gameObject;
-        Host.Prefab<AttackReportBuilder>("Prefabs/UI/Attack Reports/AttackReportsPanel").viewPrefab = Host.Prefab<AttackReportView>(null, typeof(Image)).gameObject;
-        Host.Prefab<UserShortInfoView>("Prefabs/UI/User/PlayerShortView");
-        PlayerTeamView team = Host.Prefab<PlayerTeamView>("Prefabs/UI/User/TeamInfoContentPanel");
-        team.upUnitPrefab = team.downUnitPrefab = Host.Prefab<UnitShortView>().gameObject;
-    }
-
-    /// <summary>The achievement and advisor panels and the social buttons on them.</summary>
-    static void RegisterRewards()
-    {
-        Host.Prefab<Button>("Prefabs/UI/Facebook/FBLoginWithRewardButton");
-        Host.Prefab<Button>("Prefabs/UI/Facebook/FacebookButton");
-
-        AchievementsEntryBuilder achievements = Host.Prefab<AchievementsEntryBuilder>("Prefabs/UI/Achievements/AchievementsPanel");
-        achievements.scrollRect.verticalScrollbar = Host.Child(achievements.gameObject, "Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
-        Host.Prefab<AchievementEntryView>("Prefabs/UI/Achievements/AchievementsEntry");
-        GameObject glow = Host.Child(Host.Prefab<BorderlessPanel>("Prefabs/UI/Achievements/AchievementCongratsContentPanel").gameObject, "Glow");
-        Host.Child(glow, "AchievmentIcon", typeof(Image));
-        Host.Child(glow, "AchievementName", typeof(Text));
-
-        Host.Prefab<AdvisorPanelBuilder>("Prefabs/UI/Advisor/AdvisorPanelExt").advicePrefab = Host.Prefab<AdviceView>().gameObject;
-    }
-
     /// <summary>Opens the arena from the village and waits until the search has found an opponent.</summary>
     static PvpPanel OpenArena(TestGame game)
     {
@@ -87,7 +61,6 @@ public class PvpAndAchievementTests
     public void DefenceReportsListTheFightsAnotherPlayerStartedAgainstUs()
     {
         using TestGame game = World.Start(false);
-        Register();
         int me = AManager<PersistenceManager>.Instance.UserId;
         int rival = World.Opponent(game, 0, "Rival");
         Assert.Equal(me, World.Api(game, "get_op", "{\"uid\":" + rival + ", \"rating\":0}")["uid"].AsInt);
@@ -107,7 +80,6 @@ public class PvpAndAchievementTests
     public void TheWorldRatingListsThePlayersByTheirMedals()
     {
         using TestGame game = World.Start(false);
-        Register();
         World.Opponent(game, 40, "Second");
         World.Opponent(game, 90, "First");
 
@@ -137,7 +109,6 @@ public class PvpAndAchievementTests
     public void ReachingTheNextLeaguesMedalsInTheVillagePromotesAndPaysItsJoinRewards()
     {
         using TestGame game = World.Start(false);
-        RegisterRewards();
         LeagueManager leagues = AManager<LeagueManager>.Instance;
         List<LeagueEntryData> promotions = new List<LeagueEntryData>();
         leagues.OnNewLeagueDelegate += promotions.Add;
@@ -160,7 +131,6 @@ public class PvpAndAchievementTests
     public void TheLeagueFollowsTheBestMedalCountAndAPromotionAwayFromTheVillageWaitsForIt()
     {
         using TestGame game = World.Start();
-        RegisterRewards();
         LeagueManager leagues = AManager<LeagueManager>.Instance;
         Assert.Equal(new[] { 1, 1, 2, 2, 3 }, new[] { 0, 29, 30, 79, 80 }.Select(m => leagues.FindLeague(m).id));
         LeagueEntryData third = leagues.Leagues[2];
@@ -224,7 +194,6 @@ public class PvpAndAchievementTests
     public void ClaimingAnAchievementPaysItsLevelsRewardAndShowsTheCongratulation()
     {
         using TestGame game = World.Start(false);
-        RegisterRewards();
         AchievementData recruiter = AManager<AchievementsController>.Instance.achievementsData.Single(a => a.id == "recruiter");
         int diamonds = World.Wallet.Diamods;
 
@@ -290,7 +259,6 @@ public class PvpAndAchievementTests
     public void FollowingTheFightingAdviceLeadsToTheArenaWithItsHint()
     {
         using TestGame game = World.Start(false);
-        RegisterRewards();
 
         new GameObject("Advisor").AddComponent<OpenAdvisorPanel>().Open();
         EngineHost.Step();

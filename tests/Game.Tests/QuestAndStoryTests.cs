@@ -11,34 +11,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 static class World
 {
-    public static void Register()
-    {
-        Host.Prefab<DistrictPointPanel>("Prefabs/StoryLine/UI/DistrictPointPanel").questViewPrefab = Host.Prefab<QuestView>().gameObject;
-        Host.Prefab<QuestPointMapView>("Prefabs/StoryLine/DistrictQuestPoint").progressImages = new Sprite[3];
-        Host.Prefab<CampPointMapView>("Prefabs/StoryLine/DistrictCampPoint");
-        Host.Prefab<ProductionPointMapView>("Prefabs/StoryLine/DistrictProductionPoint");
-
-        CampPanel camp = Host.Prefab<CampPanel>("Prefabs/StoryLine/District/CampPanel");
-        GameObject withCount = Host.Build("ResourceWithCount", "Prefabs/StoryLine/UI/ResourceWithCount");
-        Host.Child(withCount, "Image", typeof(Image));
-        Host.Child(withCount, "Text", typeof(Text));
-        Host.Prefab<RectTransform>("Prefabs/UI/General/SpendDiamondsContent");
-        Host.Prefab<SpendingResourcesView>("Prefabs/UI/Resources/SpendingResourceButton", typeof(Button));
-        Host.Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
-        Host.Prefab<ResourceIndication>("Prefabs/StoryLine/District/VFX/ResourceIndicationVFX");
-        Host.Prefab<WorldCanvasFingerPointer>("Prefabs/StoryLine/FingerPointerPrefab");
-
-        PvpPanel pvp = Host.Prefab<PvpPanel>("Prefabs/UI/Pvp/PvpPanel");
-        PvpUnitView unit = Host.Prefab<PvpUnitView>();
-        foreach (GameObject animated in new[] { unit.infoPanel, unit.unitImageACont, unit.unitImageBCont })
-            animated.AddComponent<Animator>();
-        pvp.unitInfoPrefab = unit.gameObject;
-        ResourceDropView drop = Host.Prefab<ResourceDropView>();
-        drop.icon.gameObject.AddComponent<Button>();
-        pvp.possibleRewardPrefab = drop.gameObject;
-        camp.possibleRewardPrefab = drop.gameObject;
-    }
-
     /// <summary>Hands a quest's reward out as QuestManager does once a battle or a payment met it.</summary>
     public static void Complete(TestGame game, QuestID id)
     {
@@ -73,7 +45,6 @@ static class World
     {
         TestGame game = new TestGame();
         game.Boot();
-        Register();
         UnitManager units = AManager<UnitManager>.Instance;
         units.HireUnit(units.HireUnits.First(u => u.Type.type == UnitType.WARRIOR));
         string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";

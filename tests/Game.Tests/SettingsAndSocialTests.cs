@@ -31,7 +31,6 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        Host.Prefab<ChooseLanguagePanel>(General + Constants.PrefabNames.UI.CHOOSE_LANGUAGE_PANEL).viewPrefab = Host.Prefab<Button>().gameObject;
 
         ChooseLanguagePanel panel = Open<ChooseLanguagePanel>(AManager<UIManager>.Instance.ShowChooseLanguage).GetComponent<ChooseLanguagePanel>();
         panel.container.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == "Русский").onClick.Invoke();
@@ -45,12 +44,6 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        SettingsView settings = Host.Prefab<SettingsView>(General + Constants.PrefabNames.UI.SETTINGS_PANEL);
-        settings.musicToggle = Host.Child(settings.gameObject, "Music", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
-        settings.soundToggle = Host.Child(settings.gameObject, "Sound", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
-        GameObject facebook = Host.Child(settings.gameObject, "FacebookSettings");
-        Host.Child(facebook, "Button", typeof(Button));
-        Host.Child(Host.Child(facebook, "ButtonReward", typeof(Button)), "DiamondCount", typeof(Text));
 
         SettingsView view = Open<SettingsView>(AManager<UIManager>.Instance.ShowSettings).GetComponent<SettingsView>();
         game.Run(() => false, 0.1f);
@@ -82,7 +75,6 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        Host.Prefab<FeedbackView>(General + Constants.PrefabNames.UI.FEEDBACK_PANEL);
 
         OpenFeedback("The gate", "The village gate does not open.", "mira@example.com");
         Assert.True(game.Run(() => TestUi.Shown == null), "the dialog stayed open");
@@ -100,7 +92,6 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        Host.Prefab<FeedbackView>(General + Constants.PrefabNames.UI.FEEDBACK_PANEL);
 
         FeedbackView view = OpenFeedback("ab", "The village gate does not open.", "mira.example.com");
         LocaleManager locale = AManager<LocaleManager>.Instance;
@@ -113,7 +104,6 @@ public class SettingsAndSocialTests
     {
         using var game = new TestGame();
         game.Boot();
-        Host.Prefab<RateAppView>(Constants.Paths.UI_RATE_APP_PATH + Constants.PrefabNames.UI.RATE_APP_CONTENT);
         PersistenceManager persistence = AManager<PersistenceManager>.Instance;
 
         RateAppView view = Open<RateAppView>(AManager<UIManager>.Instance.ShowRateApp).GetComponent<RateAppView>();
@@ -125,14 +115,6 @@ public class SettingsAndSocialTests
         view.buttons[3].onClick.Invoke();
         Assert.Contains("market://details?id=", Assert.Single(TestUi.OpenedUrls(view.rateButton.onClick.Invoke)));
         Assert.True(persistence.GetIsAppRatedInStore());
-    }
-
-    static void FacebookDialogs()
-    {
-        foreach (string content in new[] { Constants.PrefabNames.UI.FACEBOOK_LOGIN_WITH_REWARD_CONTENT, Constants.PrefabNames.UI.FACEBOOK_ASK_LIKE_CONTENT })
-            Host.Child(Host.Child(Host.Build(content, Facebook + content), "InsideContainer"), "DiamondsCount", typeof(Text));
-        foreach (string button in new[] { Constants.PrefabNames.UI.FACEBOOK_LOGIN_WITH_REWARD_BUTTON, Constants.PrefabNames.UI.FACEBOOK_ASK_LIKE_BUTTON })
-            Host.Child(Host.Build(button, Facebook + button, typeof(Button)), "DiamondCount", typeof(Text));
     }
 
     static void PressDialogButton() => TestUi.Shown.YesButtonContainer.GetComponentsInChildren<Button>().Last().onClick.Invoke();
@@ -152,7 +134,6 @@ public class SettingsAndSocialTests
         try
         {
             game.Boot();
-            FacebookDialogs();
             ResourceManager resources = AManager<ResourceManager>.Instance;
             int diamonds = resources.Diamods;
 

@@ -38,15 +38,13 @@ public class SocialAndAnalyticsTests : IDisposable
         }
     }
 
+    /// <summary>Opens the rating and taps its friends' tab.</summary>
     static RatingFriendsBuilder FriendsTab()
     {
-        RatingFriendsBuilder prefab = Host.Prefab<RatingFriendsBuilder>();
-        prefab.viewPrefab = Host.Prefab<FBUnitView>(null, typeof(Image)).gameObject;
-        Host.Child(prefab.notLoggedInPanel, "ConnectToFBLabel", typeof(Text));
-        Host.Child(prefab.noFriendsPanel, "InviteFriendsLabel", typeof(Text));
-        prefab.fbButtonFromNotLoggedInPanel = Host.Child(prefab.gameObject, "LoginButton", typeof(Button)).transform;
-        prefab.fbButtonFromNoFriendsPanel = Host.Child(prefab.gameObject, "InviteButton", typeof(Button)).transform;
-        return prefab;
+        AManager<UIManager>.Instance.OpenRatingPanel();
+        Transform rating = UnityEngine.Object.FindObjectOfType<RatingEntriesBuilder>().transform.parent;
+        rating.Find("FriendsTab").GetComponent<Toggle>().isOn = true;
+        return rating.GetComponentInChildren<RatingFriendsBuilder>();
     }
 
     [Fact]
@@ -59,11 +57,10 @@ public class SocialAndAnalyticsTests : IDisposable
         Environment.SetEnvironmentVariable("FB_USER_ID", "fb-friend");
         FB.Login("user_friends", null);
         FB.Logout();
-        RatingFriendsBuilder prefab = FriendsTab();
 
         AsFacebookUser("fb-me", () =>
         {
-            RatingFriendsBuilder tab = UnityEngine.Object.Instantiate(prefab);
+            RatingFriendsBuilder tab = FriendsTab();
             Assert.True(game.Run(() => tab.container.GetComponentInChildren<FBUnitView>() != null), "no friend listed");
             Assert.Equal("42", tab.container.GetComponentInChildren<FBUnitView>().ratingText.text);
         });
@@ -74,11 +71,10 @@ public class SocialAndAnalyticsTests : IDisposable
     {
         using TestGame game = new TestGame();
         game.Boot();
-        RatingFriendsBuilder prefab = FriendsTab();
 
         AsFacebookUser("fb-alone", () =>
         {
-            RatingFriendsBuilder tab = UnityEngine.Object.Instantiate(prefab);
+            RatingFriendsBuilder tab = FriendsTab();
             Assert.True(game.Run(() => tab.noFriendsPanel.activeSelf), "no invite offered");
             Assert.False(tab.notLoggedInPanel.activeSelf);
             tab.fbButtonFromNoFriendsPanel.GetComponent<Button>().onClick.Invoke();

@@ -24,39 +24,7 @@ public class UnitsAndMagicTests
     {
         TestGame game = new TestGame();
         game.Boot();
-        Register();
         return game;
-    }
-
-    /// <summary>The tavern, the barracks, the magic workshop and their dialogs, on top of the economy prefabs.</summary>
-    static void Register()
-    {
-        EconomyUi.Register();
-        UnitView hireEntry = Host.Prefab<UnitView>(null, typeof(Button));
-        hireEntry.gameObject.AddComponent<HireUnitView>().unitView = hireEntry;
-        PublicHouseController tavern = Host.Prefab<PublicHouseController>("Prefabs/UI/PublicHouse/PublicHousePanel");
-        tavern.unitViewList.viewPrefab = hireEntry.gameObject;
-        tavern.unitHireTrainingView.nextLevelFullText = null;
-
-        TrainingController barracks = Host.Prefab<TrainingController>("Prefabs/UI/Units/TrainingPanel");
-        barracks.unitViewList.viewPrefab = Host.Prefab<UnitView>(null, typeof(Button)).gameObject;
-        barracks.unitHireTrainingView.hireButton = null;
-        Host.Child(barracks.unitHireTrainingView.gameObject, "ArrowContainer");
-
-        Host.Prefab<UnitShortView>("Prefabs/UI/Units/TrainingDoneContent", typeof(BorderlessPanel));
-        Host.Child(Host.Prefab<Image>("Prefabs/UI/Facebook/FBLoginWithRewardButton", typeof(Button)).gameObject, "DiamondCount", typeof(Text));
-        Host.Prefab<AccelerateInfoView>("Prefabs/UI/Units/AccelerateOtherUnitModalContent");
-        Host.Prefab<InstantInfoView>("Prefabs/UI/Units/AccelerateCurrentUnitModalContent");
-
-        MagicProdEntryView recipe = Host.Prefab<MagicProdEntryView>(null, typeof(Image));
-        Host.Child(recipe.createContainer, "Create", typeof(Button));
-        Host.Child(Host.Child(recipe.creatingContainer, "SpeedUp", typeof(Button)), "Price", typeof(Text));
-        recipe.needResources = Enumerable.Range(0, 3).Select(i => Host.Child(Host.Child(recipe.gameObject, "Need" + i), "Count", typeof(Text)).transform.parent).ToList();
-        CreateMagicPanel workshop = Host.Prefab<CreateMagicPanel>("Prefabs/UI/Magic/CreateMagicPanel");
-        workshop.entryPrefab = recipe.gameObject;
-        workshop.subpanels = Enumerable.Range(0, 3).Select(i => Host.Child(workshop.gameObject, "Tab" + i)).ToList();
-        workshop.tabButtons = new List<Button>();
-        Host.Child(Host.Build("ResourceIndicationVFXScreenSpace", "Prefabs/UI/Resources/ResourceIndicationVFXScreenSpace"), "Indication", typeof(ResourceIndication));
     }
 
     /// <summary>The clock moves on by seconds for this activity.</summary>
@@ -167,11 +135,8 @@ public class UnitsAndMagicTests
         UnitData bandit = Hire("ENEMY_BANDIT_WEAK");
         bool changed = false;
         Units.onActiveTeamChanged += () => changed = true;
-        PvpUnitView card = EconomyUi.Spawn<PvpUnitView>();
-        card.unitImageACont.AddComponent<Animator>();
-        card.unitImageBCont.AddComponent<Animator>();
-        PvpUnitView.isEnemyParam = false;
-        card.SetData(Units.ActiveUnits.Single());
+        AManager<UIManager>.Instance.OpenPvpPanel(new Resource(ResourceType.LIFE, 1));
+        PvpUnitView card = UnityEngine.Object.FindObjectOfType<PvpPanel>().playerUnitsPanel.GetComponentInChildren<PvpUnitView>();
 
         card.nextUnitButton.onClick.Invoke();
 
@@ -192,7 +157,6 @@ public class UnitsAndMagicTests
         EconomyUi.Save(game);
 
         game.Restart();
-        Register();
 
         Assert.Equal(lights + 1, Wallet.LightSpell);
         Assert.Null(Activities.GetActivityData("MAGIC_SPELL_LIGHT"));
@@ -256,16 +220,14 @@ public class UnitsAndMagicTests
         Assert.Null(Activities.GetActivityData("MAGIC_SPELL_LIGHT"));
     }
 
+    /// <summary>Opens the magic workshop and taps the gifts tab of the type.</summary>
     static FriendGiftsEntriesBuilder GiftsTab(FriendGiftsEntriesBuilder.FriendGiftsBuilderType type)
     {
-        FriendGiftsEntriesBuilder tab = Host.Prefab<FriendGiftsEntriesBuilder>();
-        tab.viewPrefab = Host.Prefab<FBUnitGiftView>().gameObject;
-        tab.builderType = type;
-        UnityEngine.Object.DestroyImmediate(tab.controller.builder.gameObject);
-        tab.controller.builder = tab;
-        Host.Child(tab.noFriendsPanel, "InviteFriendsLabel", typeof(Text));
-        tab.fbButtonFromNoFriendsPanel = Host.Child(tab.gameObject, "InviteButton", typeof(Button)).transform;
-        return UnityEngine.Object.Instantiate(tab);
+        AManager<UIManager>.Instance.OpenCreateMagicPanel();
+        CreateMagicPanel workshop = UnityEngine.Object.FindObjectOfType<CreateMagicPanel>();
+        int tab = workshop.subpanels.FindIndex(panel => panel.name == type.ToString());
+        workshop.tabButtons[tab].onClick.Invoke();
+        return workshop.subpanels[tab].GetComponent<FBGiftsController>().builder;
     }
 
     // Another player, on another device, who uses the app through the Facebook stand-in.
