@@ -238,7 +238,7 @@ public class BattleTests
         Hire("WARRIOR");
         StartBattle(game, new UnitData { id = "ENEMY_BANDIT_WEAK", level = 1 });
 
-        new GameObject("HelpButton").AddComponent<OpenBattleInfo>().Open();
+        UnityEngine.Object.FindObjectOfType<OpenBattleInfo>().Open();
         EngineHost.Step();
 
         BattleHelpTextView[] tips = UnityEngine.Object.FindObjectOfType<BattleHelpBuilder>().container.GetComponentsInChildren<BattleHelpTextView>();

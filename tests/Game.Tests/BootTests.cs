@@ -157,7 +157,7 @@ public class BootTests
         game.Boot();
         int old = AManager<PersistenceManager>.Instance.UserId;
 
-        new GameObject("StartOver").AddComponent<StartFromTheBeginning>().OnClick();
+        UnityEngine.Object.FindObjectOfType<StartFromTheBeginning>().OnClick();
         // Past the tutorial, where the boot would ask the server for this device's other profiles.
         PlayerPrefs.SetInt("TutorialIsDone", 1);
         TestUi.Started(game);
@@ -173,9 +173,9 @@ public class BootTests
         game.Boot();
         ResourceManager resources = AManager<ResourceManager>.Instance;
 
-        new GameObject("ToStoryLine").AddComponent<LoadStoryLineScene>().LoadStoryLine();
+        UnityEngine.Object.FindObjectOfType<ContinueStoryLineBtn>().OnClick();
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.STORY_LINE));
-        new GameObject("ToVillage").AddComponent<LoadVillageScene>().LoadVillage();
+        UnityEngine.Object.FindObjectOfType<LoadVillageScene>().LoadVillage();
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.VILLAGE));
         Assert.Same(resources, AManager<ResourceManager>.Instance);
     }

@@ -243,9 +243,7 @@ public class EconomyTests
 
     static SalesView Sale(SalesType type)
     {
-        SalesController sales = EconomyUi.Spawn<SalesController>();
-        sales.viewPrefab = Host.Prefab<SalesView>().gameObject;
-        EngineHost.Step();
+        SalesController sales = UnityEngine.Object.FindObjectOfType<SalesController>();
         return sales.container.GetComponentsInChildren<SalesView>().Single(view => view.Data.type == type);
     }
 

@@ -93,7 +93,7 @@ public class PvpAndAchievementTests
         Assert.Equal(me, World.Api(game, "get_op", "{\"uid\":" + rival + ", \"rating\":0}")["uid"].AsInt);
         World.Api(game, "rat_edit", "{\"uid\":" + rival + ", \"rating\":2}");
 
-        new GameObject("Reports").AddComponent<OpenAttackReportPanel>().Open();
+        Object.FindObjectOfType<OpenAttackReportPanel>().Open();
         AttackReportBuilder builder = Object.FindObjectOfType<AttackReportBuilder>();
         Assert.True(game.Run(() => builder.container.GetComponentsInChildren<AttackReportView>().Length == 1), "no report");
         AttackReportView view = builder.container.GetComponentInChildren<AttackReportView>();
@@ -111,7 +111,7 @@ public class PvpAndAchievementTests
         World.Opponent(game, 40, "Second");
         World.Opponent(game, 90, "First");
 
-        new GameObject("Rating").AddComponent<OpenRatingPanel>().Open();
+        Object.FindObjectOfType<OpenRatingPanel>().Open();
         RatingEntriesBuilder builder = Object.FindObjectOfType<RatingEntriesBuilder>();
         Assert.True(game.Run(() => builder.container.GetComponentsInChildren<RatingView>().Length == 3), "no rating");
         RatingView[] views = builder.container.GetComponentsInChildren<RatingView>();
@@ -228,7 +228,7 @@ public class PvpAndAchievementTests
         AchievementData recruiter = AManager<AchievementsController>.Instance.achievementsData.Single(a => a.id == "recruiter");
         int diamonds = World.Wallet.Diamods;
 
-        new GameObject("Achievements").AddComponent<OpenAchievementsPanel>().Open();
+        Object.FindObjectOfType<OpenAchievementsPanel>().Open();
         AchievementsEntryBuilder builder = Object.FindObjectOfType<AchievementsEntryBuilder>();
         Assert.True(game.Run(() => builder.Views.Count == AManager<AchievementsController>.Instance.achievementsData.Count), "no entries");
         AchievementEntryView entry = builder.Views.Single(v => v.Data == recruiter);
@@ -273,8 +273,7 @@ public class PvpAndAchievementTests
     public void TheVillagesAdviceFollowsWhatThePlayerCanDo()
     {
         using TestGame game = World.Start(false);
-        AdvisorVillageController village = Host.Build("Advisor", null, typeof(AdvisorVillageController)).GetComponent<AdvisorVillageController>();
-        EngineHost.Step();
+        AdvisorVillageController village = Object.FindObjectOfType<AdvisorVillageController>();
         Assert.Equal(AdviceType.SHOPING, Current);
         Assert.Equal(AManager<AdvisorManager>.Instance.CurrentAdvice.dataType.head, village.adviceText.text);
 
@@ -292,7 +291,7 @@ public class PvpAndAchievementTests
         using TestGame game = World.Start(false);
         RegisterRewards();
 
-        new GameObject("Advisor").AddComponent<OpenAdvisorPanel>().Open();
+        Object.FindObjectOfType<OpenAdvisorPanel>().Open();
         EngineHost.Step();
         AdvisorPanelBuilder panel = Object.FindObjectOfType<AdvisorPanelBuilder>();
         AdviceView[] advices = panel.advicePanel.GetComponentsInChildren<AdviceView>();

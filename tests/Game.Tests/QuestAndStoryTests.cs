@@ -173,7 +173,7 @@ public class QuestAndStoryTests
         Assert.Equal(new[] { true, false }, quests.Select(q => q.actionPanel.activeSelf));
         Assert.Equal("5", quests[0].actionButton.resourceView.count.text);
 
-        new GameObject("Close").AddComponent<CloseStoryLineUIBtn>().OnClick();
+        Object.FindObjectOfType<CloseStoryLineUIBtn>().OnClick();
         Assert.False(World.Story.DPP.gameObject.activeSelf);
     }
 
