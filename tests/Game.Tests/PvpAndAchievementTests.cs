@@ -11,7 +11,9 @@ public class PvpAndAchievementTests
     /// <summary>Opens the arena from the village and waits until the search has found an opponent.</summary>
     static PvpPanel OpenArena(TestGame game)
     {
-        new GameObject("ArenaButton").AddComponent<OpenPvpPanel>().Open();
+        GameObject.Find("SearchEnemyButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(game.Run(() => Object.FindObjectOfType<OpenPvpPanel>() != null), "no arena on the map");
+        Object.FindObjectOfType<OpenPvpPanel>().GetComponent<Button>().onClick.Invoke();
         PvpPanel pvp = Object.FindObjectOfType<PvpPanel>();
         Assert.True(game.Run(() => pvp.attackButton.interactable), "no opponent found");
         return pvp;

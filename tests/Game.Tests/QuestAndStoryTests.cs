@@ -261,6 +261,19 @@ public class QuestAndStoryTests
 
     }
 
+    /// <summary>The loads that a tap on the story line's district button starts, the button standing for the district.</summary>
+    static List<string> TapDistrict(TestGame game, District district)
+    {
+        World.Load(game, () => GameControl.Instance.LoadStoryLineScene(0), Constants.SceneName.STORY_LINE);
+        DistrictButton button = Object.FindObjectOfType<DistrictButton>();
+        button.districtID = district.id;
+        List<string> loads = new List<string>();
+        GameControl.Instance.onLevelStartLaoding += loads.Add;
+        button.OnClick();
+        GameControl.Instance.onLevelStartLaoding -= loads.Add;
+        return loads;
+    }
+
     [Fact]
     public void ALockedDistrictOpensOnceThePlayerHoldsItsQuestPoints()
     {
@@ -268,25 +281,20 @@ public class QuestAndStoryTests
         // The settings hold one district; a second one, locked behind two quest points, stands beside it.
         District next = new District { id = DistrictID.COUNT, Locked = true, unlockQP = new Resource(ResourceType.QUEST_POINT, 2) };
         World.Story.districts[next.id] = next;
-        DistrictButton button = new GameObject("DistrictButton").AddComponent<DistrictButton>();
-        button.districtID = next.id;
-        List<string> loads = new List<string>();
-        GameControl.Instance.onLevelStartLaoding += loads.Add;
 
         World.OpenPoint(Point1);
         World.Complete(game, QuestID.METIS_DISTRICT_01_QUEST_01_01);
         Assert.True(next.Locked);
-        button.OnClick();
-        Assert.Empty(loads);
+        Assert.Empty(TapDistrict(game, next));
 
+        World.Load(game, () => GameControl.Instance.LoadMetisDistrict(), Constants.SceneName.METIS_D);
         World.OpenPoint(DistrictPointID.METIS_DISTRICT_POINT_02);
         World.Complete(game, QuestID.METIS_DISTRICT_01_QUEST_02_01);
         Assert.Equal(2, World.Wallet.QuestPoint);
         Assert.False(next.Locked);
         Assert.Equal(0, next.unlockQP.count);
         Assert.Equal(2, World.Story.districts[DistrictID.METIS].unlockQP.count);
-        button.OnClick();
-        Assert.Equal(new[] { Constants.SceneName.METIS_D }, loads);
+        Assert.Equal(new[] { Constants.SceneName.METIS_D }, TapDistrict(game, next));
     }
 
     [Fact]
