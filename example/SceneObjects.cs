@@ -1,5 +1,6 @@
 // The scenes' own objects (engine content that is not written): what the game's code finds in them by tag or name.
 using UnityEngine;
+using UnityEngine.UI;
 
 public class SceneObjects : MonoBehaviour
 {
@@ -27,5 +28,12 @@ public class SceneObjects : MonoBehaviour
             Host.Child(Host.Child(Host.Build("Arena", null), "FingerWrapper"), "FingerPointer", typeof(Animator)).SetActive(false);
         else if (scene == Constants.SceneName.METIS_D)
             Host.Build("WorldCanvas", null, typeof(Canvas)).tag = "WorldCanvas";
+
+        // The village's Google Play Games sign-in button, its click joined to it as the scene joins it.
+        if (scene == Constants.SceneName.VILLAGE)
+        {
+            GooglePlusButton google = Host.Build("GooglePlusButton", null, typeof(Button), typeof(GooglePlusButton)).GetComponent<GooglePlusButton>();
+            google.GetComponent<Button>().onClick.AddListener(google.OnClick);
+        }
     }
 }

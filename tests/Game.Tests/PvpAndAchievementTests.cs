@@ -63,6 +63,26 @@ public class PvpAndAchievementTests
     }
 
     [Fact]
+    public void ASecondPlayerWithItsOwnDataFolderFindsTheFirstInTheArena()
+    {
+        using TestGame game = World.Start(false);
+        string first = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+        // A save that overlaps the one before it may send the team of the one before, so save until the server has it.
+        Assert.True(game.Run(() =>
+        {
+            GameControl.Instance.ForceUpdateUserProfile();
+            return UserData.GetActiveTeamFromBase64(World.Api(game, "get_u", first)["team64"]).Count > 0;
+        }), "the team did not reach the server");
+
+        game.Restart(player: "second");
+        World.Register();
+        UnitManager units = AManager<UnitManager>.Instance;
+        units.HireUnit(units.HireUnits.First(u => u.Type.type == UnitType.WARRIOR));
+        PvpPanel pvp = OpenArena(game);
+        Assert.Equal(World.Api(game, "get_u", first)["nick"].Value, pvp.enemyInfoView.userName.text);
+    }
+
+    [Fact]
     public void AWonArenaFightGivesBackTheLifeAndMedalsAndTheServerKeepsTheNewRating()
     {
         using TestGame game = World.Start(false);

@@ -215,6 +215,34 @@ public class SettingsAndSocialTests
     }
 
     [Fact]
+    public void TheGoogleButtonSignsInThePlayGamesUserWhoseIdReachesTheServerAndSignsOut()
+    {
+        using var game = new TestGame();
+        Environment.SetEnvironmentVariable("PLAY_GAMES_USER_ID", "gp-3");
+        try
+        {
+            game.Boot();
+            GooglePlusButton button = UnityEngine.Object.FindObjectOfType<GooglePlusButton>();
+            button.GetComponent<Button>().onClick.Invoke();
+            Assert.True(Social.localUser.authenticated);
+            Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_FB_LOGOUT), button.GetComponentInChildren<Text>().text);
+            GameControl.Instance.ForceUpdateUserProfile();
+            string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+            Assert.True(game.Run(() => World.Api(game, "get_u", me)["platform_id"].Value == "gp-3"), "the platform id did not reach the server");
+
+            button.GetComponent<Button>().onClick.Invoke();
+            Assert.False(Social.localUser.authenticated);
+            Assert.Equal("FAKE", AManager<PersistenceManager>.Instance.PlatformGameCenterID);
+            Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_FB_LOGIN), button.GetComponentInChildren<Text>().text);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PLAY_GAMES_USER_ID", null);
+            GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+        }
+    }
+
+    [Fact]
     public void ANameOutsideThreeToTenCharactersCannotBeConfirmed()
     {
         using var game = new TestGame();

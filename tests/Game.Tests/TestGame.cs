@@ -19,10 +19,6 @@ public sealed class TestGame : IDisposable
     public TestGame()
     {
         Clear();
-        // The Facebook stand-in's graph (who logged in, their requests) is this test's world, as the server is.
-        FB.Logout();
-        foreach (FieldInfo field in typeof(FB).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            field.FieldType.GetMethod("Clear")?.Invoke(field.GetValue(null), null);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -53,10 +49,14 @@ public sealed class TestGame : IDisposable
         }
     }
 
-    /// <summary>Stops the game and starts it again on the same data folder and server, as a second start does.</summary>
-    public void Restart(bool tutorialDone = true)
+    /// <summary>
+    /// Stops the game and starts it again on the same server, as a second start does: on the same data folder, or (player
+    /// named) on that player's own, as another device.
+    /// </summary>
+    public void Restart(bool tutorialDone = true, string player = null)
     {
         Clear();
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", player == null ? DataPath : Path.Combine(DataPath, player));
         Boot(tutorialDone);
     }
 
@@ -69,10 +69,18 @@ public sealed class TestGame : IDisposable
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 
-    /// <summary>Destroys every object and forgets every manager singleton and the dialog stack (statics outlive the objects).</summary>
+    /// <summary>
+    /// Destroys every object and forgets every manager singleton, the dialog stack and what the Facebook stand-in holds in
+    /// memory (statics outlive the objects; an end of the program loses them).
+    /// </summary>
     static void Clear()
     {
         EngineHost.Reset();
+        foreach (FieldInfo field in typeof(FB).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            if (field.IsInitOnly)
+                field.FieldType.GetMethod("Clear")?.Invoke(field.GetValue(null), null);
+            else
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         foreach (FieldInfo field in typeof(ModalPanel).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
             if (field.GetValue(null) is Stack<ModalPanel> stack)
                 stack.Clear();

@@ -330,4 +330,37 @@ public class UnitsAndMagicTests
         Assert.Equal(before + 1, gifts.Sum(type => Wallet.GetRes(type).count));
         Assert.True(AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().ContainsKey("fb-gifts-3"));
     }
+
+    [Fact]
+    public void AGiftSentInAnotherPlayersStartReachesAPlayerWhoseFacebookLoginComesBackAtTheNextStart()
+    {
+        using TestGame game = Start();
+        try
+        {
+            Environment.SetEnvironmentVariable("FB_GRAPH_FILE", Path.Combine(game.DataPath, "graph.json"));
+            Environment.SetEnvironmentVariable("FB_USER_ID", "fb-gifts-5");
+            AManager<SocialManager>.Instance.FBManager.Login();
+
+            game.Restart(player: "friend");
+            Register();
+            Assert.True(WithFacebook(game, "fb-gifts-6", () => FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND, tab =>
+            {
+                tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+                return game.Run(() => AManager<SocialManager>.Instance.NotAvailableFriendsToSend().ContainsKey("fb-gifts-5"));
+            }), "the gift was not sent");
+
+            game.Restart();
+            Register();
+            Assert.True(AManager<SocialManager>.Instance.FBIsLoggedIn(), "the Facebook login did not come back");
+            FriendGiftsEntriesBuilder received = GiftsTab(FriendGiftsEntriesBuilder.FriendGiftsBuilderType.RECEIVE);
+            Assert.True(game.Run(() => received.container.GetComponentInChildren<FBUnitGiftView>() != null), "no gift");
+            received.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+            Assert.True(AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().ContainsKey("fb-gifts-6"));
+        }
+        finally
+        {
+            FB.Logout();
+            Environment.SetEnvironmentVariable("FB_GRAPH_FILE", null);
+        }
+    }
 }

@@ -1,7 +1,10 @@
 // Stand-in for the Facebook SDK: sign-in is not rebuilt; FB.Login signs in the user named by the FB_USER_ID setting, and the Graph calls answer, on the next frame,
-// from a small in-memory graph: the users who logged in here are each other's friends, and app requests wait for their recipient.
+// from a small graph: the users who logged in are each other's friends, and app requests wait for their recipient. The graph is in memory, or in the file
+// the FB_GRAPH_FILE setting names (read when used, written on change), so that starts on one machine share it. The login is kept, as the SDK keeps its
+// token, in a file in the game's data folder: FB.Init finds it at the next start, FB.Logout ends it.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Facebook;
 using Facebook.MiniJSON;
@@ -21,6 +24,11 @@ public static class FB
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity, string authResponse)
     {
         IsInitialized = true;
+        if (File.Exists(TokenFile))
+        {
+            Dictionary<string, object> token = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(TokenFile));
+            SignIn((string)token["user_id"], (string)token["name"], (string)token["granted_scopes"]);
+        }
         if (onInitComplete != null) onInitComplete();
     }
 
@@ -36,17 +44,27 @@ public static class FB
             Answer(callback, null, "not logged in: FB_USER_ID is not set");
             return;
         }
-        UserId = id;
-        users[id] = Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "FB user " + id;
-        granted.UnionWith(scope.Split(','));
+        SignIn(id, Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "FB user " + id, scope);
+        string token = Json.Serialize(new Dictionary<string, object> { { "user_id", id }, { "name", users[id] }, { "granted_scopes", string.Join(",", granted) } });
+        File.WriteAllText(TokenFile, token);
         // The login dialog's answer comes at once.
-        if (callback != null) callback(new FBResult(Json.Serialize(new Dictionary<string, object> { { "user_id", id }, { "granted_scopes", string.Join(",", granted) } })));
+        if (callback != null) callback(new FBResult(token));
+    }
+
+    static void SignIn(string id, string name, string scope)
+    {
+        Load();
+        UserId = id;
+        users[id] = name;
+        granted.UnionWith(scope.Split(','));
+        Save();
     }
 
     public static void Logout()
     {
         UserId = null;
         granted.Clear();
+        File.Delete(TokenFile);
     }
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData = null)
@@ -57,6 +75,7 @@ public static class FB
             return;
         }
         string path = query.Trim('/');
+        Load();
         if (method == HttpMethod.POST)
             Answer(callback, new Dictionary<string, object> { { "id", NewId() } });
         else if (method == HttpMethod.DELETE)
@@ -75,6 +94,7 @@ public static class FB
             Answer(callback, Data(new Dictionary<string, object> { { "url", "" }, { "is_silhouette", true } }));
         else
             Answer(callback, null, "unknown Graph path: " + query);
+        if (method != HttpMethod.GET) Save();
     }
 
     public static void Feed(string toId, string link, string linkName, string linkCaption, string linkDescription, string picture, string mediaSource, string actionName, string actionLink, string reference, Dictionary<string, string[]> properties, FacebookDelegate callback)
@@ -101,10 +121,12 @@ public static class FB
             Answer(callback, null, "not logged in");
             return;
         }
+        Load();
         string request = NewId();
         foreach (string recipient in to ?? new string[0])
             requests.Add(new Dictionary<string, object> { { "id", request + "_" + recipient }, { "to", recipient }, { "message", message },
                 { "from", new Dictionary<string, object> { { "id", UserId }, { "name", users[UserId] } } } });
+        Save();
         Answer(callback, new Dictionary<string, object> { { "request", request }, { "to", to ?? new string[0] } });
     }
 
@@ -116,6 +138,29 @@ public static class FB
     static string NewId()
     {
         return (++lastId).ToString();
+    }
+
+    static string TokenFile { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_token.json"); } }
+
+    static string GraphFile { get { return Environment.GetEnvironmentVariable("FB_GRAPH_FILE"); } }
+
+    // With a graph file, the graph is the file's: read before each use (another start may have changed it), written after each change.
+    static void Load()
+    {
+        if (string.IsNullOrEmpty(GraphFile) || !File.Exists(GraphFile)) return;
+        Dictionary<string, object> graph = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(GraphFile));
+        users.Clear();
+        foreach (KeyValuePair<string, object> user in (Dictionary<string, object>)graph["users"])
+            users[user.Key] = (string)user.Value;
+        requests.Clear();
+        requests.AddRange(((List<object>)graph["requests"]).Cast<Dictionary<string, object>>());
+        lastId = (int)(long)graph["last_id"];
+    }
+
+    static void Save()
+    {
+        if (!string.IsNullOrEmpty(GraphFile))
+            File.WriteAllText(GraphFile, Json.Serialize(new Dictionary<string, object> { { "users", users }, { "requests", requests }, { "last_id", lastId } }));
     }
 
     // As the SDK does, Graph calls answer later (on the next frame), not inside the call.
