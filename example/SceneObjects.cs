@@ -65,6 +65,7 @@ public class SceneObjects : MonoBehaviour
         Wire<OpenFoodBank>(canvas, "FoodBankButton", open => open.OnClick);
         Wire<ContinueStoryLineBtn>(canvas, "SearchEnemyButton", map => map.OnClick);
         Wire<StartFromTheBeginning>(canvas, "StartFromTheBeginningButton", restart => restart.OnClick);
+        Wire<GooglePlusButton>(canvas, "GooglePlusButton", google => google.OnClick);
 
         AdvisorVillageController advisor = Host.Child(canvas, "Advisor").AddComponent<AdvisorVillageController>();
         advisor.adviceButton = Wire<OpenAdvisorPanel>(advisor.gameObject, "AdviceButton", open => open.Open).GetComponent<Button>();
