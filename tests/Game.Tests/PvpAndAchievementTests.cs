@@ -51,7 +51,6 @@ public class PvpAndAchievementTests
         }), "the team did not reach the server");
 
         game.Restart(player: "second");
-        World.Register();
         UnitManager units = AManager<UnitManager>.Instance;
         units.HireUnit(units.HireUnits.First(u => u.Type.type == UnitType.WARRIOR));
         PvpPanel pvp = OpenArena(game);

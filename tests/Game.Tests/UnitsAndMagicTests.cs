@@ -304,7 +304,6 @@ public class UnitsAndMagicTests
             AManager<SocialManager>.Instance.FBManager.Login();
 
             game.Restart(player: "friend");
-            Register();
             Assert.True(WithFacebook(game, "fb-gifts-6", () => FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND, tab =>
             {
                 tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
@@ -312,7 +311,6 @@ public class UnitsAndMagicTests
             }), "the gift was not sent");
 
             game.Restart();
-            Register();
             Assert.True(AManager<SocialManager>.Instance.FBIsLoggedIn(), "the Facebook login did not come back");
             FriendGiftsEntriesBuilder received = GiftsTab(FriendGiftsEntriesBuilder.FriendGiftsBuilderType.RECEIVE);
             Assert.True(game.Run(() => received.container.GetComponentInChildren<FBUnitGiftView>() != null), "no gift");
