@@ -27,5 +27,16 @@ public class SceneObjects : MonoBehaviour
             Host.Child(Host.Child(Host.Build("Arena", null), "FingerWrapper"), "FingerPointer", typeof(Animator)).SetActive(false);
         else if (scene == Constants.SceneName.METIS_D)
             Host.Build("WorldCanvas", null, typeof(Canvas)).tag = "WorldCanvas";
+
+        // The village's defence badge and Facebook stickers on its canvas, woken together once their fields are set.
+        if (scene == Constants.SceneName.VILLAGE)
+        {
+            GameObject hud = GameObject.FindGameObjectWithTag("OverlayCanvas");
+            hud.SetActive(false);
+            Host.Child(hud, "DefenceCount", typeof(BadgeCount)).tag = Constants.Tags.DEFENCE_COUNT;
+            Host.Child(hud, "FBLikeSticker", typeof(FBLikeStickerView));
+            Host.Child(hud, "FBFirstLoginSticker", typeof(FBFirstLoginStickerView));
+            hud.SetActive(true);
+        }
     }
 }

@@ -32,7 +32,7 @@ public class FBFirstLoginStickerView : MonoBehaviour
     {
         gameObject.SetActive(false);
         // After hiding, the like sticker is shown if its own conditions allow it.
-        var fbLikeStickerView = Object.FindObjectOfType<FBLikeStickerView>();
+        var fbLikeStickerView = transform.root.GetComponentInChildren<FBLikeStickerView>(true);
         if (fbLikeStickerView.IsShow())
         {
             fbLikeStickerView.Show();

@@ -252,7 +252,7 @@ public class FBManager : MonoBehaviour {
 					// list.
 					this.actionAfterLogin = () => 
 						{
-							PostToFeedOG(fbActionType, additionalInfo, isExplicitlyShared, isUsePrevObjectID);
+							PostToFeedOG(fbActionType, additionalInfo, isExplicitlyShared, isUsePrevObjectID, callback);
 						};
 					
 					Login("publish_actions");

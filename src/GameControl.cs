@@ -137,11 +137,6 @@ public class GameControl : AManager<GameControl>
             persistence.LastOnline = lastOnline;
         }
         activities.InitWithUserData(UserData);
-        if (newPlayer)
-        {
-            // Stored at once, so the next start continues this player.
-            ForceUpdateUserProfile();
-        }
 
         AManager<MagicCreationManager>.Instance.StartUp();
         quests.Subscribe();
@@ -165,7 +160,12 @@ public class GameControl : AManager<GameControl>
         LoadVillageScene();
 
         yield return null;
-        GiveDailyLeagueRewards();
+        // Saved once the day's league reward is known (a new player at once, so the next start continues it):
+        // a second save asked while the first is prepared would be dropped.
+        if (GiveDailyLeagueRewards() || newPlayer)
+        {
+            ForceUpdateUserProfile();
+        }
     }
 
     /// <summary>
@@ -202,18 +202,18 @@ public class GameControl : AManager<GameControl>
     }
 
     /// <summary>
-    /// Once a day, outside the tutorial, the current league pays its daily rewards.
+    /// Once a day, outside the tutorial, the current league pays its daily rewards; true when it paid.
     /// </summary>
-    private void GiveDailyLeagueRewards()
+    private bool GiveDailyLeagueRewards()
     {
         ActivityManager activities = AManager<ActivityManager>.Instance;
         if (TutorialInAction || activities.IsEntryInCooldown(Constants.Activities.LEAGUE_ACTIVITY_ID))
         {
-            return;
+            return false;
         }
         activities.StartCooldown(Constants.Activities.LEAGUE_ACTIVITY_ID);
         AManager<UIManager>.Instance.ShowDailyLeagueRewards(AManager<LeagueManager>.Instance.CurrentLeague);
-        ForceUpdateUserProfile();
+        return true;
     }
 
     private void SetLoadingProgress(float progress)
@@ -263,6 +263,26 @@ public class GameControl : AManager<GameControl>
         if (badge != null)
         {
             badge.GetComponent<BadgeCount>().SetNumber(AManager<MagicCreationManager>.Instance.IsCanCreateSomeMagic() ? 1 : 0);
+        }
+    }
+
+    /// <summary>
+    /// In the village the DefenceCount badge shows the defences the server counts as new.
+    /// </summary>
+    private void OnLevelWasLoaded(int level)
+    {
+        if (State == GameState.LOADED && Application.loadedLevelName == Constants.SceneName.VILLAGE)
+        {
+            AManager<ServerManager>.Instance.NewFightActivityLog(UpdateDefenceBadgeNumber);
+        }
+    }
+
+    private void UpdateDefenceBadgeNumber(JSONNode response, string error)
+    {
+        GameObject badge = GameObject.FindGameObjectWithTag(Constants.Tags.DEFENCE_COUNT);
+        if (badge != null)
+        {
+            badge.GetComponent<BadgeCount>().SetNumber(response["response"]["count"].AsInt);
         }
     }
 
@@ -330,13 +350,23 @@ public class GameControl : AManager<GameControl>
     }
 
     /// <summary>
-    /// Destroys the managers and boots again from the first scene, so settings, language and
-    /// profile are read anew.
+    /// Lets the requests already queued go out, then destroys the managers and boots again from the
+    /// first scene, so settings, language and profile are read anew.
     /// </summary>
     public void RestartGame()
     {
         StopAllCoroutines();
         onLevelStartLaoding = null;
+        State = GameState.LOADING;
+        StartCoroutine(Restart());
+    }
+
+    private IEnumerator Restart()
+    {
+        while (ServerManager.Exist && AManager<ServerManager>.Instance.HasQueuedRequests)
+        {
+            yield return null;
+        }
         Application.LoadLevel(Constants.SceneName.LOAD);
         DDOnLoad.DestroyAll();
         StartCoroutine(Boot());

@@ -85,6 +85,11 @@ public class ServerManager : AManager<ServerManager>
         queueRequests.Enqueue(request);
     }
 
+    public bool HasQueuedRequests
+    {
+        get { return queueRequests.Count > 0; }
+    }
+
     /// <summary>
     /// Send request to server to create a Facebook Open Graph object
     /// </summary>

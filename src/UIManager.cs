@@ -1551,11 +1551,11 @@ public class UIManager : AManager<UIManager>
         }
 
         ActivityData activityData = ActivityManager.Instance.GetActivityDataForUnit(uData);
-        ActivityManager.Instance.FinishTraining(uData);
         // Minutes skipped = (1 - fraction complete) × duration / 60. At 0.25 complete of a 3600 s
         // training that is 0.75 × 3600 / 60 = 45. The activity data is read before FinishTraining
         // so the figure reflects the time that remained.
         AnalyticsManager.Instance.LogSpeedUpEvent("lvlup", Mathf.RoundToInt((1.0f - (float) activityData.PercentageComplete) * (float) activityData.DurationInSec / 60.0f));
+        ActivityManager.Instance.FinishTraining(uData);
         AnalyticsManager.Instance.LogLevelUpEvent(uData.id, uData.Level, uData.Rank, false);
         AnalyticsManager.Instance.LogGemSpend(GemSpendType.SPEED_UP, resPrice.count);
     }
@@ -1602,9 +1602,9 @@ public class UIManager : AManager<UIManager>
         }
 
         ActivityData activityData = ActivityManager.Instance.GetActivityData(magicProdInfo.uniqueId);
-        ActivityManager.Instance.FinishMagicCreation(magicProdInfo.uniqueId);
         // Same skipped-minutes formula as in AccelerateUnit, logged under "mag".
         AnalyticsManager.Instance.LogSpeedUpEvent("mag", Mathf.RoundToInt((1.0f - (float) activityData.PercentageComplete) * (float) activityData.DurationInSec / 60.0f));
+        ActivityManager.Instance.FinishMagicCreation(magicProdInfo.uniqueId);
         AnalyticsManager.Instance.LogGemSpend(GemSpendType.SPEED_UP, resPrice.count);
     }
 
@@ -2366,8 +2366,7 @@ public class UIManager : AManager<UIManager>
         Utils.Log((string)response + "\t" + error);
 
 
-        var p = JSONNode.Parse(response);
-        var res = p["response"];
+        var res = response["response"];
         string url = res["url"];
         // The browser opens only when the response carries a url field.
         if (url != null)

@@ -165,6 +165,14 @@ public class GameServerHost : IDisposable
             case "get_u":
                 return profiles.TryGetValue(Int(args, "uid"), out Profile user) ? Envelope(ProfileNode(user)) : Error("no_user");
             case "get_op":
+                if (args["spec_enemies"] is JsonArray campUnits)
+                {
+                    // A camp's fight: its units, at level and rank 1, as the team (XMLLoader<UnitData>'s XML, base64).
+                    if (me != null) me.lastOpponent = 0;
+                    string team = string.Concat(campUnits.Select(u => "<UnitData><id>" + u + "</id><uid>" + Guid.NewGuid() + "</uid><level>1</level><rank>1</rank></UnitData>"));
+                    return Envelope(new JsonObject { ["uid"] = 0, ["nick"] = "Camp", ["rating"] = Int(args, "rating"),
+                        ["team64"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("<ArrayOfUnitData>" + team + "</ArrayOfUnitData>")) });
+                }
                 // Another stored profile with a team, nearest in rating.
                 var opponent = profiles.Values
                     .Where(p => p != me && p.team64.Length > 20)
@@ -178,10 +186,11 @@ public class GameServerHost : IDisposable
                 int newRating = Int(args, "rating");
                 if (me.lastOpponent != 0 && profiles.TryGetValue(me.lastOpponent, out Profile defender))
                 {
+                    // As the defender reads it: result 1 when the defence held, the medals' change unsigned.
                     fights.Add(new JsonObject
                     {
                         ["id"] = fights.Count + 1, ["id_us_def"] = defender.uid, ["id_us_at"] = me.uid,
-                        ["result"] = newRating > me.rating ? 1 : 0, ["rating"] = newRating - me.rating, ["replay"] = "",
+                        ["result"] = newRating > me.rating ? 0 : 1, ["rating"] = Math.Abs(newRating - me.rating), ["replay"] = "",
                         ["nick"] = me.nick, ["at_rating"] = newRating, ["team64"] = me.team64,
                         ["date_time"] = DateTime.Now.ToString()
                     });
@@ -192,10 +201,12 @@ public class GameServerHost : IDisposable
             case "get_def":
                 var defences = new JsonArray(fights.Where(f => (int)f["id_us_def"] == Int(args, "id_us_def"))
                     .Reverse().Take(Math.Max(1, Int(args, "def_count"))).Select(f => (JsonNode)f.DeepClone()).ToArray());
+                // Looked at: no longer new.
+                foreach (JsonObject fight in fights.Where(f => (int)f["id_us_def"] == Int(args, "id_us_def"))) fight["seen"] = true;
                 if (defences.Count == 0) return Error("no_activity");
                 return new JsonObject { ["response"] = defences };
             case "new_def":
-                int count = fights.Count(f => (int)f["id_us_def"] == Int(args, "id_us_def"));
+                int count = fights.Count(f => (int)f["id_us_def"] == Int(args, "id_us_def") && f["seen"] == null);
                 return Envelope(new JsonObject { ["count"] = count });
             case "get_wr":
                 return new JsonObject
@@ -223,8 +234,10 @@ public class GameServerHost : IDisposable
             case "get_last_pay_data":
                 // No payment ever completes here, so no earlier payment is reported.
                 return Envelope(new JsonObject { ["report"] = false });
-            case "pay":
             case "get_xurl":
+                // The web shop's page for this player; paying there stays unpaid (check_xpay).
+                return Envelope(new JsonObject { ["url"] = Url + "shop?uid=" + Int(args, "uid") });
+            case "pay":
             case "check_xpay":
             case "update_xpay":
                 return Error("unpaid");

@@ -167,6 +167,22 @@ public class BootTests
     }
 
     [Fact]
+    public void SwitchingToTheProfileLinkedToThisDeviceRemovesTheLeftOneFromTheServer()
+    {
+        using var game = new TestGame();
+        int linked = World.Api(game, "u_add", "{\"device_id\":\"" + SystemInfo.deviceUniqueIdentifier + "\"}")["uid"].AsInt;
+        World.Api(game, "u_edit", "{\"uid\":" + linked + ", \"nick\":\"Ada\"}");
+        game.Boot();
+        int left = AManager<PersistenceManager>.Instance.UserId;
+        Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<MigrationWindow>() != null), "no migration offered");
+
+        UnityEngine.Object.FindObjectOfType<MigrationWindow>().loginButtonContainer.GetComponentInChildren<Button>().onClick.Invoke();
+        TestUi.Started(game);
+        Assert.Equal(linked, AManager<PersistenceManager>.Instance.UserId);
+        Assert.Equal("no_user", World.Api(game, "get_u", "{\"uid\":" + left + "}")["error"].Value);
+    }
+
+    [Fact]
     public void TheButtonsTravelToTheStoryLineAndBackKeepingTheManagers()
     {
         using var game = new TestGame();
@@ -257,21 +273,23 @@ static class TestUi
 
     public static List<string> OpenedUrls(Action action)
     {
-        var urls = new List<string>();
-        Application.LogCallback log = (message, stack, type) =>
-        {
-            if (message.StartsWith("OpenURL: "))
-                urls.Add(message.Substring("OpenURL: ".Length));
-        };
+        return Logged(_ => action()).Where(m => m.StartsWith("OpenURL: ")).Select(m => m.Substring("OpenURL: ".Length)).ToList();
+    }
+
+    /// <summary>What the game logs while action runs (action may wait on the list as it fills).</summary>
+    public static List<string> Logged(Action<List<string>> action)
+    {
+        var messages = new List<string>();
+        Application.LogCallback log = (message, stack, type) => messages.Add(message);
         Application.logMessageReceived += log;
         try
         {
-            action();
+            action(messages);
         }
         finally
         {
             Application.logMessageReceived -= log;
         }
-        return urls;
+        return messages;
     }
 }

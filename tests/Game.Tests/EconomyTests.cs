@@ -154,6 +154,19 @@ public class EconomyTests
         Assert.True(string.IsNullOrEmpty(AManager<PersistenceManager>.Instance.PurchasedId));
     }
 
+    [Fact]
+    public void APreinstalledBuildOpensTheWebShopTheServerNamesInsteadOfTheBank()
+    {
+        using TestGame game = new TestGame();
+        game.Boot();
+        PlayerPrefs.SetInt("preinstalled", 1);
+        TestUi.Logged(log =>
+        {
+            AManager<UIManager>.Instance.OpenBankWindow(ResourceType.DIAMOND);
+            Assert.True(game.Run(() => log.Exists(m => m.StartsWith("OpenURL: " + game.Server.Url))), "the web shop did not open");
+        });
+    }
+
     static ShopEntryView OpenShop(string entryId)
     {
         AManager<UIManager>.Instance.OpenShopPanel();

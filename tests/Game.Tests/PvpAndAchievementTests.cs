@@ -83,8 +83,16 @@ public class PvpAndAchievementTests
         Assert.Equal(AManager<PersistenceManager>.Instance.UserId, report.id_us_at);
     }
 
+    /// <summary>The village loaded anew, once the count it asked for has come (requests are answered in turn).</summary>
+    static BadgeCount DefenceBadge(TestGame game)
+    {
+        World.Load(game, () => GameControl.Instance.LoadVillageScene(), Constants.SceneName.VILLAGE);
+        TestUi.Ask(game, AManager<ServerManager>.Instance.FindUserProfile);
+        return GameObject.FindGameObjectWithTag(Constants.Tags.DEFENCE_COUNT).GetComponent<BadgeCount>();
+    }
+
     [Fact]
-    public void DefenceReportsListTheFightsAnotherPlayerStartedAgainstUs()
+    public void DefenceReportsListTheFightsAnotherPlayerWonAgainstUsAndTheBadgeCountsTheNewOnes()
     {
         using TestGame game = World.Start(false);
         Register();
@@ -92,15 +100,18 @@ public class PvpAndAchievementTests
         int rival = World.Opponent(game, 0, "Rival");
         Assert.Equal(me, World.Api(game, "get_op", "{\"uid\":" + rival + ", \"rating\":0}")["uid"].AsInt);
         World.Api(game, "rat_edit", "{\"uid\":" + rival + ", \"rating\":2}");
+        Assert.Equal("1", DefenceBadge(game).textComp.text);
 
         new GameObject("Reports").AddComponent<OpenAttackReportPanel>().Open();
         AttackReportBuilder builder = Object.FindObjectOfType<AttackReportBuilder>();
         Assert.True(game.Run(() => builder.container.GetComponentsInChildren<AttackReportView>().Length == 1), "no report");
         AttackReportView view = builder.container.GetComponentInChildren<AttackReportView>();
         Assert.Equal("Rival", view.enemyName.text);
-        Assert.Equal("+", view.resultRatingText.text);
+        Assert.True(view.resultLoseText.gameObject.activeSelf);
+        Assert.Equal("-", view.resultRatingText.text);
         Assert.Equal("2", view.resultDeltaRating.count.text);
         Assert.False(builder.noAttacksPanel.activeSelf);
+        Assert.Equal("", DefenceBadge(game).textComp.text);
     }
 
     [Fact]
@@ -192,8 +203,10 @@ public class PvpAndAchievementTests
         LeagueView view = Object.FindObjectOfType<LeagueView>();
         Assert.Equal(AManager<LocaleManager>.Instance.Text(rookie.name), view.nameText.text);
         Assert.Equal(reward, World.Wallet.GetRes(ResourceType.COIN).count);
-        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
-        Assert.True(game.Run(() => World.Api(game, "get_pr", me)["data64"].Value.Length > 0), "the reward was not saved");
+        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}", data64 = "";
+        // The boot's one save, after the reward: a second one could be dropped.
+        Assert.True(game.Run(() => (data64 = World.Api(game, "get_pr", me)["data64"].Value).Length > 0), "the reward was not saved");
+        Assert.Contains(UserData.GetUserDataFromBase64(data64).userActivities, a => a.requireId == Constants.Activities.LEAGUE_ACTIVITY_ID);
 
         GameControl.Instance.RestartGame();
         Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED && Application.loadedLevelName == Constants.SceneName.VILLAGE), "no second start");

@@ -319,10 +319,9 @@ public class QuestAndStoryTests
     }
 
     [Fact]
-    public void ACampAttackSpendsOneOfTheDaysAttacksAndWinsOneOfItsRewards()
+    public void ACampAttackOfAPlayerAloneFightsItsUnitSpendsOneOfTheDaysAttacksAndWinsOneOfItsRewards()
     {
         using TestGame game = World.Start();
-        World.Opponent(game, 0);
         CampInfo camp = World.Story.GetCampInfoByID(DistrictPointID.METIS_DISTRICT_CAMP_WARRIOR);
         int food = World.Wallet.GetRes(ResourceType.FOOD).count;
         Dictionary<ResourceType, int> held = camp.possibleRewards.ToDictionary(r => r.type, r => World.Wallet.GetRes(r.type).count);
@@ -334,6 +333,7 @@ public class QuestAndStoryTests
         panel.attackBtn.onClick.Invoke();
         PvpPanel pvp = Object.FindObjectOfType<PvpPanel>();
         Assert.True(game.Run(() => pvp.attackButton.interactable), "no opponent found");
+        Assert.Equal(new[] { "WARRIOR" }, AManager<UnitManager>.Instance.EnemyUnits.Select(u => u.id));
         pvp.Attack();
 
         Assert.Equal(BattleType.PvC, AManager<PersistenceManager>.Instance.CurrentBattleType);

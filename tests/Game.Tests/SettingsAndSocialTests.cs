@@ -145,7 +145,7 @@ public class SettingsAndSocialTests
     }
 
     [Fact]
-    public void FirstFacebookLoginAndTheLikePayDiamondsOnceAndTheSessionComesBackAtTheNextStart()
+    public void TheFirstLoginStickerAndThenTheLikeStickerPayDiamondsOnceAndTheSessionComesBackAtTheNextStart()
     {
         using var game = new TestGame();
         FacebookUser("fb-42");
@@ -155,15 +155,17 @@ public class SettingsAndSocialTests
             FacebookDialogs();
             ResourceManager resources = AManager<ResourceManager>.Instance;
             int diamonds = resources.Diamods;
+            FBLikeStickerView like = GameObject.FindGameObjectWithTag(Constants.Tags.OVERLAY_CANVAS).GetComponentInChildren<FBLikeStickerView>(true);
+            Assert.False(like.gameObject.activeSelf);
 
-            FBLoginResult? result = null;
-            AManager<SocialManager>.Instance.FBLogin(r => result = r);
+            UnityEngine.Object.FindObjectOfType<FBFirstLoginStickerView>().button.onClick.Invoke();
             PressDialogButton();
-            Assert.Equal(FBLoginResult.SUCCESS, result);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FBFirstLoginStickerView>());
             Assert.Equal(diamonds + SocialManager.NUM_DIAMONDS_FIRST_LOGIN, resources.Diamods);
             Assert.Equal("fb-42", AManager<PersistenceManager>.Instance.SocialFBUserID);
 
-            AManager<SocialManager>.Instance.AskFBLike();
+            Assert.True(like.gameObject.activeSelf);
+            like.button.onClick.Invoke();
             Assert.Single(TestUi.OpenedUrls(PressDialogButton));
             Assert.Equal(diamonds + SocialManager.NUM_DIAMONDS_FIRST_LOGIN + SocialManager.NUM_DIAMONDS_FB_LIKE, resources.Diamods);
             Assert.True(AManager<PersistenceManager>.Instance.GetIsGaveDiamondsForFBLike());
@@ -173,7 +175,7 @@ public class SettingsAndSocialTests
             Assert.True(social.FBIsLoggedIn());
             social.FBLogout();
             diamonds = AManager<ResourceManager>.Instance.Diamods;
-            result = null;
+            FBLoginResult? result = null;
             social.FBLogin(r => result = r);
             Assert.Equal(FBLoginResult.SUCCESS, result);
             Assert.Equal(diamonds, AManager<ResourceManager>.Instance.Diamods);

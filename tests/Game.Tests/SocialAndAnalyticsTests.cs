@@ -23,12 +23,12 @@ public class SocialAndAnalyticsTests : IDisposable
     }
 
     /// <summary>Runs act with the player logged in to Facebook as fbId (the stand-in's user), logged out after.</summary>
-    static void AsFacebookUser(string fbId, Action act, string permissions = "user_friends")
+    static void AsFacebookUser(string fbId, Action act)
     {
         try
         {
             Environment.SetEnvironmentVariable("FB_USER_ID", fbId);
-            AManager<SocialManager>.Instance.FBManager.Login(permissions);
+            AManager<SocialManager>.Instance.FBManager.Login();
             act();
         }
         finally
@@ -87,7 +87,7 @@ public class SocialAndAnalyticsTests : IDisposable
     }
 
     [Fact]
-    public void SharingAMedalPostsItToTheFeed()
+    public void SharingAMedalAsksForThePublishPermissionThenPostsItToTheFeedAndReportsBack()
     {
         using TestGame game = new TestGame();
         game.Boot();
@@ -96,7 +96,7 @@ public class SocialAndAnalyticsTests : IDisposable
             bool posted = false;
             AManager<SocialManager>.Instance.FBPostMedalReceived("Hero", 1, "medal", true, () => posted = true);
             Assert.True(game.Run(() => posted, 60), "the medal was not posted");
-        }, "user_friends,publish_actions");
+        });
     }
 
     [Fact]

@@ -135,7 +135,8 @@ public class UnitsAndMagicTests
 
         barracks.accelerateButton.onClick.Invoke();
         Assert.Equal("1", EconomyUi.Content<AccelerateInfoView>().gemsCountText.text);
-        EconomyUi.Yes();
+        // The 5 minutes that remained: the analytics group "up to 5".
+        Assert.Contains("Analytics.CustomEvent speedup {target=lvlup, time_skipped=3}", TestUi.Logged(_ => EconomyUi.Yes()));
 
         Assert.Equal(2, warrior.Level);
         Assert.Equal(4, Wallet.Diamods);
@@ -249,7 +250,8 @@ public class UnitsAndMagicTests
         recipe.createContainer.GetComponentInChildren<Button>().onClick.Invoke();
 
         recipe.creatingContainer.GetComponentInChildren<Button>().onClick.Invoke();
-        EconomyUi.Yes();
+        // The 10 minutes that remained: the analytics group "up to 10".
+        Assert.Contains("Analytics.CustomEvent speedup {target=mag, time_skipped=4}", TestUi.Logged(_ => EconomyUi.Yes()));
 
         Assert.Equal(lights + 1, Wallet.LightSpell);
         Assert.Equal(2, Wallet.Diamods);
