@@ -159,13 +159,14 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>Copies the component's own fields: engine objects of the copied hierarchy point to their copies,
-        /// arrays and lists are new, [Serializable] data is shared; delegates, events and other objects keep the new component's own.</summary>
+        /// <summary>Copies the component's public fields, as Unity serializes them (private ones keep the new component's
+        /// initial values): engine objects of the copied hierarchy point to their copies, arrays and lists are new,
+        /// [Serializable] data is shared; delegates, events and other objects keep the new component's own.</summary>
         static void CopyFields(Component source, Component target, Dictionary<Object, Object> map)
         {
             for (Type t = source.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
-                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
                     object value = field.GetValue(source);
                     if (value == null || value is Object || value is string || value is Array || value is IList
