@@ -63,6 +63,23 @@ public class PvpAndAchievementTests
     }
 
     [Fact]
+    public void TheNextUnitArrowOnACardSwapsTheActiveUnitForAnotherOfItsClass()
+    {
+        using TestGame game = World.Start(false);
+        World.Opponent(game, 12, "Rival");
+        UnitManager units = AManager<UnitManager>.Instance;
+        units.HireUnit(units.HireUnits.First(u => u.id == "COMMANDOR"));
+        Assert.Equal("WARRIOR", units.ActiveUnits.Single().id);
+
+        PvpPanel pvp = OpenArena(game);
+        PvpUnitView card = pvp.playerUnitsPanel.GetComponentsInChildren<PvpUnitView>().Single();
+        card.nextUnitButton.onClick.Invoke();
+
+        Assert.Equal("COMMANDOR", units.ActiveUnits.Single().id);
+        Assert.Equal("COMMANDOR", card.Data.id);
+    }
+
+    [Fact]
     public void AWonArenaFightGivesBackTheLifeAndMedalsAndTheServerKeepsTheNewRating()
     {
         using TestGame game = World.Start(false);
