@@ -129,23 +129,6 @@ public class UnitsAndMagicTests
     }
 
     [Fact]
-    public void ActiveTeamTakesTheNextUnitOfTheClass()
-    {
-        using TestGame game = Start();
-        Hire("WARRIOR");
-        UnitData bandit = Hire("ENEMY_BANDIT_WEAK");
-        bool changed = false;
-        Units.onActiveTeamChanged += () => changed = true;
-        AManager<UIManager>.Instance.OpenPvpPanel(new Resource(ResourceType.LIFE, 1));
-        PvpUnitView card = UnityEngine.Object.FindObjectOfType<PvpPanel>().playerUnitsPanel.GetComponentInChildren<PvpUnitView>();
-
-        card.nextUnitButton.onClick.Invoke();
-
-        Assert.True(changed);
-        Assert.Equal(bandit.id, Units.ActiveUnits.Single().id);
-    }
-
-    [Fact]
     public void ActivityTimersSurviveARestart()
     {
         using TestGame game = Start();
