@@ -118,6 +118,7 @@ public static class Host
     {
         UnitView hireEntry = Prefab<UnitView>(null, typeof(Button));
         hireEntry.gameObject.AddComponent<HireUnitView>().unitView = hireEntry;
+        Add(hireEntry.gameObject, new[] { typeof(HireUnitView) }, 0);
         PublicHouseController tavern = Prefab<PublicHouseController>(UI + "PublicHouse/PublicHousePanel");
         tavern.unitViewList.viewPrefab = hireEntry.gameObject;
         tavern.unitHireTrainingView.nextLevelFullText = null;
@@ -215,11 +216,15 @@ public static class Host
         Prefab<QuestDialogView>(story + "UI/QuestDialogPanel", typeof(CanvasGroup));
         Prefab<QuestRewardView>(story + "UI/QuestRewardsContent", typeof(BorderlessPanel));
         Prefab<DistrictPointPanel>(story + "UI/DistrictPointPanel").questViewPrefab = Prefab<QuestView>().gameObject;
-        Prefab<QuestPointMapView>(story + "DistrictQuestPoint").progressImages = new Sprite[3];
-        Prefab<CampPointMapView>(story + "DistrictCampPoint");
-        Prefab<ProductionPointMapView>(story + "DistrictProductionPoint");
+        QuestPointMapView quest = Prefab<QuestPointMapView>(story + "DistrictQuestPoint", typeof(Button));
+        quest.progressImages = new Sprite[3];
+        foreach (DistrictPointMapView point in new DistrictPointMapView[] { quest, Prefab<CampPointMapView>(story + "DistrictCampPoint", typeof(Button)),
+            Prefab<ProductionPointMapView>(story + "DistrictProductionPoint", typeof(Button)) })
+            Click(point, "OnClick");
         Prefab<Bubble>(story + "UIBubble");
-        Prefab<WayPoint>(story + "WayPointPrefab", typeof(SpriteRenderer));
+        WayPoint way = Prefab<WayPoint>(story + "WayPointPrefab", typeof(SpriteRenderer));
+        UnityEngine.Object.DestroyImmediate(way.currentImage.gameObject);
+        (way.currentImage = way.GetComponent<SpriteRenderer>()).sprite = way.enableSprite;
         Prefab<ResourceIndication>(story + "District/VFX/ResourceIndicationVFX");
         Prefab<WorldCanvasFingerPointer>(story + "FingerPointerPrefab");
 

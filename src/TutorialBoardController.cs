@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -23,9 +22,6 @@ public class TutorialBoardController : BoardController
 
 	public Queue<int> tutotialDropBlocks = new Queue<int>();
 
-	// random drops leave these types out, so only the queued drops bring them
-	private int[] dropTypesBlocks = new int[0];
-
 	public new static TutorialBoardController Instance
 	{
 		get
@@ -42,9 +38,12 @@ public class TutorialBoardController : BoardController
 		get { return blockGrid; }
 	}
 
+	/// <summary>
+	/// The types of the tutorial's queued drops. Random drops keep every type: left out, they would be missing from
+	/// the tutorial's last fight, which the player finishes on their own, and a team of one such unit could not win it.
+	/// </summary>
 	public void SetDropTypesBlocks(int[] types)
 	{
-		dropTypesBlocks = types;
 	}
 
 	protected override void AddBlockToGrid(GameObject block, int x, int y)
@@ -61,11 +60,6 @@ public class TutorialBoardController : BoardController
 		if (tutotialDropBlocks.Count > 0)
 		{
 			block.Type = tutotialDropBlocks.Dequeue();
-		}
-		else
-		{
-			List<int> types = Enumerable.Range(0, board.Types).Except(dropTypesBlocks).ToList();
-			block.Type = types[Random.Range(0, types.Count)];
 		}
 
 		block.UpdateBlockSprite();

@@ -123,20 +123,26 @@ public class BattleTests
         return BattleController.Instance;
     }
 
-    static bool Ready(BattleController battle)
+    public static bool Ready(BattleController battle)
     {
         return battle.Phase == BattlePhase.ENDING || battle.Phase == BattlePhase.PLAYER_TURN && battle.BoardController.CanMove;
     }
 
-    /// <summary>Each turn the player makes the biggest match for a live unit of theirs, until the battle ends.</summary>
+    /// <summary>The player's move: the biggest match for a live unit of theirs.</summary>
+    public static void Move(BattleController battle)
+    {
+        List<BattleUnit> live = battle.GetLiveUnits(true);
+        TurnMatch turn = battle.BoardController.GetComponent<MatchChecker>().FindBestTurns(battle.BoardController.BlockGrid).Where(t => t.matchBlocks > 0)
+            .OrderByDescending(t => live.Exists(u => u.Type.type == t.type)).ThenByDescending(t => t.matchBlocks).First();
+        battle.BoardController.SwapBlocks(turn.turn.first, turn.turn.second);
+    }
+
+    /// <summary>Each turn the player moves, until the battle ends.</summary>
     static void PlayToTheEnd(TestGame game, BattleController battle)
     {
         while (battle.Phase != BattlePhase.ENDING)
         {
-            List<BattleUnit> live = battle.GetLiveUnits(true);
-            TurnMatch turn = battle.BoardController.GetComponent<MatchChecker>().FindBestTurns(battle.BoardController.BlockGrid).Where(t => t.matchBlocks > 0)
-                .OrderByDescending(t => live.Exists(u => u.Type.type == t.type)).ThenByDescending(t => t.matchBlocks).First();
-            battle.BoardController.SwapBlocks(turn.turn.first, turn.turn.second);
+            Move(battle);
             Assert.True(game.Run(() => Ready(battle), 60), "the turn did not come back to the player");
         }
     }

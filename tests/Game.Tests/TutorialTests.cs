@@ -18,8 +18,36 @@ public class TutorialTests
         EngineHost.Step();
     }
 
+    /// <summary>The dialog's next button, pressed once the dialog is shown.</summary>
+    static void Next(TestGame game)
+    {
+        Press(Find<TutorialDialogView>(game).nextButton);
+    }
+
+    /// <summary>A press on the named object once the tutorial's hint is on it.</summary>
+    static void Tap(TestGame game, string name)
+    {
+        Assert.True(game.Run(() => GameObject.Find(name) != null && UnityEngine.Object.FindObjectOfType<HintRayCastBlocker>() != null, 10), "no hint on " + name);
+        Press(GameObject.Find(name).transform);
+    }
+
+    static void Hinted(TestGame game, Tutorial_Txt hint)
+    {
+        string text = AManager<LocaleManager>.Instance.TutorialText(hint);
+        Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<HintRayCastBlocker>()?.hintText.text == text, 10), "no hint " + hint);
+    }
+
+    /// <summary>The player's move once it is their turn, unless the battle has ended.</summary>
+    static void Move(TestGame game, BattleController battle)
+    {
+        Assert.True(game.Run(() => BattleTests.Ready(battle), 60), "not the player's turn");
+        if (battle.Phase != BattlePhase.ENDING)
+            BattleTests.Move(battle);
+        EngineHost.Step();
+    }
+
     [Fact]
-    public void ANewPlayerStartsWithTheScriptedBattleAndWinsItWithTheLightSpell()
+    public void ANewPlayerPlaysTheTutorialThroughToItsEnd()
     {
         using var game = new TestGame();
         game.Boot(false);
@@ -36,9 +64,9 @@ public class TutorialTests
         Assert.Equal("ENEMY_BANDIT_WEAK", bandit.UnitData.id);
         Assert.Equal(15, bandit.Health);
 
-        // two lines of the warrior, then a hint at the light spell, cast on the bandit
+        // step 1: two lines of the warrior, then a hint at the light spell, cast on the bandit
         Press(dialog.nextButton);
-        Press(Find<TutorialDialogView>(game).nextButton);
+        Next(game);
         Assert.Equal(AManager<LocaleManager>.Instance.TutorialText(Tutorial_Txt.STEP_01_HINT_01), Find<HintRayCastBlocker>(game).hintText.text);
         BattleUIController ui = AManager<BattleUIController>.Instance;
         Press(ui.spellPanel.spellButtons.Find(b => b.Spell.type == ResourceType.SPELL_LIGHT));
@@ -49,9 +77,75 @@ public class TutorialTests
         Assert.Equal(1, resources.GetRes(ResourceType.CONTRACT_ARCHER).count);
         Assert.Equal(coins + 50, resources.GetRes(ResourceType.COIN).count);
         Press(win.GetComponent<BorderlessPanel>().closeButton);
-        Press(Find<TutorialDialogView>(game).nextButton);
-        Find<UserWelcomeView>(game);
-        Assert.False(AManager<PersistenceManager>.Instance.TutorialIsDone);
+        Next(game);
+        UserWelcomeView welcome = Find<UserWelcomeView>(game);
+        welcome.nameInput.text = "Arthur";
+        Press(welcome.okayButton);
+        Next(game);
+        Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.VILLAGE), "not in the village");
+
+        // step 2: the tavern, where the archer's contract hires the archer
+        Next(game);
+        Tap(game, "HireButton");
+        Next(game);
+        Next(game);
+        Tap(game, "RightWrapper/HireButton");
+        Assert.Contains(AManager<UnitManager>.Instance.PlayerUnits, unit => unit.Type.type == UnitType.SHOOTER);
+
+        // step 3: back to the village and into the shop, where the first chest is bought and the last one opened
+        Next(game);
+        Tap(game, "BackBtn");
+        Tap(game, "ShopButton");
+        Next(game);
+        Next(game);
+        Tap(game, "BuyButton");
+        Press(EconomyUi.Dialog.YesButtonContainer.GetComponentInChildren<Button>());
+        Next(game);
+        Press(UnityEngine.Object.FindObjectOfType<ShopEntriesBuilder>().Views.Last().openButton);
+        Press(EconomyUi.Dialog.YesButtonContainer.GetComponentInChildren<Button>());
+        Next(game);
+
+        // step 4: the barracks, where a training is started and sped up
+        Next(game);
+        Tap(game, "BaracksButton");
+        Tap(game, "TimeTrainingButton");
+        Tap(game, "AccelerateButton");
+        Tap(game, "SpendingResourceButton(Clone)");
+        Next(game);
+        Tap(game, "BackBtn");
+
+        // step 5: the map, the district's warrior camp and its battle
+        Tap(game, "SearchEnemyButton");
+        Tap(game, "METIS_D");
+        Hinted(game, Tutorial_Txt.STEP_05_HINT_03);
+        Press(UnityEngine.Object.FindObjectOfType<DistrictMapView>().GetDistrictPointMapView(DistrictPointID.METIS_DISTRICT_CAMP_WARRIOR));
+        Next(game);
+        Next(game);
+        battle = BattleController.Instance;
+        Move(game, battle);
+        Next(game);
+        Move(game, battle);
+        Next(game);
+        ui = AManager<BattleUIController>.Instance;
+        Press(ui.spellPanel.spellButtons.Find(b => b.Spell.type == ResourceType.SPELL_LIGHT));
+        Press(ui.GetUnitView(battle.GetEnemyUnitOfType(UnitType.MAGE)));
+        Move(game, battle);
+        Next(game);
+        while (battle.Phase != BattlePhase.ENDING)
+            Move(game, battle);
+        Press(Find<BattleRewardView>(game).GetComponent<BorderlessPanel>().closeButton);
+
+        // the advisor, and the last rewards
+        Next(game);
+        Next(game);
+        Tap(game, "AdviceButton");
+        Next(game);
+        Press(Find<BattleRewardView>(game).GetComponent<BorderlessPanel>().closeButton);
+        Assert.True(AManager<PersistenceManager>.Instance.TutorialIsDone);
+        // the profile that the end of the tutorial saves: the name, and the archer trained in the team
+        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+        Assert.True(game.Run(() => World.Api(game, "get_u", me)["nick"].Value == "Arthur"
+            && UserData.GetActiveTeamFromBase64(World.Api(game, "get_u", me)["team64"]).Exists(unit => unit.id == "ARCHER" && unit.level == 2)), "the profile was not saved");
     }
 
     [Fact]
