@@ -72,6 +72,7 @@ public class PvpAndAchievementTests
 
         Assert.Equal("COMMANDOR", units.ActiveUnits.Single().id);
         Assert.Equal("COMMANDOR", card.Data.id);
+        Assert.Equal("Commander", card.classText.text);
     }
 
     [Fact]

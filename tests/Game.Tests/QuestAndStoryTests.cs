@@ -255,6 +255,8 @@ public class QuestAndStoryTests
 
         World.Complete(game, QuestID.METIS_DISTRICT_01_QUEST_02_01);
         Assert.Equal(DistrictPointState.NEW, State(DistrictPointID.METIS_DISTRICT_POINT_03));
+        Assert.Equal(DistrictPointState.NEW, State(DistrictPointID.METIS_DISTRICT_CAMP_BOMBARDIER));
+        Assert.Equal(DistrictPointState.LOCKED, State(DistrictPointID.METIS_DISTRICT_CAMP_ASSASIN));
         Assert.Equal(DistrictPointState.IN_PROGRESS, State(DistrictPointID.METIS_DISTRICT_POINT_06));
         Assert.True(World.Quests.TimeQuestInProgress(QuestID.METIS_DISTRICT_QUEST_01_06_rp01));
         Assert.Equal(DistrictPointState.LOCKED, State(DistrictPointID.METIS_DISTRICT_POINT_07));
