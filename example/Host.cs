@@ -51,7 +51,10 @@ public static class Host
         Prefab<RectTransform>(General + "SpendDiamondsContent");
         Prefab<Tooltip>(General + "Tooltip");
         Prefab<ChooseLanguagePanel>(General + "ChooseLanguagePanel").viewPrefab = Prefab<Button>().gameObject;
-        Prefab<FeedbackView>(General + "FeedbackPanel");
+        Dropbox feedbackType = Prefab<FeedbackView>(General + "FeedbackPanel").feedBackType;
+        Child(feedbackType.dropBoxOverlayPrefab = Build("DropBoxOverlay", "Host/DropBoxOverlay"), "ScrollPanel");
+        feedbackType.dropBoxOverlayPrefab.AddComponent<Button>();
+        feedbackType.itemPrefab = Prefab<Text>(null, typeof(Button)).gameObject;
         SettingsView settings = Prefab<SettingsView>(General + "SettingsPanel");
         settings.musicToggle = Child(settings.gameObject, "Music", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
         settings.soundToggle = Child(settings.gameObject, "Sound", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
@@ -200,7 +203,10 @@ public static class Host
         Build("LeaguesInfoContent", UI + "Rating/LeaguesInfoContent");
         Prefab<LeagueView>(UI + "Rating/DailyLeagueRewards", typeof(BorderlessPanel)).showEverydayRewards = true;
         Prefab<LeagueView>(UI + "Rating/ToNextLeague");
-        Prefab<AttackReportBuilder>(UI + "Attack Reports/AttackReportsPanel").viewPrefab = Prefab<AttackReportView>(null, typeof(Image)).gameObject;
+        AttackReportBuilder reports = Prefab<AttackReportBuilder>(UI + "Attack Reports/AttackReportsPanel");
+        reports.viewPrefab = Prefab<AttackReportView>(null, typeof(Image)).gameObject;
+        Child(reports.noAttacksPanel, "Text", typeof(Text));
+        Child(reports.noAttacksPanel, "Image", typeof(Image));
 
         foreach (string content in new[] { "FBLoginWithRewardContent", "AskFBLikeContent" })
             Child(Child(Build(content, UI + "Facebook/" + content), "InsideContainer"), "DiamondsCount", typeof(Text));

@@ -203,7 +203,6 @@ public class GameServerHost : IDisposable
                     .Reverse().Take(Math.Max(1, Int(args, "def_count"))).Select(f => (JsonNode)f.DeepClone()).ToArray());
                 // Looked at: no longer new.
                 foreach (JsonObject fight in fights.Where(f => (int)f["id_us_def"] == Int(args, "id_us_def"))) fight["seen"] = true;
-                if (defences.Count == 0) return Error("no_activity");
                 return new JsonObject { ["response"] = defences };
             case "new_def":
                 int count = fights.Count(f => (int)f["id_us_def"] == Int(args, "id_us_def") && f["seen"] == null);

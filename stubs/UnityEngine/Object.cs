@@ -159,14 +159,16 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>Copies the component's public fields, as Unity serializes them (private ones keep the new component's
-        /// initial values): engine objects of the copied hierarchy point to their copies, arrays and lists are new,
-        /// [Serializable] data is shared; delegates, events and other objects keep the new component's own.</summary>
+        /// <summary>Copies the component's fields as Unity serializes them: the engine's own components whole, a script's
+        /// public fields (its private ones keep the new component's initial values); engine objects of the copied
+        /// hierarchy point to their copies, arrays and lists are new, [Serializable] data is shared; delegates, events
+        /// and other objects keep the new component's own.</summary>
         static void CopyFields(Component source, Component target, Dictionary<Object, Object> map)
         {
             for (Type t = source.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
-                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly
+                    | (t.Assembly == typeof(Object).Assembly ? BindingFlags.NonPublic : 0)))
                 {
                     object value = field.GetValue(source);
                     if (value == null || value is Object || value is string || value is Array || value is IList

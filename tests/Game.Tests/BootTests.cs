@@ -197,6 +197,34 @@ public class BootTests
     }
 
     [Fact]
+    public void EachVillageButtonOpensItsScreenWithoutAnError()
+    {
+        var errors = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message); };
+        using var game = new TestGame();
+        game.Boot();
+        Application.logMessageReceived += onLog;
+        try
+        {
+            foreach (string button in new[] { "HireButton", "ShopButton", "BaracksButton", "MagicButton", "AchievementsButton", "AttackReportsButton",
+                "RatingButton", "AdviceButton", "SettingsButton", "GoldBankButton", "GemBankButton", "FoodBankButton" })
+            {
+                GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+                game.Run(() => false, 0.3f);
+                // a panel on the panel stack, or a dialog
+                Assert.True(AManager<UIManager>.Instance.CloseCurrentPanel() || TestUi.Shown != null, button);
+                TestUi.Shown?.closeButton.onClick.Invoke();
+                game.Run(() => false, 0.1f);
+            }
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+        }
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void ErrorsAreWrittenToExceptionsTxtOnceAlsoAfterARestart()
     {
         using var game = new TestGame();
