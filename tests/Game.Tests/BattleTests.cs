@@ -123,13 +123,13 @@ public class BattleTests
         return BattleController.Instance;
     }
 
-    public static bool Ready(BattleController battle)
+    internal static bool Ready(BattleController battle)
     {
         return battle.Phase == BattlePhase.ENDING || battle.Phase == BattlePhase.PLAYER_TURN && battle.BoardController.CanMove;
     }
 
     /// <summary>The player's move: the biggest match for a live unit of theirs.</summary>
-    public static void Move(BattleController battle)
+    internal static void Move(BattleController battle)
     {
         List<BattleUnit> live = battle.GetLiveUnits(true);
         TurnMatch turn = battle.BoardController.GetComponent<MatchChecker>().FindBestTurns(battle.BoardController.BlockGrid).Where(t => t.matchBlocks > 0)
