@@ -5,25 +5,16 @@ using Xunit;
 
 public class BattleTests
 {
-    /// <summary>Types a 7x7 board (new blocks where empty) as (x + 2y) % 5, no line and no move, with the given cells changed.</summary>
+    /// <summary>Types the 7x7 board as (x + 2y) % 5, no line and no move, with the given cells changed.</summary>
     static Block[,] Lay(Block[,] grid, params (int x, int y, int type)[] changes)
     {
         for (int x = 0; x < 7; x++)
             for (int y = 0; y < 7; y++)
-            {
-                if (grid[x, y] == null)
-                {
-                    grid[x, y] = new GameObject("Block").AddComponent<Block>();
-                    grid[x, y].Position = new GridPosition(x, y);
-                }
                 grid[x, y].Type = (x + 2 * y) % 5;
-            }
         foreach (var c in changes)
             grid[c.x, c.y].Type = c.type;
         return grid;
     }
-
-    static Block[,] Board(params (int x, int y, int type)[] changes) => Lay(new Block[7, 7], changes);
 
     // moves: (5,1)<->(6,1) makes a column of four of type 2, (6,0)<->(6,1) three of type 2, (4,3)<->(5,3) three of type 1
     static readonly (int, int, int)[] ThreeMoves = { (6, 0, 2), (4, 2, 1), (6, 2, 2) };
@@ -32,7 +23,11 @@ public class BattleTests
     public void MatchCheckerFindsLinesPossibleMovesAndTheBestTurnOfEachType()
     {
         using var game = new TestGame();
-        MatchChecker checker = new GameObject("Board").AddComponent<MatchChecker>();
+        game.Boot();
+        Hire("WARRIOR");
+        BoardController board = StartBattle(game, new UnitData { id = "ENEMY_BANDIT_WEAK", level = 1 }).BoardController;
+        MatchChecker checker = board.GetComponent<MatchChecker>();
+        Block[,] Board(params (int x, int y, int type)[] changes) => Lay(board.BlockGrid, changes);
 
         Block[,] dead = Board();
         Assert.Empty(checker.FindMatch(dead, new GridPosition(0, 0)));

@@ -247,10 +247,10 @@ public class BootTests
     public void TheTestNotificationIsSetAndCancelled()
     {
         using var game = new TestGame();
-        GameObject buttons = new GameObject("DebugButtons");
-        buttons.AddComponent<SetNotifiButton>().Set();
+        // the debug buttons' calls (the buttons are debug objects, not in the start)
+        AManager<LocalNotificationsController>.Instance.SetTestNotification();
         Assert.InRange(LocalNotifications.Scheduled[1], DateTime.Now.AddSeconds(5), DateTime.Now.AddSeconds(15));
-        buttons.AddComponent<CancelNotifiButton>().Cancel();
+        AManager<LocalNotificationsController>.Instance.CancelTestNotification();
         Assert.False(LocalNotifications.Scheduled.ContainsKey(1));
     }
 }
