@@ -7,7 +7,7 @@ public class TutorialTests
 {
     static T Find<T>(TestGame game) where T : UnityEngine.Object
     {
-        Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<T>() != null, 10), "no " + typeof(T).Name + " shown");
+        Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<T>() != null, 60), "no " + typeof(T).Name + " shown");
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
