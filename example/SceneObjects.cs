@@ -76,6 +76,9 @@ public class SceneObjects : MonoBehaviour
         (sales.container, sales.viewPrefab) = (sales.transform, salesView);
 
         LifeContainer lives = Host.Child(canvas, "LifeContainer", typeof(LifeContainer)).GetComponent<LifeContainer>();
+        foreach (Image extra in lives.numLifeImages.Skip(3))
+            DestroyImmediate(extra.gameObject);
+        lives.numLifeImages = lives.numLifeImages.Take(3).ToArray();
         lives.lifeInfoButton.onClick.AddListener(lives.OnLifeInfoClick);
         Host.Child(canvas, "PlayerInfo", typeof(PlayerInfo));
         // The first-login sticker wakes first: hiding itself, it looks for the like sticker while that is still active.

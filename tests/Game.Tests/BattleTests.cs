@@ -179,9 +179,11 @@ public class BattleTests
         Assert.True(resources.GetRes(ResourceType.COIN).count > coins);
         Assert.Contains(log, l => l.Contains("fight_pvp {result=WIN"));
 
-        // the same team against a strong one
+        // the same team, worn down to a last point of health each, against a strong one
         int rating = resources.Rating;
         battle = StartBattle(game, new UnitData { id = "WARRIOR", level = 6, rank = 3 }, new UnitData { id = "WIZARD", level = 6, rank = 3 }, new UnitData { id = "ARCHER", level = 6, rank = 3 });
+        foreach (BattleUnit unit in battle.GetLiveUnits(true))
+            unit.Atacked(null, unit.Health - 1);
         PlayToTheEnd(game, battle);
         Assert.Empty(battle.GetLiveUnits(true));
         Assert.Equal(rating, resources.Rating);
