@@ -2,7 +2,7 @@
 # The start: the game server stand-in and the game together on this machine; the server stops when the game ends.
 # Usage: example/start.sh [seconds of game time, default 120]
 # Settings: PERSISTENT_DATA_PATH (the game's data folder, default ./save), SERVER_STATE (the file where the server keeps its
-# users and profiles, default server.json in the data folder; players with their own data folders share one by taking
+# users, profiles and fights, default server.json in the data folder; players with their own data folders share one by taking
 # turns), PORT (the server's port, default 8090), FB_GRAPH_FILE (the Facebook stand-in's graph, default facebook.json
 # beside the server state).
 set -e

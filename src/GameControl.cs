@@ -140,6 +140,7 @@ public class GameControl : AManager<GameControl>
 
         AManager<MagicCreationManager>.Instance.StartUp();
         quests.Subscribe();
+        units.onActiveTeamChanged += ForceUpdateUserProfile;
         AManager<AdvisorManager>.Instance.StartUp();
         if (MigrationOn)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: not the real server, a plain HttpListener on 127.0.0.1 that answers each
 // request ServerManager sends, in the envelope the client reads, from what earlier requests stored in memory
-// (the users and profiles also in a state file, if one is given).
+// (the users, profiles and fights also in a state file, if one is given).
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -17,6 +17,13 @@ public class GameServerHost : IDisposable
         public int lastOpponent;
     }
 
+    /// <summary>What the state file holds.</summary>
+    class State
+    {
+        public List<Profile> profiles = new List<Profile>();
+        public List<JsonObject> fights = new List<JsonObject>();
+    }
+
     readonly HttpListener listener = new HttpListener();
     readonly string configDir;
     readonly string stateFile;
@@ -30,14 +37,18 @@ public class GameServerHost : IDisposable
     /// <summary>Maintenance that get_tw announces, in seconds from now; end_in 0 is none.</summary>
     public int TechWorksStartIn, TechWorksEndIn;
 
-    /// <summary>stateFile, if given, keeps the users and profiles between runs.</summary>
+    /// <summary>stateFile, if given, keeps the users, profiles and fights between runs.</summary>
     public GameServerHost(int port, string configDir, string stateFile = null)
     {
         this.configDir = configDir;
         this.stateFile = stateFile;
         if (stateFile != null && File.Exists(stateFile))
-            foreach (Profile p in JsonSerializer.Deserialize<List<Profile>>(File.ReadAllText(stateFile), StateJson))
+        {
+            State state = JsonSerializer.Deserialize<State>(File.ReadAllText(stateFile), StateJson);
+            foreach (Profile p in state.profiles)
                 profiles[p.uid] = p;
+            fights.AddRange(state.fights);
+        }
         nextUid = profiles.Count == 0 ? 1 : profiles.Keys.Max() + 1;
         Url = "http://127.0.0.1:" + port + "/";
         listener.Prefixes.Add(Url);
@@ -59,9 +70,11 @@ public class GameServerHost : IDisposable
         });
     }
 
+    /// <summary>Stops once a request being answered is written; the state file is not written after this.</summary>
     public void Dispose()
     {
-        if (listener.IsListening) listener.Stop();
+        lock (profiles)
+            if (listener.IsListening) listener.Stop();
         listener.Close();
     }
 
@@ -85,7 +98,8 @@ public class GameServerHost : IDisposable
         {
             Console.WriteLine("[server] " + api);
             Write(context, 200, Answer(api, args).ToJsonString());
-            if (stateFile != null) File.WriteAllText(stateFile, JsonSerializer.Serialize(profiles.Values, StateJson));
+            if (stateFile != null && listener.IsListening)
+                File.WriteAllText(stateFile, JsonSerializer.Serialize(new State { profiles = profiles.Values.ToList(), fights = fights }, StateJson));
         }
     }
 

@@ -230,7 +230,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void SaleBundleShowsItsPriceBeforeTheDiscount()
+    public void SaleBundleShowsItsGoodsAndItsPriceBeforeTheDiscount()
     {
         using TestGame game = Start();
 
@@ -240,6 +240,8 @@ public class EconomyTests
         Assert.Equal("$4.27", window.normalPrice.text);
         Assert.Equal("$2.99", window.fakePrice.text);
         Assert.Contains("30", window.bannerView.GetComponentInChildren<Text>().text);
+        // each good of the bundle: the diamonds and the spells
+        Assert.Equal(new[] { "x100", "x5" }, window.container.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t.StartsWith("x")));
     }
 
     [Fact]

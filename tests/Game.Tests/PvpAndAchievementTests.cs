@@ -65,6 +65,9 @@ public class PvpAndAchievementTests
         UnitManager units = AManager<UnitManager>.Instance;
         units.HireUnit(units.HireUnits.First(u => u.id == "COMMANDOR"));
         Assert.Equal("WARRIOR", units.ActiveUnits.Single().id);
+        // the hire's own save done first: a save asked while another is being prepared is dropped
+        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+        Assert.True(game.Run(() => UserData.GetUserDataFromBase64(World.Api(game, "get_u", me)["data64"]).userUnits.Exists(u => u.id == "COMMANDOR")), "the hire was not saved");
 
         PvpPanel pvp = OpenArena(game);
         PvpUnitView card = pvp.playerUnitsPanel.GetComponentsInChildren<PvpUnitView>().Single();
@@ -73,6 +76,10 @@ public class PvpAndAchievementTests
         Assert.Equal("COMMANDOR", units.ActiveUnits.Single().id);
         Assert.Equal("COMMANDOR", card.Data.id);
         Assert.Equal("Commander", card.classText.text);
+        // the server's team, at once and at the next start
+        Assert.True(game.Run(() => UserData.GetActiveTeamFromBase64(World.Api(game, "get_u", me)["team64"]).Select(unit => unit.id).SequenceEqual(new[] { "COMMANDOR" })), "the team was not saved");
+        game.Restart();
+        Assert.Equal("COMMANDOR", AManager<UnitManager>.Instance.ActiveUnits.Single().id);
     }
 
     [Fact]
@@ -124,6 +131,25 @@ public class PvpAndAchievementTests
         Assert.Equal("2", view.resultDeltaRating.count.text);
         Assert.False(builder.noAttacksPanel.activeSelf);
         Assert.Equal("", DefenceBadge(game).textComp.text);
+    }
+
+    [Fact]
+    public void TheDefencesFoughtWhileTheDefenderWasAwayOutlastTheServersRestart()
+    {
+        using TestGame game = World.Start(false);
+        int me = AManager<PersistenceManager>.Instance.UserId;
+        int rival = World.Opponent(game, 0, "Rival");
+        World.Api(game, "get_op", "{\"uid\":" + rival + ", \"rating\":0}");
+        World.Api(game, "rat_edit", "{\"uid\":" + rival + ", \"rating\":2}");
+
+        game.RestartServer();
+        game.Restart();
+        BadgeCount badge = GameObject.FindGameObjectWithTag(Constants.Tags.DEFENCE_COUNT).GetComponent<BadgeCount>();
+        Assert.True(game.Run(() => badge.textComp.text == "1"), "no new defence counted");
+        GameObject.Find("AttackReportsButton").GetComponent<Button>().onClick.Invoke();
+        AttackReportBuilder builder = Object.FindObjectOfType<AttackReportBuilder>();
+        Assert.True(game.Run(() => builder.container.GetComponentsInChildren<AttackReportView>().Length == 1), "no report");
+        Assert.Equal("Rival", builder.container.GetComponentInChildren<AttackReportView>().enemyName.text);
     }
 
     [Fact]

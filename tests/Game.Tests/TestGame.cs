@@ -14,7 +14,8 @@ using Xunit;
 public sealed class TestGame : IDisposable
 {
     public readonly string DataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
-    public readonly GameServerHost Server;
+    public GameServerHost Server { get; private set; }
+    readonly int port;
 
     public TestGame()
     {
@@ -22,11 +23,24 @@ public sealed class TestGame : IDisposable
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        Server = new GameServerHost(port, Path.Combine(AppContext.BaseDirectory, "Config"));
-        Server.Start();
+        StartServer();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+    }
+
+    /// <summary>The server stand-in on the port, keeping its state in the data folder's server.json, as the start's.</summary>
+    void StartServer()
+    {
+        Server = new GameServerHost(port, Path.Combine(AppContext.BaseDirectory, "Config"), Path.Combine(DataPath, "server.json"));
+        Server.Start();
+    }
+
+    /// <summary>Stops the server and starts another on its state file, as start.sh does between two starts.</summary>
+    public void RestartServer()
+    {
+        Server.Dispose();
+        StartServer();
     }
 
     /// <summary>
