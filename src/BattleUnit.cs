@@ -3,9 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// A unit in battle. Destroyed blocks of its type charge it with damage (Damage: its attack, rolled
-/// once a turn, plus DEFAULT_BLOCK_DAMAGE a block, MATCH_COEF more for each block beyond three in
-/// one destruction); its attack spends the charge. A soul stands in, dead, for a type missing from
-/// the team.
+/// once a turn, plus DEFAULT_BLOCK_DAMAGE a block beyond three in one destruction, MATCH_COEF more
+/// for each such block); its attack spends the charge. A soul stands in, dead, for a type missing
+/// from the team.
 /// </summary>
 public class BattleUnit : IComparable<BattleUnit>
 {
@@ -53,7 +53,7 @@ public class BattleUnit : IComparable<BattleUnit>
 		if (Damage == 0)
 			Damage = Mathf.RoundToInt(UnityEngine.Random.Range(minDamage, maxDamage));
 
-		Damage += Mathf.RoundToInt(blocks * Constants.Blocks.DEFAULT_BLOCK_DAMAGE * (1 + Constants.Blocks.MATCH_COEF * Mathf.Max(0, blocks - 3)));
+		Damage += Mathf.RoundToInt(Mathf.Max(0, blocks - 3) * Constants.Blocks.DEFAULT_BLOCK_DAMAGE * (1 + Constants.Blocks.MATCH_COEF * Mathf.Max(0, blocks - 3)));
 
 		if (onAddMana != null)
 			onAddMana(this, blocks);

@@ -76,15 +76,15 @@ public class BattleTests
         Assert.Equal(80, warrior.CalculateDamageToUnit(Unit("WARRIOR"), 100));
         Assert.Equal(100, warrior.CalculateDamageToUnit(bandit, 100));
 
-        // a charge: the attack rolled once (8..12), then 5 a block, 10% more a block beyond three
+        // a charge: the attack rolled once (8..12), then 5 a block beyond three, 10% more for each such block
         warrior.AddDamage(5);
-        Assert.InRange(warrior.Damage, 38, 42);
-        int rolled = warrior.Damage - 30;
+        Assert.InRange(warrior.Damage, 20, 24);
+        int rolled = warrior.Damage - 12;
         warrior.AddDamage(3);
-        Assert.Equal(rolled + 45, warrior.Damage);
+        Assert.Equal(rolled + 12, warrior.Damage);
 
         warrior.Attack(archer);
-        Assert.Equal(100 - Mathf.RoundToInt((rolled + 45) * 1.3f * 0.9f), archer.Health);
+        Assert.Equal(100 - Mathf.RoundToInt((rolled + 12) * 1.3f * 0.9f), archer.Health);
         Assert.Equal(0, warrior.Damage);
 
         archer.AddDamage(3);

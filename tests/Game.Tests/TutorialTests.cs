@@ -1,5 +1,6 @@
 using Assets.Scripts.UI.General;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -44,6 +45,16 @@ public class TutorialTests
         if (battle.Phase != BattlePhase.ENDING)
             BattleTests.Move(battle);
         EngineHost.Step();
+    }
+
+    /// <summary>The hinted drag of the gem at (x, y) once it is the player's turn.</summary>
+    static void Drag(TestGame game, BattleController battle, int x, int y, Vector2 delta)
+    {
+        Assert.True(game.Run(() => BattleTests.Ready(battle), 60), "not the player's turn");
+        var drag = new PointerEventData(null) { delta = delta };
+        battle.BoardController.BlockGrid[x, y].OnDrag(drag);
+        battle.BoardController.BlockGrid[x, y].OnEndDrag(drag);
+        Assert.True(game.Run(() => battle.Phase != BattlePhase.PLAYER_TURN, 5), "the drag made no move");
     }
 
     [Fact]
@@ -122,15 +133,21 @@ public class TutorialTests
         Next(game);
         Next(game);
         battle = BattleController.Instance;
-        Move(game, battle);
+        // the hinted row at (2, 2), its gem at (5, 2) dragged west; the hinted column at (0, 4), its top gem dragged south
+        Drag(game, battle, 5, 2, new Vector2(-12, 3));
         Next(game);
-        Move(game, battle);
+        Drag(game, battle, 0, 4, new Vector2(3, -12));
         Next(game);
+        // the weakened witch, alive above a quarter of her health, takes the light spell
+        Hinted(game, Tutorial_Txt.STEP_01_HINT_01);
+        BattleUnit witch = battle.GetEnemyUnitOfType(UnitType.MAGE);
+        Assert.True(witch.Health > witch.MaxHealth / 4, "the witch has " + witch.Health);
         ui = AManager<BattleUIController>.Instance;
         Press(ui.spellPanel.spellButtons.Find(b => b.Spell.type == ResourceType.SPELL_LIGHT));
-        Press(ui.GetUnitView(battle.GetEnemyUnitOfType(UnitType.MAGE)));
-        Move(game, battle);
+        Hinted(game, Tutorial_Txt.STEP_01_HINT_02);
+        Press(ui.GetUnitView(witch));
         Next(game);
+        Hinted(game, Tutorial_Txt.STEP_05_HINT_06);
         while (battle.Phase != BattlePhase.ENDING)
             Move(game, battle);
         Press(Find<BattleRewardView>(game).GetComponent<BorderlessPanel>().closeButton);
