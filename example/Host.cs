@@ -6,7 +6,9 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.UI.General;
 using Assets.Scripts.UI.Pvp;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class Host
@@ -54,12 +56,14 @@ public static class Host
         Dropbox feedbackType = Prefab<FeedbackView>(General + "FeedbackPanel").feedBackType;
         Child(feedbackType.dropBoxOverlayPrefab = Build("DropBoxOverlay", "Host/DropBoxOverlay"), "ScrollPanel");
         feedbackType.dropBoxOverlayPrefab.AddComponent<Button>();
+        feedbackType.dropBoxOverlayPrefab.SetActive(false);
         feedbackType.itemPrefab = Prefab<Text>(null, typeof(Button)).gameObject;
         SettingsView settings = Prefab<SettingsView>(General + "SettingsPanel");
         settings.musicToggle = Child(settings.gameObject, "Music", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
         settings.soundToggle = Child(settings.gameObject, "Sound", typeof(Toggle), typeof(ToggleActivator)).GetComponent<Toggle>();
         GameObject facebook = Child(settings.gameObject, "FacebookSettings");
-        Click(Child(facebook, "Button", typeof(Button), typeof(FacebookButton)).GetComponent<FacebookButton>(), "OnClick");
+        FacebookButton facebookButton = Child(facebook, "Button", typeof(Button), typeof(FacebookButton)).GetComponent<FacebookButton>();
+        Click(facebookButton, facebookButton.OnClick);
         Child(Child(facebook, "ButtonReward", typeof(Button)), "DiamondCount", typeof(Text)).transform.parent.gameObject.SetActive(false);
         Prefab<RateAppView>(UI + "RateApp/RateAppContent");
         Child(Build("StepDebug", UI + "Tutorial/StepDebug"), "Text", typeof(Text));
@@ -91,9 +95,13 @@ public static class Host
     /// <summary>The bank, the shop, sales, lives, ads and the resource dialogs.</summary>
     static void Economy()
     {
-        Prefab<BankPanel>(UI + "Bank/BankPanel");
-        Prefab<BankEntryView>(UI + "Bank/BankEntry");
-        Child(Prefab<RewardsView>(UI + "Bank/BuyResFromBankInfo").gameObject, "Ok", typeof(Button));
+        BankPanel bank = Prefab<BankPanel>(UI + "Bank/BankPanel");
+        (bank.foodBankSprites, bank.goldBankSprites, bank.gemBankSprites) = (Art("bank_food_1"), Art("bank_coins_1", "bank_coins_2"), Art("bank_diamonds_1", "bank_diamonds_2"));
+        bank.bankStickersSprites = Art(Enum.GetNames(typeof(BankSticker)));
+        BankEntryView bankEntry = Prefab<BankEntryView>(UI + "Bank/BankEntry", typeof(Button));
+        Click(bankEntry, bankEntry.OnClick);
+        // Its Ok first: ShowBankReward takes the first button in it.
+        Child(Prefab<RewardsView>(UI + "Bank/BuyResFromBankInfo").gameObject, "Ok", typeof(Button)).transform.SetAsFirstSibling();
         Prefab<RewardsView>(UI + "Rewards/ShopEntryRewards");
         Prefab<ResourceView>(UI + "Rewards/ResourceContainer");
         Prefab<ResourceView>(UI + "Resources/ResourceContainerInfo");
@@ -106,7 +114,11 @@ public static class Host
         ShopEntryView shopEntry = Prefab<ShopEntryView>();
         Place(shopEntry.gameObject, "NameContainer/PriceContainer/BuyButton", shopEntry.buyButton).AddComponent<Button>();
         Place(shopEntry.gameObject, "NameContainer/PriceContainer/OpenButton", shopEntry.openButton).AddComponent<Button>();
-        Prefab<ShopEntriesBuilder>(UI + "Shop/ShopPanelExt").shopEntryPrefab = shopEntry.gameObject;
+        Click(shopEntry.buyButton, shopEntry.buyButton.Buy);
+        Click(shopEntry.openButton, shopEntry.openButton.Buy);
+        ShopEntriesBuilder shop = Prefab<ShopEntriesBuilder>(UI + "Shop/ShopPanelExt");
+        shop.shopEntryPrefab = shopEntry.gameObject;
+        BackButton(shop.gameObject);
 
         Child(Prefab<SalesWindow>(UI + "Sales/SalesModalContent").bannerView.gameObject, "Text", typeof(Text));
         Prefab<VideoBoostPanel>(UI + "Ads/VideoBoostContent");
@@ -143,9 +155,10 @@ public static class Host
         Prefab<UnitFullInfoView>(UI + "Units/PlayerUnitFullInfoPanel");
         Prefab<UnitFullInfoView>(UI + "PublicHouse/HireUnitFullInfoPanel");
         Build("HireRanksInfoPanel", UI + "PublicHouse/HireRanksInfoPanel");
-        Click(Prefab<OpenPublicHousePanel>(UI + "PublicHouse/OpenPublicHouseButton", typeof(Button)), "Open");
-        Build("ChangeTeamPanel", UI + "Change squad/ChangeTeamPanel");
-        Build("InventoryPanelExt", UI + "Inventory/InventoryPanelExt");
+        OpenPublicHousePanel openTavern = Prefab<OpenPublicHousePanel>(UI + "PublicHouse/OpenPublicHouseButton", typeof(Button));
+        Click(openTavern, openTavern.Open);
+        BackButton(Build("ChangeTeamPanel", UI + "Change squad/ChangeTeamPanel"));
+        BackButton(Build("InventoryPanelExt", UI + "Inventory/InventoryPanelExt"));
 
         MagicProdEntryView recipe = Prefab<MagicProdEntryView>(null, typeof(Image));
         Child(recipe.createContainer, "Create", typeof(Button));
@@ -155,6 +168,7 @@ public static class Host
         workshop.entryPrefab = recipe.gameObject;
         workshop.subpanels = new List<GameObject> { Child(workshop.gameObject, "Create"), GiftsTab(workshop, FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND), GiftsTab(workshop, FriendGiftsEntriesBuilder.FriendGiftsBuilderType.RECEIVE) };
         workshop.tabButtons = workshop.subpanels.Select(tab => Child(workshop.gameObject, tab.name + "Tab", typeof(Button)).GetComponent<Button>()).ToList();
+        BackButton(workshop.gameObject);
         Child(Build("ResourceIndicationVFXScreenSpace", UI + "Resources/ResourceIndicationVFXScreenSpace"), "Indication", typeof(ResourceIndication));
         GameObject cantCreate = Build("CantCreateMagicContentPanel", UI + "Magic/CantCreateMagicContentPanel");
         Child(Child(Child(cantCreate, "TimePanel"), "TimeTextContainer"), "TimeText", typeof(Text));
@@ -183,14 +197,22 @@ public static class Host
     {
         AchievementsEntryBuilder achievements = Prefab<AchievementsEntryBuilder>(UI + "Achievements/AchievementsPanel");
         achievements.scrollRect.verticalScrollbar = Child(achievements.gameObject, "Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
-        Prefab<AchievementEntryView>(UI + "Achievements/AchievementsEntry");
+        BackButton(achievements.gameObject);
+        Prefab<AchievementEntryView>(UI + "Achievements/AchievementsEntry").achIconsList = Art("ach_explorer", "ach_fighter", "ach_healer",
+            "ach_lightbringer", "ach_medalist", "ach_recruiter", "ach_resurrector", "ach_treasurer", "ach_unpacker", "ach_unstoppable", "ach_winner");
         GameObject glow = Child(Prefab<BorderlessPanel>(UI + "Achievements/AchievementCongratsContentPanel").gameObject, "Glow");
         Child(glow, "AchievmentIcon", typeof(Image));
         Child(glow, "AchievementName", typeof(Text));
-        Prefab<AdvisorPanelBuilder>(UI + "Advisor/AdvisorPanelExt").advicePrefab = Prefab<AdviceView>().gameObject;
+        AdvisorPanelBuilder advisor = Prefab<AdvisorPanelBuilder>(UI + "Advisor/AdvisorPanelExt");
+        advisor.advicePrefab = Prefab<AdviceView>().gameObject;
+        advisor.advicePrefab.GetComponent<AdviceView>().importantPanel.SetActive(false);
+        BackButton(advisor.gameObject);
 
         GameObject rating = Build("RatingPanel", UI + "Rating/RatingPanel");
-        Child(rating, "World", typeof(RatingEntriesBuilder)).GetComponent<RatingEntriesBuilder>().viewPrefab = Prefab<RatingView>(null, typeof(Image)).gameObject;
+        BackButton(rating);
+        RatingView row = Prefab<RatingView>(null, typeof(Image), typeof(Button));
+        Click(row, row.ShowTeam);
+        Child(rating, "World", typeof(RatingEntriesBuilder)).GetComponent<RatingEntriesBuilder>().viewPrefab = row.gameObject;
         RatingFriendsBuilder friends = Child(rating, "Friends", typeof(RatingFriendsBuilder)).GetComponent<RatingFriendsBuilder>();
         friends.viewPrefab = Prefab<FBUnitView>(null, typeof(Image)).gameObject;
         Child(friends.notLoggedInPanel, "ConnectToFBLabel", typeof(Text));
@@ -204,7 +226,10 @@ public static class Host
         Prefab<LeagueView>(UI + "Rating/DailyLeagueRewards", typeof(BorderlessPanel)).showEverydayRewards = true;
         Prefab<LeagueView>(UI + "Rating/ToNextLeague");
         AttackReportBuilder reports = Prefab<AttackReportBuilder>(UI + "Attack Reports/AttackReportsPanel");
-        reports.viewPrefab = Prefab<AttackReportView>(null, typeof(Image)).gameObject;
+        BackButton(reports.gameObject);
+        AttackReportView report = Prefab<AttackReportView>(null, typeof(Image), typeof(Button));
+        Click(report, report.ShowFight);
+        reports.viewPrefab = report.gameObject;
         Child(reports.noAttacksPanel, "Text", typeof(Text));
         Child(reports.noAttacksPanel, "Image", typeof(Image));
 
@@ -226,7 +251,7 @@ public static class Host
         quest.progressImages = new Sprite[3];
         foreach (DistrictPointMapView point in new DistrictPointMapView[] { quest, Prefab<CampPointMapView>(story + "DistrictCampPoint", typeof(Button)),
             Prefab<ProductionPointMapView>(story + "DistrictProductionPoint", typeof(Button)) })
-            Click(point, "OnClick");
+            Click(point, point.OnClick);
         Prefab<Bubble>(story + "UIBubble");
         WayPoint way = Prefab<WayPoint>(story + "WayPointPrefab", typeof(SpriteRenderer));
         UnityEngine.Object.DestroyImmediate(way.currentImage.gameObject);
@@ -243,9 +268,14 @@ public static class Host
         Child(withCount, "Text", typeof(Text));
 
         PvpPanel pvp = Prefab<PvpPanel>(UI + "Pvp/PvpPanel");
+        Click(pvp.attackButton, pvp.Attack);
+        Click(pvp.findButton, pvp.Search);
+        Click(pvp.worldButton, pvp.ToVillage);
+        Click(Child(pvp.gameObject, "BackBtn", typeof(Button)).GetComponent<Button>(), pvp.Back);
         PvpUnitView unit = Prefab<PvpUnitView>();
         foreach (GameObject animated in new[] { unit.infoPanel, unit.unitImageACont, unit.unitImageBCont })
             animated.AddComponent<Animator>();
+        Click(unit.infoPanel.AddComponent<Button>(), unit.ShowInfo);
         pvp.unitInfoPrefab = unit.gameObject;
         pvp.possibleRewardPrefab = drop.gameObject;
     }
@@ -262,18 +292,26 @@ public static class Host
         return part.gameObject;
     }
 
-    /// <summary>The button of the target's object calls the target's method on a click, as the editor wires it.</summary>
-    public static void Click(Component target, string method)
+    /// <summary>
+    /// The button on the part's object calls the handler, as the editor wires it: a persistent call, which an instance of
+    /// a prefab makes on its own copy of the handler's object.
+    /// </summary>
+    public static void Click(Component part, UnityAction handler)
     {
-        EditorClick click = target.gameObject.AddComponent<EditorClick>();
-        (click.target, click.method) = (target, method);
+        UnityEventTools.AddPersistentListener(part.GetComponent<Button>().onClick, handler);
     }
 
     /// <summary>A panel's back button, closing the panel on top.</summary>
     static void BackButton(GameObject panel)
     {
-        EditorClick click = Child(panel, "BackBtn", typeof(Button), typeof(EditorClick)).GetComponent<EditorClick>();
-        (click.manager, click.method) = (typeof(UIManager).AssemblyQualifiedName, "CloseCurrentPanel");
+        PanelBackButton back = Child(panel, "BackBtn", typeof(Button), typeof(PanelBackButton)).GetComponent<PanelBackButton>();
+        Click(back, back.Close);
+    }
+
+    /// <summary>Blank sprites named as the art that the settings name.</summary>
+    public static Sprite[] Art(params string[] names)
+    {
+        return names.Select(name => new Sprite { name = name }).ToArray();
     }
 
     /// <summary>A prefab of T and the more components at the Resources path, or (path null) one that only a field refers to.</summary>
@@ -365,21 +403,13 @@ public static class Host
 }
 
 /// <summary>
-/// A click wired in the editor (a persistent listener): it calls the method of the target, or of the live manager of
-/// that type, and an instance of the prefab calls its own copy of the target.
+/// The prefabs' back button: a prefab's click can't point to the scene's UIManager, so this closes the panel on top
+/// through it.
 /// </summary>
-public class EditorClick : MonoBehaviour
+public class PanelBackButton : MonoBehaviour
 {
-    public Component target;
-    public string manager;
-    public string method;
-
-    private void Awake()
+    public void Close()
     {
-        GetComponent<Button>().onClick.AddListener(() =>
-        {
-            object on = target != null ? target : FindObjectOfType(Type.GetType(manager));
-            on.GetType().GetMethod(method, Type.EmptyTypes).Invoke(on, null);
-        });
+        AManager<UIManager>.Instance.CloseCurrentPanel();
     }
 }

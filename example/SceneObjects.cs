@@ -2,6 +2,7 @@
 // type, and the scene scripts that no code creates, each button's click calling its script's handler as the editor wires it.
 using System;
 using System.Linq;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -71,7 +72,10 @@ public class SceneObjects : MonoBehaviour
         advisor.adviceButton = Wire<OpenAdvisorPanel>(advisor.gameObject, "AdviceButton", open => open.Open).GetComponent<Button>();
         advisor.adviceText = Host.Child(advisor.gameObject, "AdviceText", typeof(Text)).GetComponent<Text>();
         if (!salesView)
+        {
             salesView = Host.Prefab<SalesView>().gameObject;
+            salesView.GetComponent<SalesView>().salesStickersSprites = Host.Art("village_sticker_coins_bonus", "village_sticker_combo_diamonds");
+        }
         SalesController sales = Host.Child(canvas, "Sales").AddComponent<SalesController>();
         (sales.container, sales.viewPrefab) = (sales.transform, salesView);
 
@@ -79,7 +83,7 @@ public class SceneObjects : MonoBehaviour
         foreach (Image extra in lives.numLifeImages.Skip(3))
             DestroyImmediate(extra.gameObject);
         lives.numLifeImages = lives.numLifeImages.Take(3).ToArray();
-        lives.lifeInfoButton.onClick.AddListener(lives.OnLifeInfoClick);
+        UnityEventTools.AddPersistentListener(lives.lifeInfoButton.onClick, lives.OnLifeInfoClick);
         Host.Child(canvas, "PlayerInfo", typeof(PlayerInfo));
         // The first-login sticker wakes first: hiding itself, it looks for the like sticker while that is still active.
         Host.Child(canvas, "FBFirstLoginSticker", typeof(FBFirstLoginStickerView));
@@ -115,13 +119,14 @@ public class SceneObjects : MonoBehaviour
 
     /// <summary>
     /// A territory's cover, sized so that CloudContainer's spacing of its clouds (a seventh of a side) stays above its
-    /// random step of up to 100, and its cloud a sprite.
+    /// random step of up to 100, and its cloud a drifting sprite.
     /// </summary>
     static CloudContainer Clouds(GameObject map, int territory)
     {
         CloudContainer clouds = Host.Child(map, "Territory" + territory, typeof(CloudContainer)).GetComponent<CloudContainer>();
         ((RectTransform)clouds.transform).sizeDelta = new Vector2(1400f, 1400f);
         clouds.cloud.AddComponent<SpriteRenderer>();
+        clouds.cloud.AddComponent<WorldCloud>();
         return clouds;
     }
 
@@ -134,11 +139,11 @@ public class SceneObjects : MonoBehaviour
         return canvas;
     }
 
-    /// <summary>A button carrying the script T, its click calling the script's handler.</summary>
+    /// <summary>A button carrying the script T, its click calling the script's handler as the editor wires it.</summary>
     static T Wire<T>(GameObject parent, string name, Func<T, UnityAction> handler) where T : Component
     {
         T script = Host.Child(parent, name, typeof(Button), typeof(T)).GetComponent<T>();
-        script.GetComponent<Button>().onClick.AddListener(handler(script));
+        Host.Click(script, handler(script));
         return script;
     }
 

@@ -21,12 +21,14 @@ public static class TransformExtensions
     }
 
     /// <summary>
-    /// Destroys every child; Destroy takes effect at the end of the frame.
+    /// Takes every child out of the container at once (a list built next starts at child 0) and destroys it; Destroy
+    /// takes effect at the end of the frame.
     /// </summary>
     public static void ClearViewList(this Transform container)
     {
         foreach (Transform child in container)
         {
+            child.SetParent(null);
             Object.Destroy(child.gameObject);
         }
     }

@@ -77,8 +77,16 @@ namespace UnityEngine
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;
-            if (handler != null)
-                handler(condition, stackTrace, type);
+            // An exception thrown by a handler is written out, as the engine does, and goes no further.
+            try
+            {
+                if (handler != null)
+                    handler(condition, stackTrace, type);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+            }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
+using UnityEngine.Events;
 
 #pragma warning disable SYSLIB0050 // TypeAttributes.Serializable: the [Serializable] mark decides what a copy shares
 
@@ -161,8 +162,8 @@ namespace UnityEngine
 
         /// <summary>Copies the component's fields as Unity serializes them: the engine's own components whole, a script's
         /// public fields (its private ones keep the new component's initial values); engine objects of the copied
-        /// hierarchy point to their copies, arrays and lists are new, [Serializable] data is shared; delegates, events
-        /// and other objects keep the new component's own.</summary>
+        /// hierarchy point to their copies, arrays and lists are new, [Serializable] data is shared, a UnityEvent keeps its
+        /// persistent calls (not its run-time listeners); delegates, C# events and other objects keep the new component's own.</summary>
         static void CopyFields(Component source, Component target, Dictionary<Object, Object> map)
         {
             for (Type t = source.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
@@ -182,6 +183,8 @@ namespace UnityEngine
         {
             if (value is Object o)
                 return map.TryGetValue(o, out Object mapped) ? mapped : o;
+            if (value is UnityEvent unityEvent)
+                return unityEvent.CopyPersistentCalls(target => (Object)CopyValue(target, map));
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);

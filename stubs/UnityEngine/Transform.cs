@@ -71,6 +71,14 @@ namespace UnityEngine
             parentTr.children.Add(this);
         }
 
+        public void SetAsFirstSibling()
+        {
+            if (parentTr == null)
+                return;
+            parentTr.children.Remove(this);
+            parentTr.children.Insert(0, this);
+        }
+
         public void Translate(Vector3 translation) { position = position + translation; }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }

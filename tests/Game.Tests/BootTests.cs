@@ -197,31 +197,32 @@ public class BootTests
     }
 
     [Fact]
-    public void EachVillageButtonOpensItsScreenWithoutAnError()
+    public void EachVillageButtonOpensItsScreenAndEachPanelClosesByItsBackButtonWithoutAnError()
     {
-        var errors = new List<string>();
-        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message); };
         using var game = new TestGame();
         game.Boot();
-        Application.logMessageReceived += onLog;
-        try
+        UIManager ui = AManager<UIManager>.Instance;
+        Assert.Empty(TestUi.Errors(() =>
         {
-            foreach (string button in new[] { "HireButton", "ShopButton", "BaracksButton", "MagicButton", "AchievementsButton", "AttackReportsButton",
-                "RatingButton", "AdviceButton", "SettingsButton", "GoldBankButton", "GemBankButton", "FoodBankButton" })
+            // the full-screen panels, and the two that no village button opens
+            foreach (Action open in new[] { "HireButton", "ShopButton", "BaracksButton", "MagicButton", "AchievementsButton", "AttackReportsButton",
+                "RatingButton", "AdviceButton" }.Select(button => (Action)(() => TestUi.Tap(GameObject.Find(button)))).Append(ui.OpenChangeTeamPanel).Append(ui.OpenInventoryPanel))
             {
-                GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+                open();
                 game.Run(() => false, 0.3f);
-                // a panel on the panel stack, or a dialog
-                Assert.True(AManager<UIManager>.Instance.CloseCurrentPanel() || TestUi.Shown != null, button);
-                TestUi.Shown?.closeButton.onClick.Invoke();
+                TestUi.Tap(GameObject.Find("BackBtn"));
+                game.Run(() => false, 0.1f);
+                Assert.False(ui.CloseCurrentPanel(), "a panel stayed open");
+            }
+            // the dialogs
+            foreach (string button in new[] { "SettingsButton", "GoldBankButton", "GemBankButton", "FoodBankButton" })
+            {
+                TestUi.Tap(GameObject.Find(button));
+                game.Run(() => false, 0.3f);
+                TestUi.Shown.closeButton.onClick.Invoke();
                 game.Run(() => false, 0.1f);
             }
-        }
-        finally
-        {
-            Application.logMessageReceived -= onLog;
-        }
-        Assert.Empty(errors);
+        }));
     }
 
     [Fact]
@@ -297,6 +298,36 @@ static class TestUi
     {
         Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED
             && Application.loadedLevelName == Constants.SceneName.VILLAGE, 120), "the game did not start again");
+    }
+
+    /// <summary>A tap on the control's button, then a frame.</summary>
+    public static void Tap(Component control)
+    {
+        control.GetComponent<Button>().onClick.Invoke();
+        EngineHost.Step();
+    }
+
+    /// <inheritdoc cref="Tap(Component)"/>
+    public static void Tap(GameObject control)
+    {
+        Tap(control.transform);
+    }
+
+    /// <summary>The errors and exceptions the game logs while action runs.</summary>
+    public static List<string> Errors(Action action)
+    {
+        var errors = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message); };
+        Application.logMessageReceived += log;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        return errors;
     }
 
     public static List<string> OpenedUrls(Action action)

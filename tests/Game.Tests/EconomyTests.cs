@@ -87,11 +87,14 @@ public class EconomyTests
         EconomyUi.Hold(ResourceType.DIAMOND, 25);
         int food = Wallet.GetRes(ResourceType.FOOD).count;
 
-        OpenBank(ResourceType.FOOD).Single().OnClick();
+        TestUi.Tap(OpenBank(ResourceType.FOOD).Single());
 
         Assert.Equal(15, Wallet.Diamods);
         Assert.Equal(food + 50, Wallet.GetRes(ResourceType.FOOD).count);
-        Assert.NotNull(EconomyUi.Content<RewardsView>());
+        // the reward, closed by its Ok, back to the bank
+        TestUi.Tap(EconomyUi.Content<RewardsView>().GetComponentInChildren<Button>());
+        Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<RewardsView>() == null, 2), "the reward stayed open");
+        Assert.NotNull(EconomyUi.Content<BankPanel>());
     }
 
     [Fact]
@@ -101,7 +104,7 @@ public class EconomyTests
         EconomyUi.Hold(ResourceType.DIAMOND, 5);
         int food = Count(ResourceType.FOOD);
 
-        OpenBank(ResourceType.FOOD).Single().OnClick();
+        TestUi.Tap(OpenBank(ResourceType.FOOD).Single());
         Assert.False(Wallet.PayRes(new List<Resource> { new Resource(ResourceType.DIAMOND, 3), new Resource(ResourceType.DIAMOND, 3) }));
 
         Assert.Equal(5, Wallet.Diamods);
@@ -116,7 +119,7 @@ public class EconomyTests
         int diamonds = Wallet.Diamods;
         Assert.False(Store.PaymentsSucceed);
 
-        OpenBank(ResourceType.DIAMOND)[0].OnClick();
+        TestUi.Tap(OpenBank(ResourceType.DIAMOND)[0]);
         game.Run(() => false, 2);
 
         Assert.Equal(diamonds, Wallet.Diamods);
@@ -143,14 +146,6 @@ public class EconomyTests
         return UnityEngine.Object.FindObjectOfType<ShopEntriesBuilder>().Views.Single(view => view.Data.id == entryId);
     }
 
-    /// <summary>The button's inspector call (Buy), then its code-wired listeners.</summary>
-    static void Press(ResourcePriceButton button)
-    {
-        button.Buy();
-        button.GetComponent<Button>().onClick.Invoke();
-        EngineHost.Step();
-    }
-
     [Fact]
     public void ShopChestIsPaidAndUnpacked()
     {
@@ -159,7 +154,7 @@ public class EconomyTests
         List<Resource> added = new List<Resource>();
         Wallet.onResAdded += res => added.Add(res);
 
-        Press(OpenShop("COOL").buyButton);
+        TestUi.Tap(OpenShop("COOL").buyButton);
 
         Assert.NotEmpty(added);
         Assert.Equal(5 + added.Where(res => res.type == ResourceType.DIAMOND).Sum(res => res.count), Wallet.Diamods);
@@ -174,7 +169,7 @@ public class EconomyTests
         int unpacked = 0;
         Wallet.onSpheresUpacked += count => unpacked += count;
 
-        Press(chest.openButton);
+        TestUi.Tap(chest.openButton);
 
         ActivityData cooldown = AManager<ActivityManager>.Instance.GetActivityData("BLACK");
         Assert.Equal(1, unpacked);

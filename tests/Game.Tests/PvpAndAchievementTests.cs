@@ -32,7 +32,7 @@ public class PvpAndAchievementTests
         Assert.NotEmpty(pvp.possibleRewardsContainer.GetComponentsInChildren<ResourceDropView>());
 
         int lives = World.Wallet.Life;
-        pvp.Attack();
+        TestUi.Tap(pvp.attackButton);
         Assert.Equal(lives - 1, World.Wallet.Life);
         Assert.Equal(BattleType.PvP, AManager<PersistenceManager>.Instance.CurrentBattleType);
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.BATTLE), "no battle");
@@ -88,7 +88,7 @@ public class PvpAndAchievementTests
         using TestGame game = World.Start(false);
         int rival = World.Opponent(game, 12, "Rival");
         int lives = World.Wallet.Life;
-        OpenArena(game).Attack();
+        TestUi.Tap(OpenArena(game).attackButton);
 
         World.EndBattle(game, true);
         Assert.True(game.Run(() => Object.FindObjectOfType<BattleRewardView>() != null), "no reward shown");
@@ -168,7 +168,7 @@ public class PvpAndAchievementTests
         Assert.Equal("90", views[0].ratingText.text);
         Assert.False(builder.noRatingPanel.activeSelf);
 
-        views[0].ShowTeam();
+        TestUi.Tap(views[0]);
         Assert.True(game.Run(() => Object.FindObjectOfType<PlayerTeamView>() != null), "no team shown");
         Assert.Equal(2, Object.FindObjectOfType<PlayerTeamView>().upContainer.GetComponentsInChildren<UnitShortView>().Length);
         Assert.Equal("First", ModalPanel.CurrentModalPanel.CustomHeader.GetComponent<UserShortInfoView>().userName.text);
@@ -288,6 +288,8 @@ public class PvpAndAchievementTests
         Assert.False(entry.acceptButton.activeSelf);
         Assert.Equal("1/" + recruiter.levels[1].task, entry.progressText.text);
         Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_ACHS_CONGRATS_HEADER), ModalPanel.CurrentModalPanel.ModalPanelElements.GetComponentInChildren<BorderlessPanel>().header.text);
+        // closed by its close area, the medal's share declined
+        Assert.Empty(TestUi.Errors(() => ModalPanel.CurrentModalPanel.CloseArea.onClick.Invoke()));
     }
 
     [Fact]

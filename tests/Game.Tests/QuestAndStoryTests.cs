@@ -74,7 +74,7 @@ static class World
 
     public static QuestView[] OpenPoint(DistrictPointID id)
     {
-        Marker<QuestPointMapView>(id).OnClick();
+        TestUi.Tap(Marker<QuestPointMapView>(id));
         return Story.DPP.questContainer.GetComponentsInChildren<QuestView>();
     }
 
@@ -156,7 +156,7 @@ public class QuestAndStoryTests
         QuestView[] quests = World.OpenPoint(Point1);
 
         quests[0].actionButton.thisButton.onClick.Invoke();
-        Object.FindObjectOfType<PvpPanel>().Attack();
+        TestUi.Tap(Object.FindObjectOfType<PvpPanel>().attackButton);
 
         Assert.True(World.Quests.BattleQuestIsRunning);
         Assert.Equal(QuestID.METIS_DISTRICT_01_QUEST_01_01, World.Quests.CurrentBattleQuest.uid);
@@ -307,15 +307,14 @@ public class QuestAndStoryTests
         int food = World.Wallet.GetRes(ResourceType.FOOD).count;
         Dictionary<ResourceType, int> held = camp.possibleRewards.ToDictionary(r => r.type, r => World.Wallet.GetRes(r.type).count);
 
-        World.Marker<CampPointMapView>(DistrictPointID.METIS_DISTRICT_CAMP_WARRIOR).OnClick();
-        EngineHost.Step();
+        TestUi.Tap(World.Marker<CampPointMapView>(DistrictPointID.METIS_DISTRICT_CAMP_WARRIOR));
         CampPanel panel = Object.FindObjectOfType<CampPanel>();
         Assert.EndsWith("3 / 3", panel.effortCount.text);
         panel.attackBtn.onClick.Invoke();
         PvpPanel pvp = Object.FindObjectOfType<PvpPanel>();
         Assert.True(game.Run(() => pvp.attackButton.interactable), "no opponent found");
         Assert.Equal(new[] { "WARRIOR" }, AManager<UnitManager>.Instance.EnemyUnits.Select(u => u.id));
-        pvp.Attack();
+        TestUi.Tap(pvp.attackButton);
 
         Assert.Equal(BattleType.PvC, AManager<PersistenceManager>.Instance.CurrentBattleType);
         Assert.Equal(2, camp.attacksPerDay.count);
@@ -337,8 +336,7 @@ public class QuestAndStoryTests
         World.Wallet.AddRes(ResourceType.DIAMOND, 5);
         int diamonds = World.Wallet.Diamods;
 
-        World.Marker<CampPointMapView>(DistrictPointID.METIS_DISTRICT_CAMP_WARRIOR).OnClick();
-        EngineHost.Step();
+        TestUi.Tap(World.Marker<CampPointMapView>(DistrictPointID.METIS_DISTRICT_CAMP_WARRIOR));
         CampPanel panel = Object.FindObjectOfType<CampPanel>();
         Assert.True(panel.refeshEffortsPanel.activeSelf);
         Assert.Equal("5", panel.refreshEffortsBtn.GetComponentInChildren<Text>().text);
@@ -379,7 +377,7 @@ public class QuestAndStoryTests
 
         Assert.True(game.Run(() => !World.Quests.TimeQuestInProgress(Production), 40), "the timer did not end");
         Assert.Equal(1f, marker.progressBar.slider.value);
-        marker.OnClick();
+        TestUi.Tap(marker);
         Assert.True(game.Run(() => World.Quests.CompletedQuestsList.Contains(quest)), "nothing collected");
         Assert.Equal(4, quest.requirements.requirementsInfo.times);
         Assert.True(World.Quests.TimeQuestInProgress(Production));
@@ -396,7 +394,7 @@ public class QuestAndStoryTests
         int diamonds = World.Wallet.Diamods;
         int price = AManager<ActivityManager>.Instance.GetGemsForAcceleration(60).count;
 
-        World.Marker<ProductionPointMapView>(DistrictPointID.METIS_DISTRICT_POINT_06).OnClick();
+        TestUi.Tap(World.Marker<ProductionPointMapView>(DistrictPointID.METIS_DISTRICT_POINT_06));
         AccelerateInfoView offer = Object.FindObjectOfType<AccelerateInfoView>();
         Assert.Equal(price.ToString(), offer.gemsCountText.text);
         World.Yes();

@@ -6,6 +6,7 @@ namespace UnityEngine.UI
 {
     public class Button : MonoBehaviour, ISubmitHandler
     {
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
