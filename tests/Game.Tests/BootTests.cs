@@ -317,16 +317,7 @@ static class TestUi
     public static List<string> Errors(Action action)
     {
         var errors = new List<string>();
-        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message); };
-        Application.logMessageReceived += log;
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Application.logMessageReceived -= log;
-        }
+        Listening((message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message); }, action);
         return errors;
     }
 
@@ -339,16 +330,20 @@ static class TestUi
     public static List<string> Logged(Action<List<string>> action)
     {
         var messages = new List<string>();
-        Application.LogCallback log = (message, stack, type) => messages.Add(message);
+        Listening((message, stack, type) => messages.Add(message), () => action(messages));
+        return messages;
+    }
+
+    static void Listening(Application.LogCallback log, Action action)
+    {
         Application.logMessageReceived += log;
         try
         {
-            action(messages);
+            action();
         }
         finally
         {
             Application.logMessageReceived -= log;
         }
-        return messages;
     }
 }
