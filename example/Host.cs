@@ -27,7 +27,11 @@ public static class Host
         World();
         Build("Scenes", null, typeof(SceneObjects));
         SceneObjects.Create(Application.loadedLevelName);
-        Build("GameControl", null, typeof(GameControl));
+        // The inspector's debug switch, set before the game control wakes.
+        GameObject control = Build("GameControl", null);
+        control.SetActive(false);
+        control.AddComponent<GameControl>().DebugMode = Environment.GetEnvironmentVariable("DEBUG_MODE") == "1";
+        control.SetActive(true);
     }
 
     /// <summary>The modal panel, its contents and the general panels.</summary>
@@ -44,6 +48,9 @@ public static class Host
         modal.NoButtonText = modal.noButton.GetComponentInChildren<Text>();
         modal.CancelButtonText = modal.cancelButton.GetComponentInChildren<Text>();
         modal.banners[0].name = "Gift";
+        modal.headerText.transform.SetParent(modal.headerPanel, false);
+        foreach (Transform part in new[] { modal.headerPanel, modal.customHeaderPanel, modal.closeButton.transform })
+            part.SetParent(modal.header, false);
         Prefab<Text>(General + "MessagePanel");
         Prefab<Text>(General + "ErrorText");
         Prefab<TechWorksView>(General + "TechWorkContent");

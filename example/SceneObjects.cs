@@ -88,6 +88,13 @@ public class SceneObjects : MonoBehaviour
         // The first-login sticker wakes first: hiding itself, it looks for the like sticker while that is still active.
         Host.Child(canvas, "FBFirstLoginSticker", typeof(FBFirstLoginStickerView));
         Host.Child(canvas, "FBLikeSticker", typeof(FBLikeStickerView));
+
+        // The debug row, hidden unless the game control's debug mode is on.
+        GameObject debug = Host.Child(canvas, "Debug", typeof(DebugElement));
+        Wire<SetNotifiButton>(debug, "SetNotifiButton", set => set.Set);
+        Wire<CancelNotifiButton>(debug, "CancelNotifiButton", cancel => cancel.Cancel);
+        Wire<TestAdsButton>(debug, "TestAdsButton", ads => ads.TestAdsButtonClick);
+        Wire<BattleTestButton>(debug, "BattleTestButton", battle => battle.Battle);
     }
 
     static void StoryLine(GameObject canvas)

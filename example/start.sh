@@ -4,7 +4,7 @@
 # Settings: PERSISTENT_DATA_PATH (the game's data folder, default ./save), SERVER_STATE (the file where the server keeps its
 # users, profiles and fights, default server.json in the data folder; players with their own data folders share one by taking
 # turns), PORT (the server's port, default 8090), FB_GRAPH_FILE (the Facebook stand-in's graph, default facebook.json
-# beside the server state).
+# beside the server state), DEBUG_MODE (1: the game's debug mode, with the test battle's teams put in the data folder).
 set -e
 root=$(dirname "$0")/..
 data=${PERSISTENT_DATA_PATH:-./save}
@@ -13,6 +13,7 @@ port=${PORT:-8090}
 dotnet build -v q -nologo "$root/stubs/GameServer/GameServer.csproj"
 dotnet build -v q -nologo "$root/example/Example.csproj"
 mkdir -p "$data" "$(dirname "$state")"
+if [ "${DEBUG_MODE:-0}" = 1 ]; then cp "$root/example/EnemyTeam.angoria" "$root/example/PlayerTeam.angoria" "$data/"; fi
 dotnet run --no-build --project "$root/stubs/GameServer" -- "$port" "$root/src/Config" "$state" &
 server=$!
 trap 'kill $server' EXIT

@@ -245,14 +245,36 @@ public class BootTests
     }
 
     [Fact]
-    public void TheTestNotificationIsSetAndCancelled()
+    public void TheVillagesDebugRowShowsInDebugModeAndItsButtonsRunTheTestNotificationTheTestAdChestAndTheTestBattle()
     {
         using var game = new TestGame();
-        // the debug buttons' calls (the buttons are debug objects, not in the start)
-        AManager<LocalNotificationsController>.Instance.SetTestNotification();
+        game.Boot();
+        Assert.False(GameObject.FindGameObjectWithTag("OverlayCanvas").transform.Find("Debug").gameObject.activeSelf);
+
+        // debug mode on, the test teams in the data folder, as start.sh puts them
+        foreach (string team in new[] { "EnemyTeam.angoria", "PlayerTeam.angoria" })
+            File.Copy(Path.Combine(AppContext.BaseDirectory, team), Path.Combine(game.DataPath, team));
+        Environment.SetEnvironmentVariable("DEBUG_MODE", "1");
+        try
+        {
+            game.Restart();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("DEBUG_MODE", null);
+        }
+        TestUi.Tap(GameObject.Find("SetNotifiButton"));
         Assert.InRange(LocalNotifications.Scheduled[1], DateTime.Now.AddSeconds(5), DateTime.Now.AddSeconds(15));
-        AManager<LocalNotificationsController>.Instance.CancelTestNotification();
+        TestUi.Tap(GameObject.Find("CancelNotifiButton"));
         Assert.False(LocalNotifications.Scheduled.ContainsKey(1));
+        TestUi.Tap(GameObject.Find("TestAdsButton"));
+        Assert.NotNull(TestUi.Shown.GetComponentInChildren<ChestInfoPanel>());
+        TestUi.Tap(TestUi.Shown.closeButton);
+
+        TestUi.Tap(GameObject.Find("BattleTestButton"));
+        Assert.True(game.Run(() => BattleController.Exist && BattleTests.Ready(BattleController.Instance), 10), "the test battle did not start");
+        Assert.Equal(new[] { "ENEMY_BANDIT_WEAK", "ENEMY_WITCH_WEAK" }, BattleController.Instance.EnemyUnits.Where(u => !u.Soul).Select(u => u.UnitData.id).OrderBy(id => id));
+        Assert.Equal(new[] { "ARCHER", "WARRIOR" }, BattleController.Instance.PlayerUnits.Where(u => !u.Soul).Select(u => u.UnitData.id).OrderBy(id => id));
     }
 }
 

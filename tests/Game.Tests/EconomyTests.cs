@@ -279,18 +279,6 @@ public class EconomyTests
     }
 
     [Fact]
-    public void VideoGivesALife()
-    {
-        using TestGame game = Start();
-        EconomyUi.Hold(ResourceType.LIFE, 1);
-
-        Assert.True(AManager<UIManager>.Instance.TryShowVideoLife());
-        EconomyUi.Yes();
-
-        Assert.Equal(2, Wallet.Life);
-    }
-
-    [Fact]
     public void MaximumsKeepTheirMeaningAcrossARestart()
     {
         using TestGame game = Start();

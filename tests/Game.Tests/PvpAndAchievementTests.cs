@@ -103,6 +103,27 @@ public class PvpAndAchievementTests
         Assert.Equal(AManager<PersistenceManager>.Instance.UserId, report.id_us_at);
     }
 
+    [Fact]
+    public void AfterALostArenaFightWithOneLifeLeftFightAgainOffersALifeForAVideo()
+    {
+        using TestGame game = World.Start(false);
+        World.Opponent(game, 12, "Rival");
+        EconomyUi.Hold(ResourceType.LIFE, 2);
+        TestUi.Tap(OpenArena(game).attackButton);
+
+        World.EndBattle(game, false);
+        Assert.True(game.Run(() => Object.FindObjectOfType<BattleRewardView>() != null), "no reward shown");
+        Assert.Equal(1, World.Wallet.Life);
+        TestUi.Tap(Object.FindObjectOfType<BattleRewardView>().GetComponent<BorderlessPanel>().closeButton);
+        game.Run(() => false, 0.5f);
+        // the one dialog shown (the reward's late close takes the top of the dialog stack, not the offer)
+        ModalPanelElements offer = Object.FindObjectOfType<ModalPanel>().gameObject.GetComponents<ModalPanel>()
+            .Select(panel => panel.ModalPanelElements).Single(dialog => dialog != null && dialog.gameObject.activeSelf);
+        Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_VIDEOLIFE_TITLE).ToUpper(), offer.headerText.text);
+        TestUi.Tap(offer.YesButtonContainer.Cast<Transform>().Last(button => button.gameObject.activeSelf));
+        Assert.Equal(2, World.Wallet.Life);
+    }
+
     /// <summary>The village loaded anew, once the count it asked for has come (requests are answered in turn).</summary>
     static BadgeCount DefenceBadge(TestGame game)
     {

@@ -52,17 +52,25 @@ public class UnitsAndMagicTests
     {
         using TestGame game = Start();
         UnitData archer = Units.HireUnits.First();
-        Hold(archer.CurrentUnitLevelData.cost);
+        Resource contract = archer.CurrentUnitLevelData.cost.First(res => res.type != ResourceType.COIN);
+        EconomyUi.Hold(contract.type, 0);
 
         AManager<UIManager>.Instance.OpenPublicHouse();
         EngineHost.Step();
-        UnityEngine.Object.FindObjectOfType<PublicHouseController>().unitHireTrainingView.hireButton.onClick.Invoke();
+        Button hire = UnityEngine.Object.FindObjectOfType<PublicHouseController>().unitHireTrainingView.hireButton;
+        TestUi.Tap(hire);
+        Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_MISSING_CONTRACTS_HEADER).ToUpper(), EconomyUi.Dialog.headerText.text);
+        TestUi.Tap(EconomyUi.Dialog.closeButton);
+        Hold(archer.CurrentUnitLevelData.cost);
+        TestUi.Tap(hire);
 
         Assert.Contains(Units.PlayerUnits, unit => unit.id == archer.id);
         Assert.Contains(Units.ActiveUnits, unit => unit.id == archer.id);
         Assert.DoesNotContain(Units.HireUnits, unit => unit.id == archer.id);
         Assert.All(archer.CurrentUnitLevelData.cost, res => Assert.Equal(0, Wallet.GetRes(res.type).count));
         Assert.NotNull(EconomyUi.Dialog.GetComponentInChildren<UnitShortView>());
+        // the hired unit's borderless window shows no title, not the one before it
+        Assert.False(EconomyUi.Dialog.headerText.gameObject.activeInHierarchy);
     }
 
     static TrainingController OpenBarracks(UnitData unit)
