@@ -52,8 +52,7 @@ public class UnitsAndMagicTests
     {
         using TestGame game = Start();
         UnitData archer = Units.HireUnits.First();
-        Resource contract = archer.CurrentUnitLevelData.cost.First(res => res.type != ResourceType.COIN);
-        EconomyUi.Hold(contract.type, 0);
+        EconomyUi.Hold(archer.CurrentUnitLevelData.cost.First(res => res.type != ResourceType.COIN).type, 0);
 
         AManager<UIManager>.Instance.OpenPublicHouse();
         EngineHost.Step();
