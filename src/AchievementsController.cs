@@ -148,11 +148,11 @@ public class AchievementsController : AManager<AchievementsController> {
         return GetAchievementReward(data);
     }
     /// <summary>
-    /// Returns the reached stat value for the achievement's statId. The AchievementData overload
-    /// returns the task of the next unclaimed level.
+    /// Returns the task of the next unclaimed level, as the AchievementData overload does, and 0
+    /// for an unknown id.
     /// </summary>
     public int GetAchievementTask(string id) {
-        return GetAchievementProgress(achievementsData.FirstOrDefault(u => u.id == id));
+        return GetAchievementTask(achievementsData.FirstOrDefault(u => u.id == id));
     }
     public int GetAchievementTask(AchievementData data) {
         if (data == null) {

@@ -168,7 +168,7 @@ public class AchievementsEntryBuilder : UIView<List<AchievementData>>
                             var progressB = controller.GetAchievementPercentProgress(b);
 
 		                    // Higher percent progress sorts first.
-		                    return (progressA > progressB) ? -1 : 1;
+		                    return progressB.CompareTo(progressA);
 		                } );
 		
 		return sortedData;

@@ -609,9 +609,10 @@ public class ActivityManager : AManager<ActivityManager> {
     /// coroutine.
     /// </summary>
     private void VerifyActivities() {
-        foreach (ActivityData aData in currentActivities) {
+        foreach (ActivityData aData in currentActivities.ToList()) {
             if (aData.EndTime <= DateTime.Now) {
                 completedActivities.Add(aData);
+                currentActivities.Remove(aData);
             } else {
                 RestartActivity(aData);
             }

@@ -16,9 +16,9 @@ public class AdvisorVillageController : MonoBehaviour
 	/// </summary>
 	public Text adviceText;
 
-	void Start()
+	void OnEnable()
 	{
-		// Shows the current advice at once, then follows changes.
+		// Shows the current advice at once, then follows changes until OnDisable.
 		OnAdviceChanged(AManager<AdvisorManager>.Instance.CurrentAdvice);
 		AManager<AdvisorManager>.Instance.adviceChanged += OnAdviceChanged;
 	}

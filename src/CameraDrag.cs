@@ -94,6 +94,9 @@ public class CameraDrag : MonoBehaviour
 
     void HandleTouch()
     {
+        // With no finger down none is tracked, also after fingers that lifted in one frame.
+        if( Input.touchCount == 0 )
+            fingerId = -1;
         // A second finger stops drag handling for that frame.
         if( Input.touchCount != 1 )
             return;

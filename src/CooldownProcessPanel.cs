@@ -32,7 +32,7 @@ public class CooldownProcessPanel : MonoBehaviour {
 		}
 
 		timeString.text = Utils.TimeToStringClamp(shopActivityData.RemainingTime);
-		while (shopActivityData != null || progress.value < 1) {
+		while (shopActivityData != null && shopActivityData.PercentageComplete < 1) {
 			if (progress != null) {
 				progress.value = shopActivityData.PercentageComplete;
 			}

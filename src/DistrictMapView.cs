@@ -25,7 +25,8 @@ public class DistrictMapView : MonoBehaviour
 	#region UNITY
 	/// <summary>
 	/// Subscribes before Init so that point refreshes raised during setup are not missed. Init
-	/// always loads METIS, whatever district is current.
+	/// always loads METIS, whatever district is current, on the first enable; a later enable
+	/// refreshes the points it built with what changed while it was disabled.
 	/// </summary>
 	void OnEnable ()
 	{
@@ -33,7 +34,17 @@ public class DistrictMapView : MonoBehaviour
 		{
 			StoryLineController.Instance.onPointRefresh += OnPointRefresh;
 		}
-		Init (DistrictID.METIS);
+		if (pointsOnMap == null)
+		{
+			Init (DistrictID.METIS);
+		}
+		else
+		{
+			foreach (DistrictPointID pointID in pointsOnMap.Keys)
+			{
+				OnPointRefresh (pointID);
+			}
+		}
 	}
 
 	void Start()

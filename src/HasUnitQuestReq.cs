@@ -6,8 +6,8 @@ using System;
 public class HasUnitQuestReq : AQuestRequirements<HasUnitQuestInfo> {
 
 	/// <summary>
-	/// Pairs only ever become done here, when a unit's level is at least the pair's level. After an
-	/// ANY match, the remaining pairs are skipped for that unit.
+	/// Pairs only ever become done here, when a unit's level is at least the pair's level. One unit
+	/// can meet an ANY pair and a pair of its own id.
 	/// </summary>
 	public void UpdateProgress() {
 		if(AManager<UnitManager>.Exist) {
@@ -16,7 +16,6 @@ public class HasUnitQuestReq : AQuestRequirements<HasUnitQuestInfo> {
 					if(pair.uid.Equals("ANY", StringComparison.OrdinalIgnoreCase)) {
 						if(pair.level <= battler.Level) {
 							pair.done = true;
-							break;
 						}
 					} else if(pair.uid.Equals(battler.id) && pair.level <= battler.Level) {
 						pair.done = true;

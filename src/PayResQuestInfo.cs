@@ -20,6 +20,9 @@ public class PayResQuestInfo : BattleQuestInfo {
 		string cp = string.Empty;
 
 		foreach(Resource res in ress) {
+			if(cp.Length > 0) {
+				cp += ", ";
+			}
 			cp += res.count.ToString() + " / " + res.maxCount.ToString();
 		}
 

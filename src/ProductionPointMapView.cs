@@ -163,9 +163,9 @@ public class ProductionPointMapView : DistrictPointMapView
                 this.gameObject.SetActive(true);
                 pointSpriteRenderer.color = Color.white;
 
-                // The collect bubble replaces the progress bar when elapsed time equals the
+                // The collect bubble replaces the progress bar once elapsed time reaches the
                 // required time.
-                if (tq.requirements.requirementsInfo.elapsedTime == tq.requirements.requirementsInfo.requiredTime) // completed
+                if (tq.requirements.requirementsInfo.elapsedTime >= tq.requirements.requirementsInfo.requiredTime) // completed
                 {
                     bubble.gameObject.SetActive(true);
                     progressBar.gameObject.SetActive(false);

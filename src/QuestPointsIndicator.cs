@@ -103,8 +103,12 @@ public class QuestPointsIndicator : MonoBehaviour
 			
             questPointsAmount.color = colorLocked;
             questPointsAmount.text = string.Empty;
-			unlockedIcon.SetActive(false);
-			lockedIcon.SetActive(true);
+			if (unlockedIcon != null) {
+				unlockedIcon.SetActive(false);
+			}
+			if (lockedIcon != null) {
+				lockedIcon.SetActive(true);
+			}
 		}
 	}
 }

@@ -82,7 +82,8 @@ public class QuestView :  UIView<AQuest>
 
 	private void ConfigureTolltipBtn()
 	{
-		// Only unlocked quests get a tooltip.
+		// Only unlocked quests get a tooltip, and only one listener however often SetData runs.
+		tooltipBtn.onClick.RemoveListener (ShowTooltip);
 		if (!questData.locked) {
 			tooltipBtn.onClick.AddListener (ShowTooltip);
 		}

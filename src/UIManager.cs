@@ -1265,6 +1265,11 @@ public class UIManager : AManager<UIManager>
         while (timerLabel.gameObject.activeInHierarchy)
         {
             ActivityData magicProdActivityData = ActivityManager.Instance.GetActivityData(activityId);
+            // A finished creation has left the current activities, and its countdown ends.
+            if (magicProdActivityData == null)
+            {
+                yield break;
+            }
             timerLabel.text = string.Format("{0:D2}:{1:D2}:{2:D2}",
                 magicProdActivityData.RemainingTime.Hours,
                 magicProdActivityData.RemainingTime.Minutes,

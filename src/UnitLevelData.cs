@@ -38,9 +38,9 @@ public class UnitLevelData
 
             // Throws if instantCost is null.
             var resource = instantCost.Find((it) => { return it.type == ResourceType.DIAMOND; });
-            // Without a diamond entry the price becomes 9999 of REAL instead of diamonds.
+            // Without a diamond entry the price becomes 9999 diamonds.
             if (resource == null)
-                return new Resource(ResourceType.REAL, ANTI_RUSH_CONST_HIREDIAMONDS);
+                return new Resource(ResourceType.DIAMOND, ANTI_RUSH_CONST_HIREDIAMONDS);
             else
                 return new Resource(resource);
         }

@@ -54,10 +54,11 @@ public class UnitViewList : UIView<List<UnitData>> {
     }
 
     /// <summary>
-    /// Only the views are removed. Data keeps earlier entries, so SetData appends to them.
+    /// The views and Data are emptied together, so SetData starts from no units.
     /// </summary>
     public override void Clear() {
         contentPanel.ClearViewList();
+        data = null;
     }
 
     /// <summary>

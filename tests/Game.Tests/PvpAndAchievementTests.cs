@@ -308,6 +308,7 @@ public class PvpAndAchievementTests
         Assert.Equal(1, AManager<AchievementsController>.Instance.GetAchievementState("recruiter").acceptedLevel);
         Assert.False(entry.acceptButton.activeSelf);
         Assert.Equal("1/" + recruiter.levels[1].task, entry.progressText.text);
+        Assert.Equal(recruiter.levels[1].task, AManager<AchievementsController>.Instance.GetAchievementTask(recruiter.id));
         Assert.Equal(AManager<LocaleManager>.Instance.Text(Txt.STR_ACHS_CONGRATS_HEADER), ModalPanel.CurrentModalPanel.ModalPanelElements.GetComponentInChildren<BorderlessPanel>().header.text);
         // closed by its close area, the medal's share declined
         Assert.Empty(TestUi.Errors(() => ModalPanel.CurrentModalPanel.CloseArea.onClick.Invoke()));

@@ -402,4 +402,35 @@ public class QuestAndStoryTests
         Assert.True(game.Run(() => !World.Quests.TimeQuestInProgress(Production), 1), "the timer still runs");
         Assert.Equal(60, quest.requirements.requirementsInfo.elapsedTime);
     }
+
+    [Fact]
+    public void AHasUnitQuestIsMetByOneUnitFittingItsAnyPairAndItsOwn()
+    {
+        using TestGame game = World.Start();
+        foreach (QuestID done in new[] { QuestID.METIS_DISTRICT_01_QUEST_01_01, QuestID.METIS_DISTRICT_01_QUEST_02_01,
+            QuestID.METIS_DISTRICT_01_QUEST_03_02, QuestID.METIS_DISTRICT_01_QUEST_07_01 })
+            World.Complete(game, done);
+        HasUnitQuest quest = (HasUnitQuest)World.Quests.GetQuestByID(QuestID.METIS_DISTRICT_01_QUEST_07_02);
+        // the settings' pair for any unit of level 3, then one for a warrior of level 3
+        quest.requirements.requirementsInfo.rankInfo.Add(new UnitIDRangPair { uid = "WARRIOR", level = 3 });
+        UnitData warrior = AManager<UnitManager>.Instance.PlayerUnits.Single(u => u.id == "WARRIOR");
+        AManager<UnitManager>.Instance.LevelUpUnit(warrior.uid);
+        AManager<UnitManager>.Instance.LevelUpUnit(warrior.uid);
+
+        World.OpenPoint(DistrictPointID.METIS_DISTRICT_POINT_07).Single(q => q.Data.uid == quest.uid).actionButton.thisButton.onClick.Invoke();
+        Assert.True(quest.Done());
+    }
+
+    [Fact]
+    public void TheDistrictMapShownAgainHoldsEachPointAndPathOnce()
+    {
+        using TestGame game = World.Start();
+        DistrictMapView map = World.Story.DistrictMapView;
+        int parts = map.pointContainer.childCount;
+
+        map.gameObject.SetActive(false);
+        map.gameObject.SetActive(true);
+        EngineHost.Step();
+        Assert.Equal(parts, map.pointContainer.childCount);
+    }
 }

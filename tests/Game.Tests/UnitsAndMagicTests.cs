@@ -100,6 +100,17 @@ public class UnitsAndMagicTests
     }
 
     [Fact]
+    public void TheBarracksShownAgainListEachUnitOnce()
+    {
+        using TestGame game = Start();
+        TrainingController barracks = OpenBarracks(Hire("WARRIOR"));
+
+        barracks.gameObject.SetActive(false);
+        barracks.gameObject.SetActive(true);
+        Assert.Equal(Units.PlayerUnits, barracks.unitViewList.Data);
+    }
+
+    [Fact]
     public void TrainingIsSpedUpWithDiamonds()
     {
         using TestGame game = Start();
