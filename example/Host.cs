@@ -213,6 +213,7 @@ public static class Host
         AdvisorPanelBuilder advisor = Prefab<AdvisorPanelBuilder>(UI + "Advisor/AdvisorPanelExt");
         advisor.advicePrefab = Prefab<AdviceView>().gameObject;
         advisor.advicePrefab.GetComponent<AdviceView>().importantPanel.SetActive(false);
+        advisor.advicePrefab.GetComponent<AdviceView>().adviceIconSprites = Art(Enum.GetNames(typeof(AdviceType)));
         BackButton(advisor.gameObject);
 
         GameObject rating = Build("RatingPanel", UI + "Rating/RatingPanel");

@@ -43,10 +43,7 @@ public class AdviceView : UIView<Advice>
 	/// <param name="data">Data.</param>
 	public override void SetData(Advice data)
 	{
-		// The icon is replaced only when one is already set, so an icon that starts empty stays
-		// empty.
-		if(icon.sprite != null)
-			icon.sprite = GetAdviceIcon(data.dataType.type);
+		icon.sprite = GetAdviceIcon(data.dataType.type);
 
 		headerText.text = data.dataType.fullHead;
 		descriptionText.text = data.dataType.description;

@@ -9,10 +9,10 @@ public class Bubble : MonoBehaviour {
 
     public static Bubble CreateBubble(Sprite bubbleSprite, UnityAction action = null)
     {
-        // Init runs on the component of the loaded prefab asset itself, so callers instantiate the
-        // returned bubble's object themselves.
+        // Init runs on a new instance of the prefab, since listeners added at run time are not
+        // copied when an object is instantiated; callers place the returned bubble's object.
         GameObject bubblePrefab = GetPrefab();
-        Bubble bubble = bubblePrefab.GetComponent<Bubble>();
+        Bubble bubble = Instantiate(bubblePrefab).GetComponent<Bubble>();
         bubble.Init(bubbleSprite, action);
         return bubble;
     }
@@ -33,7 +33,7 @@ public class Bubble : MonoBehaviour {
             onClickAction.onClick.AddListener(action);
     }
 
-    void Destroy ()
+    void OnDestroy ()
     {
         onClickAction.onClick.RemoveAllListeners();
     }

@@ -44,6 +44,7 @@ public class CloudContainer : MonoBehaviour
             yield return null;
         }
 
+        Destroy(generalMaterial);
         Destroy(gameObject);
         dissapearing = false;
     }
@@ -65,6 +66,10 @@ public class CloudContainer : MonoBehaviour
         // Nominal spacing lets about magicNumber clouds span the average side. For example, width
         // 1000 and height 400 give ceil(1400 / 14) = 100.
         float delta = Mathf.CeilToInt((width + height) / (2 * magicNumber));
+        // A spacing of stepRange or less could roll a step of zero or below, so the random part
+        // is kept under it.
+        if (delta <= stepRange)
+            stepRange = delta / 2;
 
         float step = delta + UnityEngine.Random.Range(-stepRange, stepRange);
 

@@ -222,6 +222,7 @@ public class ModalPanel : MonoBehaviour
 
         // A reused panel has to be able to close again.
         closing = false;
+        setups++;
     }
 
     public void Show(GameObject contentPrefab, UnityEngine.Events.UnityAction yesHadler)
@@ -427,6 +428,7 @@ public class ModalPanel : MonoBehaviour
 
     IEnumerator WaitToClose(bool useClose = true)
     {
+        int setup = setups;
         if (useClose)
         {
             // Sends a submit event to the close button so its listeners, closeHandler included,
@@ -435,9 +437,10 @@ public class ModalPanel : MonoBehaviour
             PointerEventData pointer = new PointerEventData(EventSystem.current);
             ExecuteEvents.Execute(ModalPanelElements.closeButton.gameObject, pointer, ExecuteEvents.submitHandler);
         }
-        // After one frame, ClosePanel runs only if the submit did not close the panel already.
+        // After one frame, ClosePanel runs only if the submit did not close the panel already, nor a
+        // close handler set it up again for a new dialog.
         yield return null; // wait for complete disable
-        if (!closing)
+        if (!closing && setup == setups)
         {
             ClosePanel();
         }
@@ -523,12 +526,17 @@ public class ModalPanel : MonoBehaviour
         if (prefabButton != null && handler != null)
         {
             // Does nothing unless both prefab and handler are given. Every button in the container
-            // is removed, the default one too, and the new one is stored as yesButton.
+            // is removed, the default one too, and the new one is stored as that container's button.
             ClearAllButtonsFromButtonContainer(container);
             GameObject buttonInstance = Instantiate(prefabButton) as GameObject;
 
             buttonInstance.transform.SetParent(container, false);
-            ModalPanelElements.yesButton = buttonInstance.GetComponent<Button>();
+            if (container == ModalPanelElements.NoButtonContainer)
+                ModalPanelElements.noButton = buttonInstance.GetComponent<Button>();
+            else if (container == ModalPanelElements.CancelButtonContainer)
+                ModalPanelElements.cancelButton = buttonInstance.GetComponent<Button>();
+            else
+                ModalPanelElements.yesButton = buttonInstance.GetComponent<Button>();
             buttonInstance.GetComponent<Button>().onClick.AddListener(() => 
             {
                 handler();
@@ -567,6 +575,7 @@ public class ModalPanel : MonoBehaviour
     }
 
     bool closing = false;
+    int setups;
     private void ClosePanel () 
 	{
         // Stops a second close, for example from the close button and then the delayed call in
@@ -602,6 +611,7 @@ public class ModalPanel : MonoBehaviour
         ModalPanelElements.noButton.onClick.RemoveAllListeners();
         ModalPanelElements.cancelButton.onClick.RemoveAllListeners();
         ModalPanelElements.closeButton.onClick.RemoveAllListeners();
+        ModalPanelElements.closeArea.onClick.RemoveAllListeners();
 
         if(borderless)
         {
@@ -613,7 +623,6 @@ public class ModalPanel : MonoBehaviour
             {
                 Destroy(borderlessContent);
             }
-            ModalPanelElements.closeArea.onClick.RemoveAllListeners();
 
             borderless = false;
         }

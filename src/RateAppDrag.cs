@@ -17,6 +17,8 @@ public class RateAppDrag : MonoBehaviour {
 	private void ClickButton(UnityEngine.EventSystems.BaseEventData data){
 		UnityEngine.EventSystems.PointerEventData pointerData = (UnityEngine.EventSystems.PointerEventData) data;
 		GameObject button = null;
+		if(pointerData.hovered.Count == 0)
+			return;
 		if(pointerData.hovered[0].name.Contains("Star"))
 			button = pointerData.hovered[0];
 		else

@@ -21,7 +21,8 @@ public class ResourceDropView : UIView<Resource> {
 		bool isOtherResources = ResourceManager.Instance.IsOtherResource(data.type);
 		icon.sprite = AngoriaAssetsStore.Instance.GetPossibleDropResourceSprite(data.type);
 		// Other resources open the general resources info. The rest show a tooltip at screen
-		// centre.
+		// centre. Listeners are cleared so a reused view binds only the current resource.
+		Button.onClick.RemoveAllListeners();
 		Button.onClick.AddListener(delegate {
 			if (isOtherResources) {
 				UIManager.Instance.ShowResourcesInfo();

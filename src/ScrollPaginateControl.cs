@@ -28,8 +28,9 @@ public class ScrollPaginateControl : MonoBehaviour, IDragHandler, IEndDragHandle
 
     int CurrentIndex
     {
-        // Example: with childHeight 100 and y 130, (130 + 50) / 100 = 1.8, which rounds up to 2.
-        get { return Mathf.CeilToInt((verticalLayoutGroupTransform.localPosition.y + childHeight / 2) / childHeight); }
+        // The inverse of SetIndex, rounded to the nearest page. Example: with scroll height 400,
+        // childHeight 100, offset 0 and y 130, (130 + 200 - 50) / 100 = 2.8, which rounds to 3.
+        get { return Mathf.RoundToInt((verticalLayoutGroupTransform.localPosition.y + scrollRectTransform.rect.height / 2.0f - centerOfChildHeight) / childHeight); }
     }
 
     float centerOfChildHeight

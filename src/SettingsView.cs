@@ -38,7 +38,7 @@ public class SettingsView : MonoBehaviour {
 	private void ChooseLanguage() {
 		UIManager.Instance.ShowChooseLanguage();
 	}
-	void OnDisable(){
+	void OnDestroy(){
 		// Toggle listeners are removed only while AudioSystem exists; the button listeners are
 		// always removed.
 		if (AudioSystem.Exist) {

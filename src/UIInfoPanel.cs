@@ -23,10 +23,10 @@ public class UIInfoPanel : MonoBehaviour
 	{
 		// The views are filled before subscribing, so they show current values even if no change
 		// event ever fires.
-		goldView.SetData(AManager<ResourceManager>.Instance.GetRes(ResourceType.COIN));
-		diamondView.SetData(AManager<ResourceManager>.Instance.GetRes(ResourceType.DIAMOND));
-		foodView.SetData(AManager<ResourceManager>.Instance.GetRes(ResourceType.FOOD));
-        medalView.SetData(AManager<ResourceManager>.Instance.GetRes(ResourceType.MEDAL));
+		UpdateRes(ResourceType.COIN);
+		UpdateRes(ResourceType.DIAMOND);
+		UpdateRes(ResourceType.FOOD);
+        UpdateRes(ResourceType.MEDAL);
 		
 		ToggleTimePanel();
 		AManager<ResourceManager>.Instance.onResChange += OnResChange;
@@ -35,7 +35,7 @@ public class UIInfoPanel : MonoBehaviour
 		OnLeagueChanged(AManager<LeagueManager>.Instance.CurrentLeague);
 	}
 
-	protected void OnDisable()
+	protected void OnDestroy()
 	{
 		// Instance is read only while the manager still exists, for example not after it has been
 		// torn down.

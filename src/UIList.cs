@@ -56,7 +56,7 @@ public class UIList<T, V> where T : new() where V : UIView<T>
             if (button == null)
             {
                 Utils.LogWarning("List entry has no button!");
-                return;
+                continue;
             }
             // The delegate is stored so the exact same instance can be passed to RemoveListener
             // later.
@@ -157,7 +157,7 @@ public class UIList<T, V> where T : new() where V : UIView<T>
             if (button == null)
             {
                 Utils.LogWarning("List entry has no button!");
-                return;
+                continue;
             }
             button.onClick.RemoveListener(callbacks[entry]);
             callbacks[entry] = () => OnClick(entryPosition);

@@ -706,7 +706,7 @@ public class UIManager : AManager<UIManager>
         var message = several ? localizationSystem.Text(Txt.STR_SHOP_TEXT_4) : localizationSystem.Text(Txt.STR_SHOP_TEXT_1);
 	    var header = several ? localizationSystem.Text(Txt.STR_SHOP_TEXT_5) : localizationSystem.Text(Txt.STR_SHOP_TEXT_2);
 
-        ShowRewards(resources, handler, message, header, null);
+        ShowRewards(resources, handler, header, message, null);
     }
     
     public void ShowNewTerritoryRewards(List<Resource> resources, UnityAction handler)
@@ -2223,9 +2223,9 @@ public class UIManager : AManager<UIManager>
 
         GameObject nextPanel = (panelStack.Count > 0) ? panelStack.Peek() : null;
 
-        if (component.transform.parent != overlayCanvas)
+        if (component.transform.parent != overlayCanvas.transform)
         {
-            if (nextPanel == null || nextPanel.transform.parent == overlayCanvas)
+            if (nextPanel == null || nextPanel.transform.parent == overlayCanvas.transform)
             {
                 currentCanvas = overlayCanvas;
             }

@@ -20,7 +20,7 @@ public class WorldCloud : MonoBehaviour {
         float zPos = transform.position.z;
 
         while (true) {
-            Vector3 aimPosition = initPosition + new Vector3(Random.Range(-vibrationRadius, vibrationRadius), Random.Range(-vibrationRadius, vibrationRadius), zPos);
+            Vector3 aimPosition = new Vector3(initPosition.x + Random.Range(-vibrationRadius, vibrationRadius), initPosition.y + Random.Range(-vibrationRadius, vibrationRadius), zPos);
             Vector3 direction = (aimPosition - transform.position).normalized;
             while((aimPosition - transform.position).normalized == direction) {
                 // cloudSpeedCoeff is in world units per second.

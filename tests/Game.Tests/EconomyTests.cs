@@ -159,6 +159,7 @@ public class EconomyTests
         Assert.NotEmpty(added);
         Assert.Equal(5 + added.Where(res => res.type == ResourceType.DIAMOND).Sum(res => res.count), Wallet.Diamods);
         Assert.Equal(added.Count, EconomyUi.Content<RewardsView>().rewardsPanel.childCount);
+        Assert.Equal("CHEST OPENED!", EconomyUi.Dialog.headerText.text);
     }
 
     [Fact]

@@ -367,6 +367,7 @@ public class PvpAndAchievementTests
         Assert.Equal(AManager<AdvisorManager>.Instance.SortedAdvices, advices.Select(a => a.Data));
         Assert.Equal(AdviceType.SHOPING, advices[0].Data.dataType.type);
         Assert.True(advices[0].importantPanel.activeSelf);
+        Assert.Equal("SHOPING", advices[0].icon.sprite.name);
 
         advices.Single(a => a.Data.dataType.type == AdviceType.FIGHTING).actionContent.actionButton.onClick.Invoke();
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.STORY_LINE), "no story line");

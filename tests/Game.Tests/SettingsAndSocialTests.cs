@@ -48,6 +48,9 @@ public class SettingsAndSocialTests
         SettingsView view = Open<SettingsView>(AManager<UIManager>.Instance.ShowSettings).GetComponent<SettingsView>();
         game.Run(() => false, 0.1f);
         Assert.True(view.musicToggle.isOn);
+        // hidden and shown again, its toggles still work
+        view.gameObject.SetActive(false);
+        view.gameObject.SetActive(true);
         view.musicToggle.isOn = false;
         view.soundToggle.isOn = false;
         Assert.False(AManager<AudioSystem>.Instance.GetComponent<AudioSource>().isPlaying);

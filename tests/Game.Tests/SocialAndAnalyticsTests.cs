@@ -103,6 +103,9 @@ public class SocialAndAnalyticsTests : IDisposable
         ResourceManager wallet = AManager<ResourceManager>.Instance;
         UIInfoPanel hud = UnityEngine.Object.FindObjectOfType<UIInfoPanel>();
         Assert.Equal(wallet.GetRes(ResourceType.COIN).count.ToString(), hud.goldView.count.text);
+        // hidden and shown again, it still follows
+        hud.gameObject.SetActive(false);
+        hud.gameObject.SetActive(true);
 
         wallet.AddRes(ResourceType.COIN, 7);
         wallet.PayRes(new Resource(ResourceType.DIAMOND, 1));

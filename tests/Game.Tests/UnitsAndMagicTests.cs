@@ -92,9 +92,12 @@ public class UnitsAndMagicTests
         Assert.Equal(warrior.NextUnitLevelData.durationInSec, training.DurationInSec);
         Assert.All(warrior.NextUnitLevelData.cost, res => Assert.Equal(0, Wallet.GetRes(res.type).count));
         Assert.True(barracks.accelerateButton.gameObject.activeSelf);
+        // the speed-up offer is open when the timer ends: it closes and the done dialog stays
+        barracks.accelerateButton.onClick.Invoke();
 
         Elapse(training, training.DurationInSec);
         Assert.True(game.Run(() => warrior.Level == 2, 120));
+        EngineHost.Step();
         Assert.Equal("2", barracks.unitHireTrainingView.levelText.text);
         Assert.NotNull(EconomyUi.Dialog.GetComponentInChildren<UnitShortView>());
     }
