@@ -100,6 +100,7 @@ public class SceneObjects : MonoBehaviour
     static void StoryLine(GameObject canvas)
     {
         GameObject world = Asleep("WorldCanvas");
+        world.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
         DistrictButton metis = Wire<DistrictButton>(world, "METIS_D", district => district.OnClick);
         metis.districtID = DistrictID.METIS;
         Host.Child(metis.gameObject, "QuestPoints", typeof(QuestPointsIndicator));
@@ -113,6 +114,7 @@ public class SceneObjects : MonoBehaviour
     static void District(GameObject canvas)
     {
         GameObject world = Asleep("WorldCanvas");
+        world.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
         DistrictMapView map = Host.Child(world, "DistrictMap").AddComponent<DistrictMapView>();
         map.gameObject.tag = "DistrictMap";
         map.pointContainer = Host.Child(map.gameObject, "Points").transform;

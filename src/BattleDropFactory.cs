@@ -142,8 +142,8 @@ public class BattleDropFactory : MonoBehaviour
     {
         List<Resource> result = new List<Resource>();
         Resource gift;
-        // With no configured gift, the fallback is diamonds, and Random.Range(1, 1) yields 1.
-        if (data.losersGift.Count <= 0) gift = new Resource(ResourceType.DIAMOND, 1, 0);
+        // With no gift for the difficulty, the fallback is diamonds, and Random.Range(1, 1) yields 1.
+        if (data.losersGift.Count <= (int)difficulty) gift = new Resource(ResourceType.DIAMOND, 1, 0);
         else gift = data.losersGift[(int)difficulty];
         // The +1 makes maxCount reachable, since integer Random.Range excludes its max.
         result.Add(new Resource(gift.type, Random.Range(gift.count, gift.maxCount + 1)));
@@ -151,8 +151,8 @@ public class BattleDropFactory : MonoBehaviour
     }   
 
     /// <summary>
-    /// Weighted pick by maxCount. With maxCounts 2 and 3, random falls in 0..5: 0–2 picks the first
-    /// and 3–5 the second. An empty list returns null after the warning.
+    /// Weighted pick by maxCount. With maxCounts 2 and 3, random falls in 0..4: 0–1 picks the first
+    /// and 2–4 the second. An empty list returns null after the warning.
     /// </summary>
     private Resource GetResRewardFromDGD(DropGroupData data)
     {
@@ -164,11 +164,11 @@ public class BattleDropFactory : MonoBehaviour
         }
 
         int prevSum = 0;
-        int random = Random.Range(0, totalSum+1);
+        int random = Random.Range(0, totalSum);
         foreach(Resource resource in data.ress)
         {
             prevSum += resource.maxCount;
-            if(random <= prevSum)
+            if(random < prevSum)
             {
                 return resource;
             }

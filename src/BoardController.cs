@@ -16,6 +16,7 @@ public delegate void OnBlocksDestroy(int type, int count);
 public class BoardController : AManager<BoardController>
 {
 	protected bool hintCoroutineIsRunning = false;
+	protected IEnumerator hintCoroutine;
 	
 	protected GameObject blockPrefab; // the prefab block
 
@@ -83,6 +84,11 @@ public class BoardController : AManager<BoardController>
 	/// </summary>
 	protected void GenerateRandomGrid()
 	{
+		// A grid rolled again replaces the blocks of the last roll.
+		if (blockGrid != null)
+			foreach (Block b in blockGrid)
+				Destroy(b.gameObject);
+		
 		// Indexed [column, row]. Row 0 sits at y 0 and each row above is YOffset higher.
 		blockGrid = new Block[board.Width, board.Height];
 		Vector3 cur = new Vector3(0, 0, 0);
@@ -327,14 +333,19 @@ public class BoardController : AManager<BoardController>
 				{
 					
 					if (!hintCoroutineIsRunning)
-						StartCoroutine(HintCoroutine(Constants.Blocks.HINT_DELAY));
+						StartCoroutine(hintCoroutine = HintCoroutine(Constants.Blocks.HINT_DELAY));
 				}
 				break;
 				
 			case BattlePhase.BLOCK_ROUTINES:
 				// Hint blocks may be among those about to be destroyed, so their references are
-				// dropped first.
+				// dropped first, and a hint still waiting stops, so the next turn starts its own.
 				ClearHintBlocks();
+				if (hintCoroutineIsRunning)
+				{
+					StopCoroutine(hintCoroutine);
+					hintCoroutineIsRunning = false;
+				}
 				DestroyRoutine(FindAllMatches());
 				break;
 				

@@ -21,12 +21,12 @@ public class MagicGiftsDropFactory : MonoBehaviour {
         int rndWeightValue = Random.Range(0, entireWeight);
         foreach (Resource giftDropInfo in giftDropsInfos) {
             totalWeight += giftDropInfo.maxCount;
-            if (rndWeightValue <= totalWeight) {
+            if (rndWeightValue < totalWeight) {
                 return new Resource(giftDropInfo);
             }
         }
         Utils.LogWarning("MagicGiftsDropFactory Error! DropResource() returned null! ");
-        // Reached when the table is empty or when the roll exceeds every running total.
+        // Reached when the table is empty or every weight is zero.
         return null;
     }
 

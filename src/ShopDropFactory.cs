@@ -84,7 +84,7 @@ public class ShopDropFactory : MonoBehaviour
         foreach (Resource resource in shopDropResources)
         {
             weight += resource.maxCount;
-            if (rand <= weight)
+            if (rand < weight)
             {
                 return new Resource(resource);
             }

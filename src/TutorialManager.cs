@@ -195,7 +195,7 @@ public class TutorialManager : AManager<TutorialManager>
         currentStepName = Steps.STEP_01;
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         if (AManager<GameControl>.Exist)
         {
@@ -279,18 +279,21 @@ public class TutorialManager : AManager<TutorialManager>
     private void Step01_03()
     {
         ShowHint(Tutorial_Txt.STEP_01_HINT_01, LightButton.GetComponent<RectTransform>());
-        // Only a click on the Light spell advances.
-        SpellPanel.onSpellClick += spell =>
+        // Only a click on the Light spell advances, and only the first one.
+        SpellPanel.SpellClick onLightClick = null;
+        onLightClick = spell =>
             {
                 if (spell.type != ResourceType.SPELL_LIGHT)
                 {
                     return;
                 }
 
+                SpellPanel.onSpellClick -= onLightClick;
                 HideHints();
 
                 ToNextStep(Step01_04);
             };
+        SpellPanel.onSpellClick += onLightClick;
     }
 
     private void Step01_04()
@@ -1093,7 +1096,7 @@ public class TutorialManager : AManager<TutorialManager>
 
     private HintRayCastBlocker ShowHint(Tutorial_Txt hint, RectTransform objTransform, bool rectangleCollider = false, bool rectangleShape = false)
     {
-        return ShowHint(AManager<LocaleManager>.Instance.TutorialText(hint), objTransform, rectangleCollider, false);
+        return ShowHint(AManager<LocaleManager>.Instance.TutorialText(hint), objTransform, rectangleCollider, rectangleShape);
     }
 
     private HintRayCastBlocker ShowHint(string hint, RectTransform objTransform, bool rectangleCollider = false, bool rectangleShape = false)
@@ -1253,11 +1256,11 @@ public class TutorialManager : AManager<TutorialManager>
         panelRectTransform.transform.SetParent(CurrentCanvas.transform, false);
 
         Canvas canvas = objTransform.GetComponentInParent<Canvas>();
-        // A screen-space overlay canvas has no world camera, so the main camera does the
-        // projection.
-        Camera camera = canvas.worldCamera ?? Camera.main;
+        // A screen-space overlay canvas lays its objects out in screen pixels already. Any other
+        // is projected through its world camera, or the main camera when it has none.
+        Camera camera = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera ?? Camera.main;
 
-        Vector3 screenPosition = camera.WorldToScreenPoint(objTransform.position);
+        Vector3 screenPosition = camera == null ? objTransform.position : camera.WorldToScreenPoint(objTransform.position);
 
         Vector3[] screenCorners = new Vector3[4];
 
@@ -1265,7 +1268,7 @@ public class TutorialManager : AManager<TutorialManager>
 
         for (int i = 0; i < screenCorners.Length; i++)
         {
-            screenCorners[i] = camera.WorldToScreenPoint(screenCorners[i]);
+            screenCorners[i] = camera == null ? screenCorners[i] : camera.WorldToScreenPoint(screenCorners[i]);
         }
 
         float height = screenCorners[1].y - screenCorners[0].y;

@@ -586,16 +586,16 @@ public class UnitManager : AManager<UnitManager>
 
     private PvPBotDificulty GetDifficultyFromEntry(PvPBotProbability probability)
     {
-        // Range(int, int) excludes the upper bound, so rnd is 0..100. Cumulative chances [50, 30,
-        // 20] with rnd 65 give index 1. Indices past 2 become 2; if the sum stays below rnd, the
+        // Range(int, int) excludes the upper bound, so rnd is 0..99. Cumulative chances [50, 30,
+        // 20] with rnd 65 give index 1. Indices past 2 become 2; if the sum does not pass rnd, the
         // result is EASY.
-        int rnd = UnityEngine.Random.Range(0, 101);
+        int rnd = UnityEngine.Random.Range(0, 100);
         int previous = 0;
         var dif = PvPBotDificulty.EASY;
         for (var i = 0; i < probability.botChances.Count; ++i)
         {
             previous += probability.botChances[i];
-            if (rnd <= previous)
+            if (rnd < previous)
             {
                 if (i < 0 || i > 2)
                 {

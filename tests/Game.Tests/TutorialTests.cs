@@ -78,9 +78,15 @@ public class TutorialTests
         // step 1: two lines of the warrior, then a hint at the light spell, cast on the bandit
         Press(dialog.nextButton);
         Next(game);
-        Assert.Equal(AManager<LocaleManager>.Instance.TutorialText(Tutorial_Txt.STEP_01_HINT_01), Find<HintRayCastBlocker>(game).hintText.text);
+        HintRayCastBlocker hint = Find<HintRayCastBlocker>(game);
+        Assert.Equal(AManager<LocaleManager>.Instance.TutorialText(Tutorial_Txt.STEP_01_HINT_01), hint.hintText.text);
         BattleUIController ui = AManager<BattleUIController>.Instance;
-        Press(ui.spellPanel.spellButtons.Find(b => b.Spell.type == ResourceType.SPELL_LIGHT));
+        SpellButtonView light = ui.spellPanel.spellButtons.Find(b => b.Spell.type == ResourceType.SPELL_LIGHT);
+        // the hint sits under the spell, whose overlay canvas lays it out in screen pixels
+        Assert.Equal(light.transform.position.x, hint.hintPanel.position.x);
+        // a second tap on the spell before its target, and the battle's win is still shown once
+        Press(light);
+        Press(light);
         Press(ui.GetUnitView(bandit));
         Assert.Equal((BattlePhase.ENDING, 0), (battle.Phase, resources.LightSpell));
 
