@@ -14,6 +14,8 @@ public class FBLikeStickerView : MonoBehaviour
         }
         else
         {
+            // Show may have added the listener before this Awake; the sticker keeps one.
+            button.onClick.RemoveAllListeners();
             button.onClick.AddListener(() => AManager<SocialManager>.Instance.AskFBLike(() => { Hide(); }));
         }
     }
@@ -38,7 +40,8 @@ public class FBLikeStickerView : MonoBehaviour
     public void Show()
     {
         gameObject.SetActive(true);
-        // Each call adds another listener. Awake adds one only when the sticker starts visible.
+        // The listener replaces the one that Awake or an earlier call added, so a click asks once.
+        button.onClick.RemoveAllListeners();
         button.onClick.AddListener(() => AManager<SocialManager>.Instance.AskFBLike(() => { Hide(); }));
     }
 }

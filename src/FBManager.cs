@@ -357,8 +357,9 @@ public class FBManager : MonoBehaviour {
 			// A failed object request is repeated through actionCreateOGObject until
 			// currentTryCall reaches NUM_TRY_CALLS_MAX. That makes one first attempt plus five
 			// retries, six requests in all, before the callback gets an empty string. Only
-			// PostToFeedOG sets actionCreateOGObject, so a failed gift object is not re-requested.
-			if(this.currentTryCall < FBManager.NUM_TRY_CALLS_MAX)
+			// PostToFeedOG sets actionCreateOGObject, so a failed gift object is not re-requested:
+			// its callback gets the empty string at once.
+			if(this.currentTryCall < FBManager.NUM_TRY_CALLS_MAX && this.actionCreateOGObject != null)
 			{
 				this.currentTryCall += 1;
 				
@@ -532,6 +533,11 @@ public class FBManager : MonoBehaviour {
 	}
 
 	private void GetPermissionsCallback(FBResult response) {
+		// The callback is taken first: the pending action may ask for permissions again, storing the
+		// callback of that fetch, which must wait for its own answer.
+		UnityAction callback = getPermissCallback;
+		getPermissCallback = null;
+
 		// An empty response leaves the permission list as it was. The pending action and callback
 		// still run, so callers are not left waiting.
 		if (response.Text == null || response.Text ==  string.Empty) {
@@ -540,9 +546,8 @@ public class FBManager : MonoBehaviour {
 				actionAfterLogin = null;
 			}
 
-			if (getPermissCallback != null) {
-				getPermissCallback ();
-				getPermissCallback = null;
+			if (callback != null) {
+				callback ();
 			}
 
 			return;
@@ -558,9 +563,8 @@ public class FBManager : MonoBehaviour {
 				actionAfterLogin = null;
 			}
 
-			if (getPermissCallback != null) {
-				getPermissCallback ();
-				getPermissCallback = null;
+			if (callback != null) {
+				callback ();
 			}
 			return;
 		}
@@ -621,8 +625,8 @@ public class FBManager : MonoBehaviour {
 			actionAfterLogin = null;
 		}		
 
-		if (getPermissCallback != null) {
-			getPermissCallback();
+		if (callback != null) {
+			callback();
 		}
 	}
 
@@ -796,8 +800,15 @@ public class FBManager : MonoBehaviour {
 	{
 		FB.API (userId + "/picture?redirect=false", HttpMethod.GET, response => {
 			
+			// A failed request reports the id without a texture, as a failed download does, so the
+			// batch count in RequestUserAvatarTextures still goes down.
 			if(response.Error != null) 
 			{
+				if(callback != null)
+				{
+					callback(new Dictionary<string, Texture2D>() { {userId, null} });
+				}
+
 				return;
 			}
 			
@@ -930,6 +941,8 @@ public class FBManager : MonoBehaviour {
 		{	
 			if(ogObjectId.Length == 0)
 			{															
+				if(sendGiftCallback != null)
+					sendGiftCallback(false);
 				return;
 			}
 			
@@ -991,6 +1004,12 @@ public class FBManager : MonoBehaviour {
 		if(response.Error != null)
 		{			
 			Utils.LogWarning ("[FBManager] ReceiveGiftsCallback ERROR = " + response.Error + response.Text);			
+			if(getAllGameRequestsCallback != null)
+			{
+				getAllGameRequestsCallback(null);
+				getAllGameRequestsCallback = null;
+			}
+
 			return;
 		}
 
@@ -1100,6 +1119,14 @@ public class FBManager : MonoBehaviour {
 					FB.API("me/likes", HttpMethod.GET, response => 
 					{
 						var contentDict = Json.Deserialize(response.Text) as Dictionary<string, object>;
+
+						// A failed request or a Graph error in the body counts as not liked.
+						if(response.Error != null || contentDict == null || !contentDict.ContainsKey("data"))
+						{
+							callback(false);
+							return;
+						}
+
 						List<object> data = (List<object>)contentDict["data"];
 
 						// Only the entries in this response's data are checked; no further pages

@@ -344,10 +344,16 @@ public class FriendGiftsEntriesBuilder : RatingFriendsBuilder
             AManager<SocialManager>.Instance.SendGifts(new[] { fbUser.Id } , FBOGObjectType.MAGIC_GIFT, (bool isSended) => {
                 if (isSended)
                 {
-                    // Hides the clicked row at once. The list is then filtered and redrawn below.
-                    FindFBUnitGiftView(fbUser.Id).gameObject.SetActive(false);
-                    // Recorded before the filter runs, so the filter sees this send.
+                    // Recorded first, so the send counts even if the panel closed meanwhile, and the
+                    // filter below sees it.
                     AManager<SocialManager>.Instance.AddFriendGiftSendedToday(fbUser.Id);
+                    if (this == null)
+                        return;
+                    // Hides the clicked row at once, if the list still shows it (it may be being
+                    // redrawn). The list is then filtered and redrawn below.
+                    FBUnitGiftView viewSended = FindFBUnitGiftView(fbUser.Id);
+                    if (viewSended != null)
+                        viewSended.gameObject.SetActive(false);
                     UpdateFriendsOnScreenVariable();
                     StartCheckForAvailableFriends();
                     if (friendsOnScreen.Count == 0)

@@ -24,7 +24,7 @@ public class MagicGiftReceiveTimer : MonoBehaviour
             gameObject.GetComponentInParent<FriendGiftsEntriesBuilder>().SetupAllGiftsReceived();
             return;
         }
-        nearestTime = giftsTimes[0];
+        nearestTime = giftsTimes.Min();
         StartCoroutine("TimerTick");
     }
 

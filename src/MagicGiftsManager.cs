@@ -36,6 +36,9 @@ public class MagicGiftsManager : MonoBehaviour {
         // Loads the persisted limits, then drops the ones that have already expired.
         notAvailableFriendsToSend = AManager<PersistenceManager>.Instance.GetAllMagicGiftSendInfos();
         notAvailableFriendsToReceived = AManager<PersistenceManager>.Instance.GetAllMagicGiftReceiveInfos();
+        // The next entries go after the loaded ones.
+        currentIndGiftSended = notAvailableFriendsToSend.Count;
+        currentIndGiftReceived = notAvailableFriendsToReceived.Count;
         RemoveCompletedDatesForSend();
         RemoveCompletedDatesForReceive();
     }
@@ -76,7 +79,7 @@ public class MagicGiftsManager : MonoBehaviour {
         currentIndGiftReceived++;
 
         if (isStartCheck) {
-            TryCheckSendedGiftsCompletion();
+            TryCheckReceivedGiftsCompletion();
         }
 
     }

@@ -454,25 +454,30 @@ public class PersistenceManager : AManager<PersistenceManager> {
 
     public void SetMagicGiftSendInfo(int index, string friendId, DateTime date)
     {
-        PlayerPrefs.SetString("magicGiftSendInfo_" + index, friendId + "_" + date.ToString());
+        // Invariant culture keeps the stored text the same on every device locale, as Utils.ParseTime
+        // reads it back.
+        PlayerPrefs.SetString("magicGiftSendInfo_" + index, friendId + "_" + date.ToString(CultureInfo.InvariantCulture));
     }
 
     public void SetMagicGiftReceiveInfo(int index, string friendId, DateTime date)
     {
-        PlayerPrefs.SetString("magicGiftReceiveInfo_" + index, friendId + "_" + date.ToString());
+        PlayerPrefs.SetString("magicGiftReceiveInfo_" + index, friendId + "_" + date.ToString(CultureInfo.InvariantCulture));
     }
 
     public void SetAllMagicGiftSendInfos(Dictionary<string, DateTime> idsWithDates)
     {
         int index = 0;
 
-        // Writes indices 0 to Count-1 in dictionary order. Indices at or above Count keep any
-        // earlier records, and the GetAll methods still read them.
+        // Writes indices 0 to Count-1 in dictionary order. Earlier records from Count on are
+        // deleted, so the GetAll methods read only these.
         foreach(string key in idsWithDates.Keys)
         {
             SetMagicGiftSendInfo(index, key, idsWithDates[key]);
             index++;
         }
+
+        while(DeleteMagicGiftSendInfo(index))
+            index++;
     }
 
     public void SetAllMagicGiftReceiveInfos(Dictionary<string, DateTime> idsWithDates)
@@ -484,6 +489,9 @@ public class PersistenceManager : AManager<PersistenceManager> {
             SetMagicGiftReceiveInfo(index, key, idsWithDates[key]);
             index++;
         }
+
+        while(DeleteMagicGiftReceiveInfo(index))
+            index++;
     }
 
 

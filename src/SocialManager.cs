@@ -100,8 +100,8 @@ public class FBUserInfo : IEquatable<FBUserInfo>, IComparable<FBUserInfo>
     }
 
     /// <summary>
-    /// Equality is by Score alone, so two different users with the same score compare equal, and Id
-    /// plays no part.
+    /// Equality is by Id, so two different users with the same score stay apart, and the hash code
+    /// follows it.
     /// </summary>
     public bool Equals(FBUserInfo other)
     {
@@ -109,12 +109,12 @@ public class FBUserInfo : IEquatable<FBUserInfo>, IComparable<FBUserInfo>
         {
             return false;
         }
-        return (this.Score.Equals(other.Score));
+        return (this.Id == other.Id);
     }
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return this.Id == null ? 0 : this.Id.GetHashCode();
     }
 
     /// <summary>

@@ -2085,7 +2085,7 @@ public class UIManager : AManager<UIManager>
             };
         }
 
-        panel.SetCloseHandler(modalPanel, AngoriaAssetsStore.GetFacebookButtonPrefab(), GetFacebookButtonText(), callback);
+        panel.SetCloseHandler(modalPanel, facebookButton, GetFacebookButtonText(), callback);
 
 
         modalPanel.Show(content);

@@ -144,11 +144,17 @@ public class SettingsAndSocialTests
             Assert.Null(UnityEngine.Object.FindObjectOfType<FBFirstLoginStickerView>());
             Assert.Equal(diamonds + SocialManager.NUM_DIAMONDS_FIRST_LOGIN, resources.Diamods);
             Assert.Equal("fb-42", AManager<PersistenceManager>.Instance.SocialFBUserID);
-
             Assert.True(like.gameObject.activeSelf);
+
+            // The like sticker still waits at the next start, and its tap asks once.
+            game.Restart();
+            resources = AManager<ResourceManager>.Instance;
+            diamonds = resources.Diamods;
+            like = UnityEngine.Object.FindObjectOfType<FBLikeStickerView>();
             like.button.onClick.Invoke();
             Assert.Single(TestUi.OpenedUrls(PressDialogButton));
-            Assert.Equal(diamonds + SocialManager.NUM_DIAMONDS_FIRST_LOGIN + SocialManager.NUM_DIAMONDS_FB_LIKE, resources.Diamods);
+            Assert.Null(TestUi.Shown);
+            Assert.Equal(diamonds + SocialManager.NUM_DIAMONDS_FB_LIKE, resources.Diamods);
             Assert.True(AManager<PersistenceManager>.Instance.GetIsGaveDiamondsForFBLike());
 
             game.Restart();

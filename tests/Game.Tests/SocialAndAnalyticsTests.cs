@@ -87,12 +87,25 @@ public class SocialAndAnalyticsTests : IDisposable
     {
         using TestGame game = new TestGame();
         game.Boot();
-        AsFacebookUser("fb-share", () =>
+        // The server stand-in writes each request it answers to the console: the medal's object is asked for once.
+        TextWriter console = Console.Out;
+        var served = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(served));
+        try
         {
-            bool posted = false;
-            AManager<SocialManager>.Instance.FBPostMedalReceived("Hero", 1, "medal", true, () => posted = true);
-            Assert.True(game.Run(() => posted, 60), "the medal was not posted");
-        });
+            AsFacebookUser("fb-share", () =>
+            {
+                bool posted = false;
+                AManager<SocialManager>.Instance.FBPostMedalReceived("Hero", 1, "medal", true, () => posted = true);
+                Assert.True(game.Run(() => posted, 60), "the medal was not posted");
+                game.Run(() => false, 1);
+            });
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Single(served.ToString().Split('\n'), line => line.Trim() == "[server] get_fb_og_object");
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Assets.Scripts.UI.General;
 using UnityEngine;
 using UnityEngine.UI;
@@ -268,6 +269,55 @@ public class UnitsAndMagicTests
     }
 
     [Fact]
+    public void AMagicGiftSentAsTheWorkshopClosesStillCountsForTheDay()
+    {
+        using TestGame game = Start();
+        OtherPlayer("fb-gifts-7", () => { });
+
+        Assert.True(WithFacebook(game, "fb-gifts-8", () => FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND, tab =>
+        {
+            tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+            TestUi.Tap(GameObject.Find("BackBtn"));
+            return game.Run(() => AManager<SocialManager>.Instance.NotAvailableFriendsToSend().ContainsKey("fb-gifts-7"));
+        }), "the gift was not counted");
+    }
+
+    [Fact]
+    public void GiftsSentOnTwoStartsOfADayFirstDeviceBothWaitForTomorrowAfterTheNextStart()
+    {
+        using TestGame game = Start();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            Environment.SetEnvironmentVariable("FB_GRAPH_FILE", Path.Combine(game.DataPath, "graph.json"));
+            OtherPlayer("fb-gifts-9", () => { });
+            OtherPlayer("fb-gifts-10", () => { });
+            foreach (string locale in new[] { "th-TH", culture.Name })
+            {
+                WithFacebook(game, "fb-gifts-11", () => FriendGiftsEntriesBuilder.FriendGiftsBuilderType.SEND, tab =>
+                {
+                    // A Thai device writes its dates day first, and in its own era.
+                    CultureInfo.CurrentCulture = new CultureInfo(locale);
+                    Dictionary<string, DateTime> sent = AManager<SocialManager>.Instance.NotAvailableFriendsToSend();
+                    int before = sent.Count;
+                    tab.container.GetComponentInChildren<FBUnitGiftView>().giftButton.onClick.Invoke();
+                    Assert.True(game.Run(() => sent.Count > before), "the gift was not sent");
+                    CultureInfo.CurrentCulture = culture;
+                    return 0;
+                });
+                game.Restart();
+            }
+            DateTime tomorrow = DateTime.Today.AddDays(1);
+            Assert.Equal(new[] { tomorrow, tomorrow }, new[] { "fb-gifts-9", "fb-gifts-10" }.Select(id => AManager<SocialManager>.Instance.NotAvailableFriendsToSend().GetValueOrDefault(id)));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            Environment.SetEnvironmentVariable("FB_GRAPH_FILE", null);
+        }
+    }
+
+    [Fact]
     public void MagicGiftFromAFriendIsReceived()
     {
         using TestGame game = Start();
@@ -283,6 +333,25 @@ public class UnitsAndMagicTests
 
         Assert.Equal(before + 1, gifts.Sum(type => Wallet.GetRes(type).count));
         Assert.True(AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().ContainsKey("fb-gifts-3"));
+    }
+
+    [Fact]
+    public void TheReceivedGiftsTabOfAnEndedFacebookSessionStopsWaiting()
+    {
+        using TestGame game = Start();
+        try
+        {
+            Environment.SetEnvironmentVariable("FB_USER_ID", "fb-gifts-12");
+            AManager<SocialManager>.Instance.FBManager.Login();
+            // The session ends on Facebook's side (its token expires): the gifts request fails.
+            FB.Logout();
+            FriendGiftsEntriesBuilder tab = GiftsTab(FriendGiftsEntriesBuilder.FriendGiftsBuilderType.RECEIVE);
+            Assert.True(game.Run(() => tab.noFriendsPanel.activeSelf), "the tab still waits");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FB_USER_ID", null);
+        }
     }
 
     [Fact]
