@@ -2090,7 +2090,7 @@ public class UIManager : AManager<UIManager>
             };
         }
 
-        panel.SetCloseHandler(modalPanel, AngoriaAssetsStore.GetFacebookButtonPrefab(), GetFacebookButtonText(), callback);
+        panel.SetCloseHandler(modalPanel, facebookButton, GetFacebookButtonText(), callback);
 
 
         modalPanel.Show(content);
