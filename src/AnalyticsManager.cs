@@ -39,7 +39,7 @@ public class AnalyticsManager : AManager<AnalyticsManager> {
 		googleAnalitycsObject.StartSession();
 	}
 
-	void Destroy() {
+	void OnDestroy() {
 		if(AManager<QuestManager>.Exist)
 			AManager<QuestManager>.Instance.onQuestComplete -= OnQuestComplete;
 	}

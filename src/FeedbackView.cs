@@ -63,6 +63,12 @@ public class FeedbackView : MonoBehaviour {
 	void OnDisable(){
 		this.submitButton.onClick.RemoveListener(OnSubmit);
 		this.cancelButton.onClick.RemoveListener(OnCancel);	
+		this.themeInput.onValueChange.RemoveListener(OnThemeChanged);
+		this.messageInput.onValueChange.RemoveListener(OnMessageChanged);
+		this.emailInput.onValueChange.RemoveListener(OnEmailChanged);
+		this.themeInput.onValueChange.RemoveListener(OnThemeEndEdit);
+		this.messageInput.onValueChange.RemoveListener(OnMessageEndEdit);
+		this.emailInput.onValueChange.RemoveListener(OnEmailEndEdit);
 	}
 	#endregion Unity
 
@@ -95,10 +101,15 @@ public class FeedbackView : MonoBehaviour {
     }
 
     /// <summary>
-    /// The dialog closes whether or not error is set.
+    /// The dialog closes once the feedback is sent. A failed request leaves it open and takes back
+    /// the send time, so the player can send again at once.
     /// </summary>
     private void OnFeedBackResult(JSONNode responce, string error) {
 		sendingContainer.gameObject.SetActive(false);
+		if (error != null) {
+			PersistenceManager.Instance.LastFeedbackSending = DateTime.Now.AddMinutes(-Constants.Server.RANGE_TO_SEND_FEEDBACK);
+			return;
+		}
 		modalPanel.Close(true);
 	}
 

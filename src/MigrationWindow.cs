@@ -97,9 +97,12 @@ public class MigrationWindow : MonoBehaviour {
         });
 
         // Copies the current UserData onto the linked uid first. The delete, switch and restart
-        // happen only in the server response callback.
+        // happen only in the server response callback, once the copy succeeded.
         migrateCurrentProfileButton.onClick.AddListener(() => {
             OnResponse response = (m, e) => {
+                if(e != null)
+                    return;
+
                 AManager<ServerManager>.Instance.DeleteProfileData(AManager<PersistenceManager>.Instance.UserId);
 
                 AManager<PersistenceManager>.Instance.UserId = userUid;

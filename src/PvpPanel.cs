@@ -116,8 +116,8 @@ public class PvpPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Guards against overlapping opponent requests. It is cleared on error or one frame after the
-	/// enemy is filled.
+	/// Guards against overlapping opponent requests. It is cleared on error, on a result that the
+	/// inactive panel drops, or one frame after the enemy is filled.
 	/// </summary>
 	bool searching = false;
 
@@ -131,14 +131,20 @@ public class PvpPanel : MonoBehaviour
 	}
 
 	void OnFindEnemy (JSONNode response, string error) {
+		// A failed search gives the find button back, so the player can search again.
 		if (HandleError(error)) {
 			searching = false;
+			findButton.interactable = true;
 			return;
 		}
 		// StartCoroutine cannot run on an inactive GameObject, so the result is only applied while
-		// the panel is active.
+		// the panel is active; otherwise the search ends as a failed one does.
 		if (this.gameObject.activeSelf) {
 			StartCoroutine(WaitForUnitsHide(response));
+		} else {
+			searching = false;
+			searchOverlay.SetActive(false);
+			findButton.interactable = true;
 		}
 	}
 

@@ -133,8 +133,8 @@ public class RatingFriendsBuilder : RatingEntriesBuilder
 			SetupInviteFriendsContent();
 			return;
 		}
-		// FillData pairs the i-th friend view with ratingEntries[i], so both lists must hold the
-		// same people in the same order.
+		// Each friend left gets the rating of their entry as Score, which the sort orders by and
+		// FillData shows.
 		RemoveNotFoundFriends(allFriendsList, ratingEntries);
 
 		allFriendsList.Sort();
@@ -149,7 +149,10 @@ public class RatingFriendsBuilder : RatingEntriesBuilder
 			bool found = false;
 			foreach (var rating in ratingEntries)
 				if (friendsList[i].Id == rating.socialId)
+				{
 					found = true;
+					friendsList[i].Score = rating.rating;
+				}
 			if (!found)
 				friendsList.RemoveAt(i);
 		}
@@ -169,7 +172,7 @@ public class RatingFriendsBuilder : RatingEntriesBuilder
 			FBUnitView ratingView = views[i];
 			// Positions start at 1.
 			ratingView.SetNumber(i + 1);
-			ratingView.SetRating(ratingEntries[i].rating);
+			ratingView.SetRating(friends[i].Score);
 		}
 
 		noRatingPanel.SetActive(false);

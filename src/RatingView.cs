@@ -56,10 +56,12 @@ public class RatingView : UIView<RatingEntry>
 	}
 
 	/// <summary>
-	/// Opens the team view for the user whose profile was requested.
+	/// Opens the team view for the user whose profile was requested; a failed request opens nothing.
 	/// </summary>
 	private void OnProfileResponce(JSONNode responce, string error)
 	{
+		if (error != null)
+			return;
 		AnyUser magnat = AnyUser.Create(responce["response"].ToString());
 		AManager<UIManager>.Instance.ShowUserTeam(magnat);
 	}

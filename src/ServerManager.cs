@@ -1,3 +1,4 @@
+using Facebook.MiniJSON;
 using Foundation.Tasks;
 using SimpleJSON;
 using System;
@@ -147,10 +148,10 @@ public class ServerManager : AManager<ServerManager>
     /// <param name="callback">callback function to run when server responded</param>
     public void GetWorldRating(int count, OnResponse callback)
     {
-        string json = string.Format("{{\"wr_count\":{0}, \"rang\":{1}, \"nick\":\"{2}\" }}", 
+        string json = string.Format("{{\"wr_count\":{0}, \"rang\":{1}, \"nick\":{2} }}", 
             count, 
             AManager<ResourceManager>.Instance.Rating, 
-            AManager<GameControl>.Instance.UserData.userName);
+            Json.Serialize(AManager<GameControl>.Instance.UserData.userName));
 
         Send(ApiPostRequest.Create("get_wr", json, callback));
     }
@@ -281,9 +282,9 @@ public class ServerManager : AManager<ServerManager>
         }
 
         string jsonString = string.Format(
-            "{{\"uid\":{0}, \"nick\":\"{1}\", \"rating\":{2}, \"team64\":\"{3}\", \"data64\":\"{4}\", \"soc_id\": \"{5}\", \"platform_id\": \"{6}\"}}", 
+            "{{\"uid\":{0}, \"nick\":{1}, \"rating\":{2}, \"team64\":\"{3}\", \"data64\":\"{4}\", \"soc_id\": \"{5}\", \"platform_id\": \"{6}\"}}", 
             uData.userUID, 
-            userName, 
+            Json.Serialize(userName), 
             uData.userRating, 
             activeTeamBase64, 
             uDataInBase64,
@@ -314,9 +315,9 @@ public class ServerManager : AManager<ServerManager>
         }
 
         string jsonString = string.Format(
-            "{{\"uid\":{0}, \"nick\":\"{1}\", \"rating\":{2}, \"team64\":\"{3}\", \"data64\":\"{4}\", \"soc_id\": \"{5}\", \"platform_id\": \"{6}\", \"updateRegTime\":{7} }}", 
+            "{{\"uid\":{0}, \"nick\":{1}, \"rating\":{2}, \"team64\":\"{3}\", \"data64\":\"{4}\", \"soc_id\": \"{5}\", \"platform_id\": \"{6}\", \"updateRegTime\":{7} }}", 
             uid, 
-            userName, 
+            Json.Serialize(userName), 
             uData.userRating, 
             _activeTeamBase64, 
             _uDataInBase64,
@@ -481,7 +482,8 @@ public class ServerManager : AManager<ServerManager>
     /// <param name="callback">Callback.</param>
     public void SendFeedback(string theme, string message, string email, string type, OnResponse callback)
     {
-        string jsonString = string.Format("{{ \"theme\":\"{0}\", \"message\":\"{1}\",\"email\":\"{2}\",\"type\":\"{3}\" }}", theme, message, email, type);
+        // The player's texts go in as JSON strings, quotes, backslashes and line breaks escaped.
+        string jsonString = string.Format("{{ \"theme\":{0}, \"message\":{1},\"email\":\"{2}\",\"type\":\"{3}\" }}", Json.Serialize(theme), Json.Serialize(message), email, type);
         if (callback == null) { callback = OnFeedbackResult; }
         Send(ApiPostRequest.Create("feedback", jsonString, callback));
     }

@@ -84,6 +84,8 @@ public class UAComponent : MonoBehaviour
     }
 
 	void OnLastPayResult(JSONNode response, string error) {
+		if(error != null)
+			return;
 		bool isMoneyFirst = !response["response"]["report"].AsBool; 
 		if(isMoneyFirst)
 			LogFirstPay(AManager<PersistenceManager>.Instance.LastLoginLifetimeDay, lastPayId);

@@ -11,6 +11,10 @@ using System.Linq;
 /// </summary>
 public class XMLLoader<T> {
 
+    // One serializer for each T: each new one with extra types builds an assembly that is never
+    // unloaded.
+    private static XmlSerializer serializerOfT;
+
     public List<T> Load(string resourceName)
     {
         // The path is relative to a Resources folder and has no extension. A missing asset gives
@@ -24,7 +28,7 @@ public class XMLLoader<T> {
             {
                 return t != typeof(T) && typeof(T).IsAssignableFrom(t);
             }).ToArray();
-            XmlSerializer serializer = new XmlSerializer(typeof(List<T>), types);
+            XmlSerializer serializer = serializerOfT ?? (serializerOfT = new XmlSerializer(typeof(List<T>), types));
             List<T> data = (List<T>)serializer.Deserialize(stream);
             return data;
         }
@@ -38,7 +42,7 @@ public class XMLLoader<T> {
             {
                 return t != typeof(T) && typeof(T).IsAssignableFrom(t);
             }).ToArray();
-            XmlSerializer serializer = new XmlSerializer(typeof(List<T>), types);
+            XmlSerializer serializer = serializerOfT ?? (serializerOfT = new XmlSerializer(typeof(List<T>), types));
             List<T> data = (List<T>)serializer.Deserialize(reader);
             return data;
         }
@@ -50,7 +54,7 @@ public class XMLLoader<T> {
         {
             return t != typeof(T) && typeof(T).IsAssignableFrom(t);
         }).ToArray();
-        XmlSerializer serializer = new XmlSerializer(typeof(List<T>), types);
+        XmlSerializer serializer = serializerOfT ?? (serializerOfT = new XmlSerializer(typeof(List<T>), types));
         // CreateNew throws if the file already exists, so this never overwrites.
         using (Stream stream = new FileStream(fileName, FileMode.CreateNew))
         {
@@ -64,7 +68,7 @@ public class XMLLoader<T> {
         {
             return t != typeof(T) && typeof(T).IsAssignableFrom(t);
         }).ToArray();
-        XmlSerializer serializer = new XmlSerializer(typeof(List<T>), types);
+        XmlSerializer serializer = serializerOfT ?? (serializerOfT = new XmlSerializer(typeof(List<T>), types));
         using (StringWriter writer = new StringWriter())
         {
             serializer.Serialize(writer, data);
@@ -78,7 +82,7 @@ public class XMLLoader<T> {
         {
             return t != typeof(T) && typeof(T).IsAssignableFrom(t);
         }).ToArray();
-        XmlSerializer serializer = new XmlSerializer(typeof(List<T>), types);
+        XmlSerializer serializer = serializerOfT ?? (serializerOfT = new XmlSerializer(typeof(List<T>), types));
         using (StringWriter writer = new StringWriter())
         {
             serializer.Serialize(writer, data);

@@ -133,6 +133,9 @@ public class GameServerHost : IDisposable
 
     JsonObject Answer(string api, JsonObject args)
     {
+        // JSON data that did not parse is left as text: the server cannot read the request.
+        if (Str(args, "data")?.TrimStart().StartsWith("{") == true)
+            return Error("bad_data");
         Profile me;
         profiles.TryGetValue(Int(args, "uid"), out me);
         switch (api)

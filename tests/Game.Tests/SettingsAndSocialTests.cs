@@ -76,7 +76,7 @@ public class SettingsAndSocialTests
         using var game = new TestGame();
         game.Boot();
 
-        OpenFeedback("The gate", "The village gate does not open.", "mira@example.com");
+        OpenFeedback("The gate", "The \"village gate\" does not open.\nC:\\gate", "mira@example.com");
         Assert.True(game.Run(() => TestUi.Shown == null), "the dialog stayed open");
         Assert.InRange(AManager<PersistenceManager>.Instance.LastFeedbackSending, DateTime.Now.AddMinutes(-1), DateTime.Now);
         game.Run(() => false, 0.1f);

@@ -52,17 +52,22 @@ public class SocialAndAnalyticsTests : IDisposable
     {
         using TestGame game = new TestGame();
         game.Boot();
-        int uid = World.Api(game, "u_add", "{\"device_id\":\"friend\"}")["uid"].AsInt;
-        World.Api(game, "u_edit", "{\"uid\":" + uid + ", \"nick\":\"Friend\", \"rating\":42, \"soc_id\":\"fb-friend\"}");
-        Environment.SetEnvironmentVariable("FB_USER_ID", "fb-friend");
-        FB.Login("user_friends", null);
-        FB.Logout();
+        // the friends log in to Facebook in another order than their medals'
+        foreach ((string fbId, int medals) in new[] { ("fb-friend", 42), ("fb-best", 90) })
+        {
+            int uid = World.Api(game, "u_add", "{\"device_id\":\"" + fbId + "\"}")["uid"].AsInt;
+            World.Api(game, "u_edit", "{\"uid\":" + uid + ", \"nick\":\"Friend\", \"rating\":" + medals + ", \"soc_id\":\"" + fbId + "\"}");
+            Environment.SetEnvironmentVariable("FB_USER_ID", fbId);
+            FB.Login("user_friends", null);
+            FB.Logout();
+        }
 
         AsFacebookUser("fb-me", () =>
         {
             RatingFriendsBuilder tab = FriendsTab();
             Assert.True(game.Run(() => tab.container.GetComponentInChildren<FBUnitView>() != null), "no friend listed");
-            Assert.Equal("42", tab.container.GetComponentInChildren<FBUnitView>().ratingText.text);
+            Assert.Equal(new[] { "1. FB user fb-best 90", "2. FB user fb-friend 42" }, tab.container.GetComponentsInChildren<FBUnitView>()
+                .Select(v => v.positionText.text + " " + v.nameText.text + " " + v.ratingText.text));
         });
     }
 

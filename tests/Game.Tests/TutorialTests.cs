@@ -181,7 +181,7 @@ public class TutorialTests
             Press(view.okayButton);
             Assert.False(entered, name);
         }
-        view.nameInput.text = " Arthur ";
+        view.nameInput.text = " Art \"Bo\" ";
         Press(view.okayButton);
         Assert.True(entered);
 
@@ -190,7 +190,7 @@ public class TutorialTests
         bool asking = false;
         Assert.True(game.Run(() =>
         {
-            if (!string.IsNullOrEmpty(data64) && UserData.GetUserDataFromBase64(data64).userName == "Arthur")
+            if (!string.IsNullOrEmpty(data64) && UserData.GetUserDataFromBase64(data64).userName == "Art \"Bo\"")
                 return true;
             if (!asking)
             {
