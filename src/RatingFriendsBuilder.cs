@@ -59,7 +59,9 @@ public class RatingFriendsBuilder : RatingEntriesBuilder
 						{
 							noRatingPanel.SetActive(true);
 							RequestRating();
-							FindObjectOfType<FBFirstLoginStickerView>().Hide();
+							FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
+							if (loginSticker != null)
+								loginSticker.Hide();
 						}
 					});
 				});

@@ -1105,7 +1105,9 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostUnitTrained(localizationSystem.Text(uData.Type.name), uData.Level, uData.Type.iconSpriteName, true);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FindObjectOfType<FBFirstLoginStickerView>().Hide();
+                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
+                        if (loginSticker != null)
+                            loginSticker.Hide();
                     }
                     else
                     {
@@ -1152,7 +1154,9 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostUnitHired(localizationSystem.Text(uData.Type.name), uData.Type.iconSpriteName, true);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FindObjectOfType<FBFirstLoginStickerView>().Hide();
+                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
+                        if (loginSticker != null)
+                            loginSticker.Hide();
                     }
                     else
                     {
@@ -1728,7 +1732,9 @@ public class UIManager : AManager<UIManager>
                     // is hidden.
                     content.transform.Find("FacebookSettings/Button").gameObject.SetActive(true);
                     content.transform.Find("FacebookSettings/ButtonReward").gameObject.SetActive(false);
-                    FindObjectOfType<FBFirstLoginStickerView>().Hide();
+                    FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
+                    if (loginSticker != null)
+                        loginSticker.Hide();
                 });
             });
         }
@@ -1861,7 +1867,9 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostNextLeague(localizationSystem.Text(league.name), league.name, true, null);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FindObjectOfType<FBFirstLoginStickerView>().Hide();
+                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
+                        if (loginSticker != null)
+                            loginSticker.Hide();
                     }
                     else
                     {
@@ -2080,7 +2088,9 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostMedalReceived(achievementName, level, sprite.name, true);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FindObjectOfType<FBFirstLoginStickerView>().Hide();
+                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
+                        if (loginSticker != null)
+                            loginSticker.Hide();
                     }
                     else
                     {

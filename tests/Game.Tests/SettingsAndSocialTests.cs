@@ -169,6 +169,13 @@ public class SettingsAndSocialTests
             social.FBLogin(r => result = r);
             Assert.Equal(FBLoginResult.SUCCESS, result);
             Assert.Equal(diamonds, AManager<ResourceManager>.Instance.Diamods);
+
+            // Logged out again, the training dialog's Facebook button logs in, the first-login sticker long hidden.
+            social.FBLogout();
+            AManager<PersistenceManager>.Instance.SocialFBUserID = null;
+            AManager<UIManager>.Instance.ShowTrainingDone(UnitData.CreateNewUnitData(AManager<UnitManager>.Instance.GetUnitTypeDataById("WARRIOR")));
+            TestUi.Shown.GetComponentInChildren<BorderlessPanel>().buttonContainer.GetComponentInChildren<Button>().onClick.Invoke();
+            Assert.Equal("fb-42", AManager<PersistenceManager>.Instance.SocialFBUserID);
         }
         finally
         {
