@@ -13,7 +13,7 @@ public class CloudContainer : MonoBehaviour
     private Material generalMaterial;
     private bool dissapearing;
 
-    private int magicNumber = 7;
+    private int cloudsPerSide = 7;
 
     public void Disappear()
     {
@@ -63,9 +63,9 @@ public class CloudContainer : MonoBehaviour
         float width = trans.GetWidth();
         float height = trans.GetHeight();
 
-        // Nominal spacing lets about magicNumber clouds span the average side. For example, width
+        // Nominal spacing lets about cloudsPerSide clouds span the average side. For example, width
         // 1000 and height 400 give ceil(1400 / 14) = 100.
-        float delta = Mathf.CeilToInt((width + height) / (2 * magicNumber));
+        float delta = Mathf.CeilToInt((width + height) / (2 * cloudsPerSide));
         // A spacing of stepRange or less could roll a step of zero or below, so the random part
         // is kept under it.
         if (delta <= stepRange)
