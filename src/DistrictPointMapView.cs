@@ -6,7 +6,6 @@ using UnityEngine;
 public abstract class DistrictPointMapView : MonoBehaviour
 {
 	protected DistrictPointID UID;
-	private static UnityEngine.Events.UnityAction uu;
 
 	public virtual void Init(DistrictPointID uid)
 	{
