@@ -141,7 +141,7 @@ public class DistrictMapView : MonoBehaviour
 			{
 				continue;
 			}
-			GameObject pointObj = Instantiate (prefab) as GameObject;
+			GameObject pointObj = Instantiate (prefab);
 			pointObj.transform.SetParent(pointContainer);
 			var mapView = pointObj.GetComponent<DistrictPointMapView>();
 			mapView.Init(point.uid);
@@ -184,7 +184,7 @@ public class DistrictMapView : MonoBehaviour
 					var wayPointObj = Instantiate (wayPointPrefab);
 					wayPointObj.transform.SetParent (pointContainer);
 					var vectorToNext = nextPoint.position - currentPoint.position;
-					var destination =  vectorToNext * ((float)c / (float)(pointsCount + 1)) + currentPoint.position;
+					var destination =  vectorToNext * ((float)c / (pointsCount + 1)) + currentPoint.position;
 					wayPointObj.transform.position = new Vector3(destination.x, destination.y, 0);
 					WayPoint wayPointComp = wayPointObj.GetComponent<WayPoint>();
 					// Relies on enum order: a path segment is lit only when both ends are in a
