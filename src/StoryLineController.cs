@@ -306,7 +306,7 @@ public class StoryLineController : AManager<StoryLineController>
 	public DistrictSaveData[] GetSaveDataDistrict()
 	{
 		DistrictSaveData[] res = new DistrictSaveData[8];
-		for (DistrictID dID = DistrictID.METIS; dID < DistrictID.DISTRICTS_COUNT; dID = (DistrictID)(dID + 1))
+		for (DistrictID dID = DistrictID.METIS; dID < DistrictID.DISTRICTS_COUNT; dID = dID + 1)
 		{
 			int index = (int)dID;
 			res[index] = new DistrictSaveData();
@@ -320,7 +320,7 @@ public class StoryLineController : AManager<StoryLineController>
 	public DistrictPointsSaveData[] GetSaveData()
 	{
 		DistrictPointsSaveData[] res = new DistrictPointsSaveData[8];
-		for (DistrictID dID = DistrictID.METIS; dID < DistrictID.DISTRICTS_COUNT; dID = (DistrictID)(dID + 1))
+		for (DistrictID dID = DistrictID.METIS; dID < DistrictID.DISTRICTS_COUNT; dID = dID + 1)
 		{
 			int index = (int)dID;
 			res[index] = new DistrictPointsSaveData();
@@ -390,7 +390,7 @@ public class StoryLineController : AManager<StoryLineController>
 		// Every district id up to DISTRICTS_COUNT gets a dictionary, even one missing from the
 		// config.
 		districtPoints = new Dictionary<DistrictPointID, DistrictPoint>[8];
-		for (DistrictID dID = DistrictID.METIS; dID < DistrictID.DISTRICTS_COUNT; dID = (DistrictID)(dID + 1))
+		for (DistrictID dID = DistrictID.METIS; dID < DistrictID.DISTRICTS_COUNT; dID = dID + 1)
 		{
 			districtPoints[(int)dID] = new Dictionary<DistrictPointID, DistrictPoint>();
 			District dData = null;
