@@ -429,14 +429,14 @@ public class StoryLineController : AManager<StoryLineController>
 			}
 		}
 		districts = new Dictionary<DistrictID, District>();
-		foreach (District d2 in districtForInit)
+		foreach (District district in districtForInit)
 		{
 			// Duplicate district ids in the config throw here.
-			districts.Add(d2.id, d2);
-			if (!districts[d2.id].Locked)
+			districts.Add(district.id, district);
+			if (!districts[district.id].Locked)
 			{
 				// Districts that start unlocked need no quest points.
-				districts[d2.id].unlockQP.count = 0;
+				districts[district.id].unlockQP.count = 0;
 			}
 		}
 	}
