@@ -150,7 +150,7 @@ public class QuestManager : AManager<QuestManager> {
 
 		String questPr = AManager<PersistenceManager>.Instance.LoadConfigFile("DistrictPointDialogInfo");
 		XMLLoader<DistrictPointDialogInfo> xmll = new XMLLoader<DistrictPointDialogInfo>();
-		List<DistrictPointDialogInfo> loaded = xmll.LoadFromString(questPr) as List<DistrictPointDialogInfo>;
+		List<DistrictPointDialogInfo> loaded = xmll.LoadFromString(questPr);
 
 		// For duplicate uids the first dialog is kept and an error is logged.
 		foreach(DistrictPointDialogInfo dpi in loaded) {
@@ -163,10 +163,10 @@ public class QuestManager : AManager<QuestManager> {
 	}
 
 	private void LoadQuests() {
-		questInfo = new Dictionary<QuestID, AQuest>[6];
-		// Assumes the QuestType values from WIN_BATTLE to 5 match the six slots. A new type needs
-		// the array size, this bound and LoadQuestsByType changed together.
-		for(QuestType type = QuestType.WIN_BATTLE; (int)type < 6; ++type) {
+		questInfo = new Dictionary<QuestID, AQuest>[(int)QuestType.ENUM_SIZE];
+		// One slot per QuestType value from WIN_BATTLE up to ENUM_SIZE. A new type needs
+		// LoadQuestsByType changed too.
+		for(QuestType type = QuestType.WIN_BATTLE; type < QuestType.ENUM_SIZE; ++type) {
 			questInfo[(int)type] = LoadQuestsByType(type);
 		}
 	}
@@ -425,11 +425,11 @@ public class QuestManager : AManager<QuestManager> {
 	/// T must derive from AQuest, or the Cast throws.
 	/// </summary>
 	private Dictionary<QuestID, AQuest> LoadQuests<T>(String filename) {
-		String questsString = AManager<PersistenceManager>.Instance.LoadConfigFile(@filename);
+		String questsString = AManager<PersistenceManager>.Instance.LoadConfigFile(filename);
 		XMLLoader<T> xmll = new XMLLoader<T>();
-		List<T> winQuests = xmll.LoadFromString(questsString) as List<T>;
+		List<T> quests = xmll.LoadFromString(questsString);
 		
-		return QuestListToDictinary(winQuests.Cast<AQuest>().ToList());
+		return QuestListToDictinary(quests.Cast<AQuest>().ToList());
 	}
 
 	private Dictionary<QuestID, AQuest> QuestListToDictinary(List<AQuest> questList) {
