@@ -297,11 +297,11 @@ public class QuestManager : AManager<QuestManager> {
 					}
 					break;
 				case QuestType.DESTROY_GEM:
-					Match3Quest sceneToastedBread = currentBattleQuest as Match3Quest;
-					if(!sceneToastedBread.Done() || !playerWin) {
-						sceneToastedBread.requirements.ResetProgress();
+					Match3Quest match3Quest = currentBattleQuest as Match3Quest;
+					if(!match3Quest.Done() || !playerWin) {
+						match3Quest.requirements.ResetProgress();
 					} else {
-						CompleteQuestQueueList.Add(sceneToastedBread);
+						CompleteQuestQueueList.Add(match3Quest);
 					}
 					break;
 				case QuestType.HAS_UNIT:
@@ -676,7 +676,7 @@ public class QuestManager : AManager<QuestManager> {
 
 		yield return null;
 
-		bool someMagicBoleanVariable = false;
+		bool runNextReward = false;
 
 		// Takes the newest queued quest first.
 		if(CompleteQuestQueueList.Count > 0) {
@@ -714,7 +714,7 @@ public class QuestManager : AManager<QuestManager> {
 				} : handler
 				                                      );
 			} else {
-				someMagicBoleanVariable = true;
+				runNextReward = true;
 			}
 		}
 		else if(Application.loadedLevelName.Equals(
@@ -729,8 +729,8 @@ public class QuestManager : AManager<QuestManager> {
 		// The guard must be cleared before rescheduling, or RewardRoutine would ignore the call.
 		this.rewardRoutineInProgress = false;
 
-		if(someMagicBoleanVariable) {
-			someMagicBoleanVariable = false;
+		if(runNextReward) {
+			runNextReward = false;
 			RewardRoutine();
 		}
 	}
