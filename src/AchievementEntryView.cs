@@ -110,7 +110,7 @@ public class AchievementEntryView : UIView<AchievementData>
 		
 		// An accepted level of 5 counts as fully complete: only the full-progress panel shows,
 		// with no reward, stars or button.
-		if(reached == 5)
+		if(reached == Constants.Achievements.MAX_LEVEL)
 		{
 			progressPanel.SetActive(false);
 			rewardPanel.SetActive(false);
@@ -128,7 +128,7 @@ public class AchievementEntryView : UIView<AchievementData>
 			
 			// Stars below the accepted level get the full sprite; the others keep whatever sprite
 			// they already have.
-			for(int i = 0; i < 5; i++)
+			for(int i = 0; i < Constants.Achievements.MAX_LEVEL; i++)
 			{
 				if(i < reached)
 				{
