@@ -195,7 +195,7 @@ public class ActivityManager : AManager<ActivityManager> {
         yield return null;
         foreach (ActivityData activityData in unfiredActivities) {
             if (activityData.Type != ActivityType.TRAINING) {
-                continue;;
+                continue;
             }
             OnActivityFinishRoutine(activityData, UnitManager.Instance.GetUnitByUID(activityData.requireId));
         }
@@ -449,7 +449,7 @@ public class ActivityManager : AManager<ActivityManager> {
             return;
         }
 
-        List<ActivityData> completedActivityd = new List<ActivityData>(); 
+        List<ActivityData> finishedActivities = new List<ActivityData>(); 
         
         foreach (ActivityData data in completedActivities) {
             if (data.Type == ActivityType.TRAINING) {
@@ -458,13 +458,13 @@ public class ActivityManager : AManager<ActivityManager> {
                 UnitManager.Instance.LevelUpUnit(data.requireId);
                 UnitData uData = UnitManager.Instance.GetUnitByUID(data.requireId);
 
-                completedActivityd.Add(data);
+                finishedActivities.Add(data);
                 OnActivityFinishRoutine(data, uData);
             }
             if (data.Type == ActivityType.COOLDOWN) {
                 Utils.Log("COOLDOWN'S OVER");
 
-                completedActivityd.Add(data);
+                finishedActivities.Add(data);
                 // A cooldown id with no shop entry is delivered as the bare id string.
                 ShopEntryData entryData = ShopManager.Instance.GetEntryData(data.requireId);
                 if (entryData == null) {
@@ -476,7 +476,7 @@ public class ActivityManager : AManager<ActivityManager> {
             if (data.Type == ActivityType.MAGIC_PRODUCTION) {
                 Utils.Log("MAGIC CREATION COMPLETE");
 
-                completedActivityd.Add(data);
+                finishedActivities.Add(data);
                 MagicProdEntry magicProdInfo = MagicCreationManager.Instance.GetMagicProdInfoByUniqueId(data.requireId);
                 if (magicProdInfo == null) {
                     OnActivityFinishRoutine(data, data.requireId);
@@ -487,7 +487,7 @@ public class ActivityManager : AManager<ActivityManager> {
         }
         // Removal happens after the loop because changing completedActivities while enumerating it
         // throws.
-        foreach (ActivityData completedActivity in completedActivityd) {
+        foreach (ActivityData completedActivity in finishedActivities) {
             completedActivities.Remove(completedActivity);
         }
         GameControl.Instance.ForceUpdateUserProfile();
@@ -638,9 +638,9 @@ public class ActivityManager : AManager<ActivityManager> {
     /// </summary>
     private int CalculateAccumulatedCount(Resource resource, int accumCoef = 1) {
         int count = resource.count * accumCoef;
-        Resource existance = ResourceManager.Instance.GetRes(resource.type);
-        if ((existance.count + count > existance.maxCount) && (existance.maxCount > 0)) {
-            count = Mathf.Max(0, Mathf.Min(existance.maxCount - existance.count, count));
+        Resource existing = ResourceManager.Instance.GetRes(resource.type);
+        if ((existing.count + count > existing.maxCount) && (existing.maxCount > 0)) {
+            count = Mathf.Max(0, Mathf.Min(existing.maxCount - existing.count, count));
         }
         return count;
     }
