@@ -68,7 +68,7 @@ public class UnitTypeData
 
             if (l.level == level && l.rank == rank)
             {
-                return levelData[i + 1]; ;
+                return levelData[i + 1];
             }
         }
         return null;
