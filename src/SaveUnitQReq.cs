@@ -27,7 +27,7 @@ public class SaveUnitQReq : AQuestRequirements<BattleQuestInfo> {
 				continue;
 			}
 
-			int currHp = Mathf.RoundToInt((float)(pu.Health / (float)pu.MaxHealth) * 100.0f);
+			int currHp = Mathf.RoundToInt(pu.Health / (float)pu.MaxHealth * 100.0f);
 
 				foreach(TypeIntPair tip in requirementsInfo.info) {
 					switch(tip.type) {
