@@ -20,8 +20,8 @@ public class QuestSaveData {
 			// A copy, since qsd.finishedQuests may be this very list.
 			foreach(AQuest pQuest in new List<AQuest>(qsd.finishedQuests)) {
 				if(finishedQuests.Contains(pQuest)) {
-					int qINdex = finishedQuests.IndexOf(pQuest);
-					finishedQuests[qINdex] = pQuest;
+					int qIndex = finishedQuests.IndexOf(pQuest);
+					finishedQuests[qIndex] = pQuest;
 					
 					Utils.LogWarning("Update quest data " + "Quests: " + pQuest);
 
