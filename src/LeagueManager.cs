@@ -52,9 +52,9 @@ public class LeagueManager : AManager<LeagueManager> {
     protected override void Init() {
         DDOnLoad.Add(gameObject);
 
-        string json = AManager<PersistenceManager>.Instance.LoadConfigFile("LeagueEntryData");
+        string xml = AManager<PersistenceManager>.Instance.LoadConfigFile("LeagueEntryData");
         var leagueLoader = new XMLLoader<LeagueEntryData>();
-        Leagues = leagueLoader.LoadFromString(json);
+        Leagues = leagueLoader.LoadFromString(xml);
 		base.Init();
 	}
 

@@ -37,13 +37,13 @@ public class MagicCreationManager : AManager<MagicCreationManager> {
 
     protected void LoadData()
     {
-        var json = AManager<PersistenceManager>.Instance.LoadConfigFile("MagicProdEntryData");
+        var xml = AManager<PersistenceManager>.Instance.LoadConfigFile("MagicProdEntryData");
         // A missing or empty config leaves magicCreationData null.
-        if (string.IsNullOrEmpty(json))
+        if (string.IsNullOrEmpty(xml))
         {
             return;
         }
-        magicCreationData = XmlLoader.LoadFromString(json);
+        magicCreationData = XmlLoader.LoadFromString(xml);
     }
 
     public override void StartUp()

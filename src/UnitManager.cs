@@ -184,10 +184,10 @@ public class UnitManager : AManager<UnitManager>
 
     private void LoadBotProbabilities()
     {
-        var json_text = AManager<PersistenceManager>.Instance.LoadConfigFile("PvPBotProbability");
+        var xml_text = AManager<PersistenceManager>.Instance.LoadConfigFile("PvPBotProbability");
         botChances = new Dictionary<int, PvPBotProbability>();
         var bot_loader = new XMLLoader<PvPBotProbability>();
-        List<PvPBotProbability> probabilities = bot_loader.LoadFromString(json_text);
+        List<PvPBotProbability> probabilities = bot_loader.LoadFromString(xml_text);
         // Sorted by fights so thresholds go in ascending; GetProbabilityEntry scans the keys
         // expecting that order. Duplicate fight counts throw.
         probabilities.Sort((PvPBotProbability a, PvPBotProbability b) => { return a.fights.CompareTo(b.fights); });
