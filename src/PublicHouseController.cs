@@ -113,11 +113,11 @@ public class PublicHouseController : MonoBehaviour {
         if(!unitListDictionary.ContainsKey(uData))
             return;
 
-        UnitView done = unitListDictionary[uData];
-        unitList.RemoveEntry(uData, done);
+        UnitView hiredView = unitListDictionary[uData];
+        unitList.RemoveEntry(uData, hiredView);
         unitList.ChooseAvaliable();
         
-        Destroy(done.gameObject);
+        Destroy(hiredView.gameObject);
         
         TrainingController.ScrollToUnit(unitViewList, unitList.CurrentIndexEntry > 0 ? unitList.CurrentIndexEntry : 0);
     }
