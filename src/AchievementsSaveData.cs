@@ -5,9 +5,6 @@ using System.Collections.Generic;
 /// Achievement progress that gets saved: reached stat values and per-achievement states.
 /// </summary>
 [Serializable]
-/// <summary>
-/// Achievements save data.
-/// </summary>
 public class AchievementsSaveData
 {
 	/// <summary>
