@@ -1563,7 +1563,7 @@ public class UIManager : AManager<UIManager>
         // Minutes skipped = (1 - fraction complete) × duration / 60. At 0.25 complete of a 3600 s
         // training that is 0.75 × 3600 / 60 = 45. The activity data is read before FinishTraining
         // so the figure reflects the time that remained.
-        AnalyticsManager.Instance.LogSpeedUpEvent("lvlup", Mathf.RoundToInt((1.0f - (float) activityData.PercentageComplete) * (float) activityData.DurationInSec / 60.0f));
+        AnalyticsManager.Instance.LogSpeedUpEvent("lvlup", Mathf.RoundToInt((1.0f - activityData.PercentageComplete) * activityData.DurationInSec / 60.0f));
         ActivityManager.Instance.FinishTraining(uData);
         AnalyticsManager.Instance.LogLevelUpEvent(uData.id, uData.Level, uData.Rank, false);
         AnalyticsManager.Instance.LogGemSpend(GemSpendType.SPEED_UP, resPrice.count);
@@ -1612,7 +1612,7 @@ public class UIManager : AManager<UIManager>
 
         ActivityData activityData = ActivityManager.Instance.GetActivityData(magicProdInfo.uniqueId);
         // Same skipped-minutes formula as in AccelerateUnit, logged under "mag".
-        AnalyticsManager.Instance.LogSpeedUpEvent("mag", Mathf.RoundToInt((1.0f - (float) activityData.PercentageComplete) * (float) activityData.DurationInSec / 60.0f));
+        AnalyticsManager.Instance.LogSpeedUpEvent("mag", Mathf.RoundToInt((1.0f - activityData.PercentageComplete) * activityData.DurationInSec / 60.0f));
         ActivityManager.Instance.FinishMagicCreation(magicProdInfo.uniqueId);
         AnalyticsManager.Instance.LogGemSpend(GemSpendType.SPEED_UP, resPrice.count);
     }
