@@ -79,8 +79,7 @@ public class ShopManager : AManager<ShopManager> {
 	}
 
 	private Dictionary<string, ShopEntryData> LoadingEntryData() {
-		var result = Entries;
-		return result;
+		return Entries;
 	}
 
 	public ShopEntryData GetEntryData(string id) {

@@ -346,7 +346,6 @@ public class UIManager : AManager<UIManager>
 
 
         tooltip.gameObject.transform.SetAsLastSibling();
-        Vector3 newPos = position;
         Resource res = ResourceManager.Instance.GetRes(resourceType);
         var sprite = AngoriaAssetsStore.Instance.GetResSpriteByType(resourceType);
 
@@ -355,7 +354,7 @@ public class UIManager : AManager<UIManager>
         {
             sprite = AngoriaAssetsStore.Instance.GetInventoryResourceIcon(resourceType);
         }
-        tooltip.Show(newPos, res.Description, res.Name, sprite);
+        tooltip.Show(position, res.Description, res.Name, sprite);
     }
 
     public void EmptyMehod() { }
