@@ -331,12 +331,12 @@ public class LocaleManager : AManager<LocaleManager> {
 
     string[] LoadLocalesFromFile(string fileToLoad) {
         var localesLoader = new XMLLoader<string>(); 
-        string filePath = AManager<PersistenceManager>.Instance.LoadConfigFile(fileToLoad);
+        string xmlData = AManager<PersistenceManager>.Instance.LoadConfigFile(fileToLoad);
         // A missing config yields an empty table, so every lookup falls back to the enum name.
-        if (filePath == null) {
+        if (xmlData == null) {
             return new string[0];
         }
-        List<string> allLocales = localesLoader.LoadFromString(filePath);
+        List<string> allLocales = localesLoader.LoadFromString(xmlData);
 
         string[] allLocAr = new string[allLocales.Count];
         for (int i = 0; i < allLocAr.Length; i++) {

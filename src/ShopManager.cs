@@ -105,8 +105,8 @@ public class ShopManager : AManager<ShopManager> {
 			}
 
 			// The badge shows "!" only while the entry is not in cooldown.
-			bool visible = ActivityManager.Instance.IsEntryInCooldown(OpenableEntry);
-			freeEntryCount.gameObject.SetActive(false == visible);
+			bool inCooldown = ActivityManager.Instance.IsEntryInCooldown(OpenableEntry);
+			freeEntryCount.gameObject.SetActive(false == inCooldown);
 			freeEntryCount.SetSimbol("!");
 		    
             ActivityManager.Instance.onCoolDownActivityFinish += this.OnCooldown;
