@@ -48,13 +48,13 @@ public class ChestInfoPanel : MonoBehaviour
 	{
         // The reward of 10 PIRIT is granted only from the video callback and shown on the shop
         // rewards screen.
-        AManager<AdsController>.Instance.ShowRewardedVideo(new UnityAction(() =>
+        AManager<AdsController>.Instance.ShowRewardedVideo(() =>
         {
             AManager<UIManager>.Instance.ShowShopRewards(new List<Resource>()
             {
                 new Resource(ResourceType.PIRIT, 10)
             },
          () => { }, false);
-        }), null);
+        }, null);
 	}
 }

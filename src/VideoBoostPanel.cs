@@ -53,10 +53,10 @@ public class VideoBoostPanel : MonoBehaviour
 	/// </summary>
 	public void OnAccept()
 	{
-        AManager<AdsController>.Instance.ShowRewardedVideo(new UnityEngine.Events.UnityAction(()=>
+        AManager<AdsController>.Instance.ShowRewardedVideo(()=>
         {
             // The activity is completed only from the rewarded video callback.
             activityData.CompleteNow();
-        }), null);
+        }, null);
     }
 }
