@@ -268,7 +268,7 @@ public class LocaleManager : AManager<LocaleManager> {
         // Every comma splits, so the format part itself cannot contain a comma. Example: "Level
         // {0}, Txt_LEVEL" gives the format "Level {0}" and one argument, which is trimmed and
         // translated in the chosen locale.
-        string[] texts = text.Split(Convert.ToChar(","));
+        string[] texts = text.Split(',');
         string formatString = texts[0];
 
         string[] formatArgs = new string[texts.Length - 1];
