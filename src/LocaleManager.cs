@@ -268,7 +268,7 @@ public class LocaleManager : AManager<LocaleManager> {
         // Every comma splits, so the format part itself cannot contain a comma. Example: "Level
         // {0}, Txt_LEVEL" gives the format "Level {0}" and one argument, which is trimmed and
         // translated in the chosen locale.
-        string[] texts = text.Split(Convert.ToChar(","));
+        string[] texts = text.Split(',');
         string formatString = texts[0];
 
         string[] formatArgs = new string[texts.Length - 1];
@@ -331,12 +331,12 @@ public class LocaleManager : AManager<LocaleManager> {
 
     string[] LoadLocalesFromFile(string fileToLoad) {
         var localesLoader = new XMLLoader<string>(); 
-        string filePath = AManager<PersistenceManager>.Instance.LoadConfigFile(fileToLoad);
+        string xmlData = AManager<PersistenceManager>.Instance.LoadConfigFile(fileToLoad);
         // A missing config yields an empty table, so every lookup falls back to the enum name.
-        if (filePath == null) {
+        if (xmlData == null) {
             return new string[0];
         }
-        List<string> allLocales = localesLoader.LoadFromString(filePath);
+        List<string> allLocales = localesLoader.LoadFromString(xmlData);
 
         string[] allLocAr = new string[allLocales.Count];
         for (int i = 0; i < allLocAr.Length; i++) {

@@ -79,8 +79,7 @@ public class ShopManager : AManager<ShopManager> {
 	}
 
 	private Dictionary<string, ShopEntryData> LoadingEntryData() {
-		var result = Entries;
-		return result;
+		return Entries;
 	}
 
 	public ShopEntryData GetEntryData(string id) {
@@ -106,8 +105,8 @@ public class ShopManager : AManager<ShopManager> {
 			}
 
 			// The badge shows "!" only while the entry is not in cooldown.
-			bool visible = ActivityManager.Instance.IsEntryInCooldown(OpenableEntry);
-			freeEntryCount.gameObject.SetActive(false == visible);
+			bool inCooldown = ActivityManager.Instance.IsEntryInCooldown(OpenableEntry);
+			freeEntryCount.gameObject.SetActive(false == inCooldown);
 			freeEntryCount.SetSimbol("!");
 		    
             ActivityManager.Instance.onCoolDownActivityFinish += this.OnCooldown;
