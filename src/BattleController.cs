@@ -251,7 +251,7 @@ public class BattleController : AManager<BattleController>
 		{
 			// Adds a placeholder unit, built from the type alone, for each missing type from
 			// WARRIOR up to the value 4. This only runs when the list has fewer than five units.
-			for (UnitType i = UnitType.WARRIOR; (int)i < 5; i++)
+			for (UnitType i = UnitType.WARRIOR; i < UnitType.SOUL; i++)
 			{
 				if (units.FirstOrDefault(u => u.Type.type == i) == null)
 				{
