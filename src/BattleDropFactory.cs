@@ -42,7 +42,7 @@ public class BattleDropFactory : MonoBehaviour
         {
             Resource goldReward = GetGoldRewardFromDGD(dgd, difficulty);
             Resource resReward = GetResRewardFromDGD(dgd);
-            Resource medalReward = new Resource(ResourceType.MEDAL, Random.Range(1, 4));
+            Resource medalReward = new Resource(ResourceType.MEDAL, Random.Range(Constants.Battle.MIN_MEDALS_REWARD, Constants.Battle.MAX_MEDALS_REWARD + 1));
 
             return new List<Resource> { medalReward, goldReward, resReward };
         }
@@ -55,7 +55,7 @@ public class BattleDropFactory : MonoBehaviour
     public List<Resource> GetPossibleDrop(int medals)
     {
         // Shows the display range 1–3, matching the medal roll in GetDrop.
-        List<Resource> result = new List<Resource>() { new Resource(ResourceType.MEDAL, 1, 3) };
+        List<Resource> result = new List<Resource>() { new Resource(ResourceType.MEDAL, Constants.Battle.MIN_MEDALS_REWARD, Constants.Battle.MAX_MEDALS_REWARD) };
         DropGroupData dgd = GetDGDByMedals(medals);
 
         if (dgd.gold.Count > 0)
