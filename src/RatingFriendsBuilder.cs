@@ -129,7 +129,7 @@ public class RatingFriendsBuilder : RatingEntriesBuilder
 		if (!gameObject.activeSelf)
 			return;
 
-		List<RatingEntry> ratingEntries = RatingEntry.CreateList(response["response"].ToString(), 30);
+		List<RatingEntry> ratingEntries = RatingEntry.CreateList(response["response"].ToString(), Constants.UI.MAX_RATING_ENTRIES);
 		if (ratingEntries == null || ratingEntries.Count == 0)
 		{
 			SetupInviteFriendsContent();
