@@ -32,13 +32,13 @@ public class MagicGiftsDropFactory : MonoBehaviour {
 
     void LoadDropData() {
         var dropInfoLoader = new XMLLoader<GiftDropInfo>();
-        string filePath = AManager<PersistenceManager>.Instance.LoadConfigFile("CreateMagicDrop");
+        string dropDataXml = AManager<PersistenceManager>.Instance.LoadConfigFile("CreateMagicDrop");
 
-        if (string.IsNullOrEmpty(filePath)) {
+        if (string.IsNullOrEmpty(dropDataXml)) {
             return;
         }
 
-        var giftDropInfos = dropInfoLoader.LoadFromString(filePath);
+        var giftDropInfos = dropInfoLoader.LoadFromString(dropDataXml);
         if (giftDropInfos == null) {
             Debug.LogError("Unable to load magic gifts drop data!");
             return;
