@@ -283,18 +283,18 @@ public class FriendGiftsEntriesBuilder : RatingFriendsBuilder
     private void SetupUpperPaneNumFriendslabel(FriendGiftsBuilderType type)
     {
         int allFriendsNum = friendsOnScreen.Count;
-        int availableFriendsNum = 0;
+        int notAvailableFriendsNum = 0;
         if (type == FriendGiftsBuilderType.SEND)
         {
             allFriendsNum += AManager<SocialManager>.Instance.NotAvailableFriendsToSend().Count;
-            availableFriendsNum = AManager<SocialManager>.Instance.NotAvailableFriendsToSend().Count;
+            notAvailableFriendsNum = AManager<SocialManager>.Instance.NotAvailableFriendsToSend().Count;
         }
         else
         {
             allFriendsNum = NumUniqueIds(friendsOnScreen) + AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().Count;
-            availableFriendsNum = AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().Count;
+            notAvailableFriendsNum = AManager<SocialManager>.Instance.NotAvailableFriendsToReceived().Count;
         }
-        upperPanelLabel2.text = availableFriendsNum + "/" + allFriendsNum;
+        upperPanelLabel2.text = notAvailableFriendsNum + "/" + allFriendsNum;
     }
 
     /// <summary>
