@@ -342,7 +342,7 @@ public class FBManager : MonoBehaviour {
 
 		Dictionary<string, object> ogObjectFields = CreateFieldsForOGObject(ogActionType, additionalInfo);		
 		
-		string strOGObjectMap = Json.Serialize(ogObjectFields).ToString();
+		string strOGObjectMap = Json.Serialize(ogObjectFields);
 		
 		AManager<ServerManager>.Instance.CreateFacebookOGObject(strOGObjectMap, CreateOGObjectCallback);
     }
@@ -388,9 +388,9 @@ public class FBManager : MonoBehaviour {
 		
 		// The "report" value is itself a JSON string, so it is parsed a second time to read the
 		// object id. The id is kept in currentOGObjectId for calls made with isUsePrevObjectID.
-		string response_in_obj = response["response"]["report"];	
-		Dictionary<string, object> _map_obj1 = (Json.Deserialize(response_in_obj)) as Dictionary<string, object>;
-		string ogObjectId = _map_obj1["id"].ToString();
+		string reportJson = response["response"]["report"];	
+		Dictionary<string, object> report = (Json.Deserialize(reportJson)) as Dictionary<string, object>;
+		string ogObjectId = report["id"].ToString();
 		this.currentOGObjectId = ogObjectId;
 
 		if(this.createObjectCallback != null)
