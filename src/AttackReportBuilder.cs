@@ -37,7 +37,7 @@ public class AttackReportBuilder : UIBuilder
 
     public void Start()
     {
-        AManager<ServerManager>.Instance.FightActivityLog(30, OnFightActivityLog);
+        AManager<ServerManager>.Instance.FightActivityLog(Constants.UI.MAX_REPORT_ENTRIES, OnFightActivityLog);
         // This check runs when the request is sent, not when its response arrives.
         if (container.childCount <= 0)
         {

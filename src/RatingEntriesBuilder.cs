@@ -30,7 +30,7 @@ public class RatingEntriesBuilder : UIBuilder
     protected virtual void RequestRating()
     {
         // Requests 30 entries. CreateList is given the same 30.
-        ServerManager.Instance.GetWorldRating(30, OnGetRating);
+        ServerManager.Instance.GetWorldRating(Constants.UI.MAX_RATING_ENTRIES, OnGetRating);
         requesting = true;
     }
 
@@ -53,7 +53,7 @@ public class RatingEntriesBuilder : UIBuilder
             return;
         }
 
-        var data = RatingEntry.CreateList(response["response"].ToString(), 30);
+        var data = RatingEntry.CreateList(response["response"].ToString(), Constants.UI.MAX_RATING_ENTRIES);
         StartCoroutine(FillData(data));
     }
 

@@ -55,7 +55,7 @@ public static class Utils
         // ahead or behind gives 120 minutes, which is above 90 and fails.
         var timeSpan = DateTime.Now - serverTime.ToLocalTime();
         var res = Mathf.Abs((float)timeSpan.TotalMinutes);
-        if ( res > 90)
+        if ( res > Constants.Server.MAX_SERVER_LOCAL_TIME_DELTA_MIN)
         {
             UIManager.Instance.ShowTimeWarning(timeSpan);
             Debug.LogError("TIME ERROR! : " + res);
