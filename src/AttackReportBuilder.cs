@@ -30,8 +30,7 @@ public class AttackReportBuilder : UIBuilder
             );
             attackerData.Append("\", ");
             attackerData.Append("\"date_time\":\"").Append(DateTime.Now).Append("\" }");
-            var result = FightActivityEntry.Create(attackerData.ToString());
-            return result;
+            return FightActivityEntry.Create(attackerData.ToString());
         }
     }
 

@@ -39,7 +39,7 @@ public class ServerManager : AManager<ServerManager>
 
         if (onGameLoadingProgress != null)
         {
-            onGameLoadingProgress((float)loadingCount / (float)maxCount * 0.5f);
+            onGameLoadingProgress((float)loadingCount / maxCount * 0.5f);
         }
     }
 
