@@ -216,7 +216,7 @@ public class MigrationWindow : MonoBehaviour {
     /// swaps this window for one showing that profile. The current uid only closes the window. Zero
     /// or less only logs and leaves the window open.
     /// </summary>
-    void OnProfileDataDeleteResult(string response, string additionalInfo) {
+    void OnMigrationCheck(string response, string additionalInfo) {
         JSONNode json = JSONNode.Parse(response);
         int userUid = json["uid"].AsInt;
 
