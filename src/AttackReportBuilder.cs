@@ -30,14 +30,13 @@ public class AttackReportBuilder : UIBuilder
             );
             attackerData.Append("\", ");
             attackerData.Append("\"date_time\":\"").Append(DateTime.Now).Append("\" }");
-            var result = FightActivityEntry.Create(attackerData.ToString());
-            return result;
+            return FightActivityEntry.Create(attackerData.ToString());
         }
     }
 
     public void Start()
     {
-        AManager<ServerManager>.Instance.FightActivityLog(30, OnFightActivityLog);
+        AManager<ServerManager>.Instance.FightActivityLog(Constants.UI.MAX_REPORT_ENTRIES, OnFightActivityLog);
         // This check runs when the request is sent, not when its response arrives.
         if (container.childCount <= 0)
         {
