@@ -87,7 +87,7 @@ public class BoardController : AManager<BoardController>
 		// A grid rolled again replaces the blocks of the last roll.
 		if (blockGrid != null)
 			foreach (Block b in blockGrid)
-				Destroy(b.gameObject);
+				UnityEngine.Object.Destroy(b.gameObject);
 		
 		// Indexed [column, row]. Row 0 sits at y 0 and each row above is YOffset higher.
 		blockGrid = new Block[board.Width, board.Height];
