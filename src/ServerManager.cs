@@ -256,6 +256,11 @@ public class ServerManager : AManager<ServerManager>
 
     private bool isUpdating = false;
 
+    public bool IsUpdating
+    {
+        get { return isUpdating; }
+    }
+
     private string uDataInBase64;
     private string activeTeamBase64;
 

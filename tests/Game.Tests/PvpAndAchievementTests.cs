@@ -268,6 +268,28 @@ public class PvpAndAchievementTests
         Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED && Application.loadedLevelName == Constants.SceneName.VILLAGE), "no second start");
         EngineHost.Step();
         Assert.Equal(reward, World.Wallet.GetRes(ResourceType.COIN).count);
+
+        // The next day: the saved cooldown has ended, and its delivery at load asks for a save of its own.
+        SimpleJSON.JSONNode profile = World.Api(game, "get_pr", me);
+        UserData saved = UserData.GetUserDataFromBase64(profile["data64"]);
+        saved.userActivities.Single(a => a.requireId == Constants.Activities.LEAGUE_ACTIVITY_ID).CompleteNow();
+        World.Api(game, "u_edit", string.Format("{{\"uid\":{0}, \"nick\":\"{1}\", \"rating\":{2}, \"team64\":\"{3}\", \"data64\":\"{4}\"}}",
+            profile["uid"].AsInt, profile["nick"].Value, profile["rating"].AsInt, profile["team64"].Value,
+            new XMLLoader<UserData>().SaveToBase64String(new List<UserData> { saved })));
+        GameControl.Instance.RestartGame();
+        Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED && Object.FindObjectOfType<LeagueView>() != null, 120), "no reward the next day");
+        Assert.Equal(2 * reward, World.Wallet.GetRes(ResourceType.COIN).count);
+        Assert.True(game.Run(() =>
+        {
+            saved = UserData.GetUserDataFromBase64(World.Api(game, "get_pr", me)["data64"]);
+            return saved.userResources.Single(r => r.type == ResourceType.COIN).count == 2 * reward;
+        }), "the next day's reward was not saved");
+        Assert.Contains(saved.userActivities, a => a.requireId == Constants.Activities.LEAGUE_ACTIVITY_ID && a.EndTime > System.DateTime.Now);
+
+        GameControl.Instance.RestartGame();
+        Assert.True(game.Run(() => GameControl.Instance.State == GameState.LOADED && Application.loadedLevelName == Constants.SceneName.VILLAGE), "no third start");
+        EngineHost.Step();
+        Assert.Equal(2 * reward, World.Wallet.GetRes(ResourceType.COIN).count);
     }
 
     [Fact]
