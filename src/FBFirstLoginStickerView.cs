@@ -28,6 +28,18 @@ public class FBFirstLoginStickerView : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Hides the scene's sticker; a scene without one is left as it is.
+    /// </summary>
+    public static void HideInScene()
+    {
+        FBFirstLoginStickerView sticker = FindObjectOfType<FBFirstLoginStickerView>();
+        if (sticker != null)
+        {
+            sticker.Hide();
+        }
+    }
+
     public void Hide()
     {
         gameObject.SetActive(false);

@@ -59,9 +59,7 @@ public class RatingFriendsBuilder : RatingEntriesBuilder
 						{
 							noRatingPanel.SetActive(true);
 							RequestRating();
-							FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
-							if (loginSticker != null)
-								loginSticker.Hide();
+							FBFirstLoginStickerView.HideInScene();
 						}
 					});
 				});

@@ -1104,9 +1104,7 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostUnitTrained(localizationSystem.Text(uData.Type.name), uData.Level, uData.Type.iconSpriteName, true);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
-                        if (loginSticker != null)
-                            loginSticker.Hide();
+                        FBFirstLoginStickerView.HideInScene();
                     }
                     else
                     {
@@ -1153,9 +1151,7 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostUnitHired(localizationSystem.Text(uData.Type.name), uData.Type.iconSpriteName, true);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
-                        if (loginSticker != null)
-                            loginSticker.Hide();
+                        FBFirstLoginStickerView.HideInScene();
                     }
                     else
                     {
@@ -1731,9 +1727,7 @@ public class UIManager : AManager<UIManager>
                     // is hidden.
                     content.transform.Find("FacebookSettings/Button").gameObject.SetActive(true);
                     content.transform.Find("FacebookSettings/ButtonReward").gameObject.SetActive(false);
-                    FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
-                    if (loginSticker != null)
-                        loginSticker.Hide();
+                    FBFirstLoginStickerView.HideInScene();
                 });
             });
         }
@@ -1866,9 +1860,7 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostNextLeague(localizationSystem.Text(league.name), league.name, true, null);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
-                        if (loginSticker != null)
-                            loginSticker.Hide();
+                        FBFirstLoginStickerView.HideInScene();
                     }
                     else
                     {
@@ -2087,9 +2079,7 @@ public class UIManager : AManager<UIManager>
                             SocialManager.Instance.FBPostMedalReceived(achievementName, level, sprite.name, true);
                             modalPanel.Close(false);
                         }, GetFacebookButtonText());
-                        FBFirstLoginStickerView loginSticker = FindObjectOfType<FBFirstLoginStickerView>();
-                        if (loginSticker != null)
-                            loginSticker.Hide();
+                        FBFirstLoginStickerView.HideInScene();
                     }
                     else
                     {
