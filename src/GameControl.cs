@@ -161,14 +161,9 @@ public class GameControl : AManager<GameControl>
         LoadVillageScene();
 
         yield return null;
-        // Saved once the day's league reward is known (a new player at once, so the next start continues it),
-        // after the save that an activity delivered at load may still prepare: one asked during it would be dropped.
+        // Saved once the day's league reward is known (a new player at once, so the next start continues it).
         if (GiveDailyLeagueRewards() || newPlayer)
         {
-            while (server.IsUpdating)
-            {
-                yield return null;
-            }
             ForceUpdateUserProfile();
         }
     }

@@ -236,11 +236,16 @@ public class ServerManager : AManager<ServerManager>
     /// <param name="callback">callback function to run when server responded</param>
     public void UpdateProfile(UserData uData, OnResponse callback)
     {
-        // A call made while an earlier update is still serializing is dropped, and its callback is
-        // never invoked.
+        // A call made while an earlier update is still serializing is sent once that one has been sent,
+        // with the data as it then stands. Several such calls give one more update, which answers all their callbacks.
         if (!isUpdating)
         {
             StartCoroutine(UpdateProfileCoroutine(uData, callback));
+        }
+        else
+        {
+            nextUData = uData;
+            nextCallback += callback;
         }
     }
 
@@ -255,11 +260,8 @@ public class ServerManager : AManager<ServerManager>
     }
 
     private bool isUpdating = false;
-
-    public bool IsUpdating
-    {
-        get { return isUpdating; }
-    }
+    private UserData nextUData;
+    private OnResponse nextCallback;
 
     private string uDataInBase64;
     private string activeTeamBase64;
@@ -301,6 +303,15 @@ public class ServerManager : AManager<ServerManager>
         uDataInBase64 = null;
         activeTeamBase64 = null;
         isUpdating = false;
+
+        if (nextUData != null)
+        {
+            UserData next = nextUData;
+            OnResponse nextAnswer = nextCallback;
+            nextUData = null;
+            nextCallback = null;
+            UpdateProfile(next, nextAnswer);
+        }
     }
 
     /// <summary>

@@ -301,10 +301,7 @@ static class TestUi
         return answer;
     }
 
-    /// <summary>
-    /// Saves the profile until the server's copy passes the check; a save asked for while an earlier one is still
-    /// under way is dropped, so it is asked for again.
-    /// </summary>
+    /// <summary>Saves the profile until the server's copy passes the check.</summary>
     public static void Save(TestGame game, Func<UserData, bool> check)
     {
         Assert.True(game.Run(() =>

@@ -65,7 +65,7 @@ public class PvpAndAchievementTests
         UnitManager units = AManager<UnitManager>.Instance;
         units.HireUnit(units.HireUnits.First(u => u.id == "COMMANDOR"));
         Assert.Equal("WARRIOR", units.ActiveUnits.Single().id);
-        // the hire's own save done first: a save asked while another is being prepared is dropped
+        // the hire's own save done first
         string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
         Assert.True(game.Run(() => UserData.GetUserDataFromBase64(World.Api(game, "get_u", me)["data64"]).userUnits.Exists(u => u.id == "COMMANDOR")), "the hire was not saved");
 
@@ -260,7 +260,7 @@ public class PvpAndAchievementTests
         Assert.Equal(AManager<LocaleManager>.Instance.Text(rookie.name), view.nameText.text);
         Assert.Equal(reward, World.Wallet.GetRes(ResourceType.COIN).count);
         string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}", data64 = "";
-        // The boot's one save, after the reward: a second one could be dropped.
+        // The boot's save, after the reward.
         Assert.True(game.Run(() => (data64 = World.Api(game, "get_pr", me)["data64"].Value).Length > 0), "the reward was not saved");
         Assert.Contains(UserData.GetUserDataFromBase64(data64).userActivities, a => a.requireId == Constants.Activities.LEAGUE_ACTIVITY_ID);
 

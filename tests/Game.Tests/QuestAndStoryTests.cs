@@ -115,6 +115,13 @@ static class World
     /// <summary>Ends the running battle the way its last blow does: one side's units fall and the turn passes.</summary>
     public static void EndBattle(TestGame game, bool playerWins)
     {
+        DecideBattle(game, playerWins);
+        EngineHost.Step();
+    }
+
+    /// <summary>One side's units fall and the turn passes: the battle ends in this frame.</summary>
+    public static void DecideBattle(TestGame game, bool playerWins)
+    {
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.BATTLE && AManager<BattleController>.Exist), "no battle");
         EngineHost.Step();
         EngineHost.Step();
@@ -122,7 +129,6 @@ static class World
         foreach (BattleUnit unit in playerWins ? battle.EnemyUnits : battle.PlayerUnits)
             unit.Atacked(null, 100000);
         battle.Phase = BattlePhase.PLAYER_TURN;
-        EngineHost.Step();
     }
 }
 
@@ -163,11 +169,20 @@ public class QuestAndStoryTests
         Assert.Equal(BattleType.PvE, AManager<PersistenceManager>.Instance.CurrentBattleType);
         Assert.Equal(food - 5, World.Wallet.GetRes(ResourceType.FOOD).count);
 
-        World.EndBattle(game, true);
+        // Real time passes as on a device: the battle end's save is prepared before the next frame pays the reward.
+        World.DecideBattle(game, true);
+        Assert.False(World.Quests.BattleQuestIsRunning);
+        System.Threading.Thread.Sleep(300);
         Assert.True(game.Run(() => Object.FindObjectOfType<QuestRewardView>() != null), "no reward shown");
         Assert.Equal(coins + 50, World.Wallet.GetRes(ResourceType.COIN).count);
         Assert.Equal(1, World.Wallet.QuestPoint);
-        Assert.False(World.Quests.BattleQuestIsRunning);
+        string me = "{\"uid\":" + AManager<PersistenceManager>.Instance.UserId + "}";
+        Assert.True(game.Run(() =>
+        {
+            UserData saved = UserData.GetUserDataFromBase64(World.Api(game, "get_pr", me)["data64"]);
+            return saved.userResources.Single(r => r.type == ResourceType.COIN).count == coins + 50
+                && saved.quests.finishedQuests.Exists(q => q.uid == QuestID.METIS_DISTRICT_01_QUEST_01_01);
+        }), "the won quest was not saved");
 
         Object.FindObjectOfType<QuestRewardView>().GetComponent<BorderlessPanel>().closeButton.onClick.Invoke();
         Assert.True(game.Run(() => Application.loadedLevelName == Constants.SceneName.METIS_D), "not back in the district");
